@@ -1,0 +1,33 @@
+/*
+ * Each frame, compares the content Text's height with the last seen value and, only when it
+ * differs, sets this RectTransform's height to that height plus addSize.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SizeChange : MonoBehaviour
+{
+    public Text content;
+
+    public int addSize;
+
+    float lastSize;
+
+    void OnEnable()
+    {
+        // Resetting to zero forces a resize on the first Update after enabling, unless the content
+        // height is also zero.
+        this.lastSize = 0f;
+    }
+
+    void Update()
+    {
+        float f = (this.content.transform as RectTransform).sizeDelta.y;
+        if (f != this.lastSize)
+        {
+            this.lastSize = f;
+            RectTransform rt = this.transform as RectTransform;
+            rt.sizeDelta = rt.sizeDelta.SetY(f + this.addSize);
+        }
+    }
+}

@@ -1,0 +1,5 @@
+public class StoreUnitDaily : StoreUnit<StoreUnitDaily>
+{
+	public int today;
+	public int exploreTime;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SuperUI
+{
+    public interface ISupperLayoutComparer
+    {
+        bool SortCompear(GameObject compearObj);
+    }
+}

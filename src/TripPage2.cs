@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using UnityEngine;
+using static LegendWarProConfigCenter;
+public class TripPage2 : MonoBehaviour
+{
+    private readonly List<Goods> goods = new List<Goods>();
+
+    /// <summary>
+    /// 商品对象生成的前置物体
+    /// </summary>
+    public Transform goodsPos;
+
+    /// <summary>
+    /// 战利品袋
+    /// </summary>
+    public Bag battleBag;
+    
+    /// <summary>
+    /// 物品贩卖
+    /// </summary>
+    public ItemSeller seller;
+
+    private bool show;
+    public bool Show
+    {
+        get => show;
+        set
+        {
+            transform.gameObject.SetActive(value);
+            show = value;
+            if (show)
+                Init();
+        }
+    }
+
+    private void Init()
+    {
+        battleBag.Show();
+        Trip data = Trip.Instance;
+        c_Mission s = data.selectMission;
+        SuperTool.Clear(goodsPos);
+        goods.Clear();
+        foreach (Character character in data.selectHero)
+        {
+            c_ItemSale t = character.config.GetPlayer().item_sale;
+            for (int i = 0; i < t.item.Count; i++)
+            {
+                GameObject go = SuperResource.GetInstance("贩卖物品");
+                SuperTool.SetParentReset(go.transform, goodsPos);
+                Goods a = go.GetComponent<Goods>();
+                a.InitItem(t.item[i], t.num[i]);
+                a.battleBag = battleBag;
+                goods.Add(a);
+            }
+        }
+        seller.onSell = (item) =>
+        {
+            c_Item config = item.data.config;
+            if(!config.temporary_props)
+                return;
+            Goods goods = this.goods.Find(g => g.config == config);
+            if(goods != null && !goods.infinite)
+                goods.Count++;
+        };
+    }
+}

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using LegendWarProConfigCenter;
+
+public class WinInAttack : MonoBehaviour
+{
+    public Transform grids;
+
+    public void Init(c_DaliyBattle config)
+    {
+        ConfigExtend.Drop(config.drop, out Dictionary<c_Item, int> d1, out Dictionary<c_HabitWithLevel, int> d2, 0);
+        BagData battle = BagManager.Instance.GetBag("battle");
+        foreach (var item in d1)
+        {
+            for (int i = 0; i < item.Value; i++)
+            {
+                var data = new ItemData(item.Key, config.level);
+                data.InitStore();
+                battle.AddItem(data);
+                var t = SuperResource.GetInstance("bag_item").GetComponent<Item>();
+                t.Init(data);
+                var obj = SuperResource.GetInstance("bag_grid");
+                var b = obj.GetComponent<BagGird>();
+                b.Item = t;
+                b.Locked = true;
+                SuperTool.SetParentReset(obj.transform, grids, 0, true);
+            }
+        }
+        StoreManager.Instance.storeAttackData.isAttack = false;
+        StoreManager.Instance.storeAttackData.clearance += 1;
+        StoreManager.Instance.storeAttackData.Change = true;
+        Backtracking.Instance.Clear();
+    }
+
+    public void OnClick()
+    {
+        Settlement.Instance.Close();
+    }
+}
