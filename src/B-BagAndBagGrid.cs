@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using static LegendWarProConfigCenter;
+using LegendWarProConfigCenter;
 
 /// <summary>
 /// 通用的多页格子的背包

@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using static LegendWarProConfigCenter;
+using LegendWarProConfigCenter;
 
 /// <summary>
 /// 数据结构

@@ -1,6 +1,5 @@
 using LegendWarProConfigCenter;
 using SuperConfig;
-using SuperTable;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

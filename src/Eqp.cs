@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using static LegendWarProConfigCenter;
+using LegendWarProConfigCenter;
 
 /// <summary>
 /// 装备

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 using SuperConfig;
 using SuperUI;
-using UnityEngine.UI.Extensions;
 
 public class EqpInf : MonoBehaviour
 {

@@ -6,7 +6,7 @@
  */
 using System.Collections.Generic;
 using System;
-using static LegendWarProConfigCenter;
+using LegendWarProConfigCenter;
 
 public class EventManager: IDisposable
 {

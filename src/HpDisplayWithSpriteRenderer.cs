@@ -7,7 +7,7 @@
  */
 using System.Collections;
 using UnityEngine;
-using static LegendWarProConfigCenter;
+using LegendWarProConfigCenter;
 
 public class HpDisplayWithSpriteRenderer : MonoBehaviour
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using LegendWarProConfigCenter;
 using System.Collections.Generic;
+using SuperUI;
 
 public class ItemUseFrame:MonoBehaviour
 {

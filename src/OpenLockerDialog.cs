@@ -2,7 +2,6 @@ using System;
 using LegendWarProConfigCenter;
 using UnityEngine;
 using UnityEngine.UI;
-using UI_ManagerCenter;
 
 public class OpenLockerDialog : MonoBehaviour
 {

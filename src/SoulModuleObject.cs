@@ -1,8 +1,5 @@
 using LegendWarProConfigCenter;
-using SuperCollection;
-using SuperTween;
 using SuperUI;
-using SuperTable;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -9,7 +9,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using static LegendWarProConfigCenter;
+using LegendWarProConfigCenter;
 
 /// <summary>
 /// 游戏场景

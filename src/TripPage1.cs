@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
-using static LegendWarProConfigCenter;
+using LegendWarProConfigCenter;
+using SuperUI;
 /// <summary>
 /// 出发设置
 /// </summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using static LegendWarProConfigCenter;
+using LegendWarProConfigCenter;
 public class TripPage2 : MonoBehaviour
 {
     private readonly List<Goods> goods = new List<Goods>();

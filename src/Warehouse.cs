@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using static LegendWarProConfigCenter;
+using LegendWarProConfigCenter;
 
 public class Warehouse : MonoBehaviour
 {

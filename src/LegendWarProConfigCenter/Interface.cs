@@ -68,11 +68,6 @@ public enum RoutateMode
     Normal,
     Lerp
 }
-public enum LanguageType
-{
-    Chinese,
-    English,
-}
 public enum MSG_Animate       { Done, Explosion, };
 public enum MSG_Grid { LeftClick,RightClick,LongPress}
 public enum MSG_BuildingPage { HeroBoxSelect}

@@ -1,6 +1,5 @@
 //随机事件
 // SuperConfigCrater 生成 
-using LW_Script.Tool;
 using SuperConfig;
 using System;
 using System.Collections;

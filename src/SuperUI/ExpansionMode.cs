@@ -1,5 +1,3 @@
-using LegendWarPro.MacroDefine;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 
