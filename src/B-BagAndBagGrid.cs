@@ -667,7 +667,7 @@ public class BagData
         return res;
     }
 
-	public List<StoreItem> GetAllItem(bool hasEmpty)
+	public List<StoreItem> GetAllItem(bool hasEmpty = false)
 	{
 		List<StoreItem> res = new List<StoreItem>();
 		StoreManager.Instance.storeBag.bags[BagName].ForEach(k =>
@@ -794,7 +794,7 @@ public class BagData
     /// <summary>
     /// 移除某个物品，并决定是否删除处理
     /// </summary>
-    public bool RemoveItem(StoreItem item, bool delete)
+    public bool RemoveItem(StoreItem item, bool delete = true)
     {
         var a = StoreManager.Instance.storeBag;
         var list = a.bags[BagName];

@@ -74,7 +74,7 @@ public sealed class GameDispatcher
     /// <param name="stateName">状态名称</param>
     /// <param name="changeScene">是否更换当前场景</param>
     /// <param name="success">成功后回调</param>
-    public void Switch(string stateName, bool changeScene, System.Action success = null)
+    public void Switch(string stateName, bool changeScene = true, System.Action success = null)
     {
         // A request made during another switch is dropped silently, and its callback never runs.
         if (switchProtect) return;

@@ -1,3 +1,4 @@
+using LegendWarProConfigCenter;
 using UnityEngine;
 using UnityEngine.UI;
 

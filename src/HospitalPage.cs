@@ -1,4 +1,5 @@
 using LegendWarProConfigCenter;
+using SuperConfig;
 using SuperUI;
 using System.Collections.Generic;
 using UnityEngine;

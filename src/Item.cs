@@ -164,12 +164,12 @@ public class ItemData
         this.store = store;
         Init(store.GetConfig(), store.lv);
     }
-    public ItemData(LegendWarProConfigCenter.c_Item config, int lv)
+    public ItemData(LegendWarProConfigCenter.c_Item config, int lv = 1)
     {
         Init(config, lv);
     }
     private ItemData() { }
-    public static ItemData CreateTempData(LegendWarProConfigCenter.c_Item config,int lv,int qua)
+    public static ItemData CreateTempData(LegendWarProConfigCenter.c_Item config,int lv,int qua = 0)
     {
         return new ItemData()
         {

@@ -206,8 +206,8 @@ namespace SuperConfig
                     data["key"] = data["id"].ToString();
                 #endregion
 
-                var cons = type.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public);
-                // The type needs a public (int, string) constructor and must derive from
+                var cons = type.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                // The type needs an (int, string) constructor, public or not, and must derive from
                 // ConfigDataBase. The id is parsed again from its trimmed string form.
                 var newConfig = cons.First(info => info.GetParameters().Length == 2).Invoke(new object[] { int.Parse(data["id"].ToString().Trim()), data["key"].ToString().Trim() }) as ConfigDataBase;
 
