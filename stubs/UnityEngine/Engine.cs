@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop. A program or a test drives it: Engine.Frame() runs
-// one frame (Start, Update, coroutines, animators, LateUpdate, OnGUI, end of frame, destroys);
+// one frame (Start, Update, coroutines, animators, LateUpdate, destroys, OnGUI, end of frame);
 // RunFrames and RunUntil run several. MonoBehaviour messages are found by reflection and called in
 // Unity's order.
 using System;
@@ -204,16 +204,15 @@ namespace UnityEngine
             foreach (var anim in snapshot.Count == 0 ? Enumerable.Empty<Animator>() : Object.FindObjectsOfType<Animator>()) anim.Tick();
             foreach (var mb in snapshot)
                 if (mb.started && Live(mb)) Message(mb, "LateUpdate", null);
-            foreach (var mb in snapshot)
-                if (mb.started && Live(mb)) Message(mb, "OnGUI", null);
-            Coroutines.Step(CoroutineRunner.Phase.EndOfFrame);
-
             var due = pendingDestroy.Where(p => p.Value <= Time.time).ToList();
             foreach (var p in due)
             {
                 pendingDestroy.Remove(p);
                 DestroyNow(p.Key);
             }
+            foreach (var mb in snapshot)
+                if (mb.started && Live(mb)) Message(mb, "OnGUI", null);
+            Coroutines.Step(CoroutineRunner.Phase.EndOfFrame);
             Input.EndFrame();
             OnFrame?.Invoke();
         }
