@@ -62,7 +62,7 @@ public class HospitalPage : MonoBehaviour
         }
         costGold = n;
         cost.text = ConfigDataBase<c_Language>.Get("text_cost").ToString().Replace("%n%", costGold.ToString());
-        treatment.ButtonState = on ? SupperButtonState.Normal : SupperButtonState.Gray;
+        treatment.ButtonState = on ? SupperButtonState.Normal : SupperButtonState.Failure;
     }
 
     /// <summary>

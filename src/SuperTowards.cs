@@ -1,7 +1,7 @@
 /*
  * Turns its object about the z axis each frame until its local up points at the target in a
  * TowardsArg. The target is taken from a transform, else a game object, else a fixed position.
- * Regular mode turns a fixed step per frame, and Lerp mode turns a fraction of the remaining
+ * Normal mode turns a fixed step per frame, and Lerp mode turns a fraction of the remaining
  * angle. Both snap the last bit and call Gone, which fires the callback once per arrival and
  * removes the component unless followThrough is set.
  */
@@ -59,7 +59,7 @@ public class SuperTowards : MonoBehaviour
         float angle = Vector2.Angle(transform.up, dirction);
 
         float currentAngle, nearMinAngle;
-        if (args.routateMode == RoutateMode.Regular)    //按照一定速度旋转（观感更像Lerp）
+        if (args.routateMode == RoutateMode.Normal)    //按照一定速度旋转（观感更像Lerp）
         {
             // Example: speed 2 and DeltaTime 0.02 give 1.2 degrees a frame, and any remaining
             // angle within that step is finished in one snap.

@@ -265,7 +265,7 @@ public class TavernPage3 : MonoBehaviour
                 break;
             }
         }
-        upgradeButton.ButtonState = b ? SupperButtonState.Failure : SupperButtonState.Available;
+        upgradeButton.ButtonState = b ? SupperButtonState.Failure : SupperButtonState.Normal;
     }
 
     public void OnHeroUpgrade()

@@ -41,6 +41,6 @@ public class TripBoard : MonoBehaviour
     {
         if (!updated)
             return;
-        tripButton.ButtonState = tripList.Count > 2 ? SupperButtonState.Available : SupperButtonState.Failure;
+        tripButton.ButtonState = tripList.Count > 2 ? SupperButtonState.Normal : SupperButtonState.Failure;
     }
 }

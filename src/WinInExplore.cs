@@ -130,6 +130,6 @@ public class WinInExplore : MonoBehaviour
             default:
                 break;
         }
-        selectButton.ButtonState = index < 0 ? SupperButtonState.Disable : SupperButtonState.Enable;
+        selectButton.ButtonState = index < 0 ? SupperButtonState.Failure : SupperButtonState.Normal;
     }
 }
