@@ -1,11 +1,10 @@
 /*
  * A UI button with click, long-press and hover events bound in the view. A press held for
  * LongPressTime raises onLongPress instead of the click on release. While ButtonState is Failure
- * the button is greyed and every event is refused, as it is while SuperUIBase.AlowFun says no.
+ * every event is refused, as it is while SuperUIBase.AlowFun says no.
  */
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -26,24 +25,12 @@ namespace SuperUI
         public Vector2Event onMouseEnter = new Vector2Event();
         public Vector2Event onMouseExit = new Vector2Event();
 
-        SupperButtonState buttonState;
         bool pressing, longPressed;
         float downTime;
 
-        public SupperButtonState ButtonState
-        {
-            get { return buttonState; }
-            set
-            {
-                if (buttonState == value) return;
-                buttonState = value;
-                var mat = value == SupperButtonState.Normal ? null : SuperResource.GetObject<Material>("Grey");
-                foreach (var g in GetComponentsInChildren<Graphic>(true))
-                    g.material = mat;
-            }
-        }
+        public SupperButtonState ButtonState { get; set; }
 
-        bool Available => Alow && buttonState == SupperButtonState.Normal;
+        bool Available => Alow && ButtonState == SupperButtonState.Normal;
 
         void Update()
         {
