@@ -1,5 +1,5 @@
 /*
- * Typed entry point to MessengerInternal. MessengerCenter classes cover zero, one and two
+ * Typed entry point to MessengerInternal. MessengerCenter classes cover zero to four
  * arguments, each with an Action form and a Func form whose results go to a returnCall. Every Post
  * first applies the REQUIRE_LISTENER check and then takes a snapshot array of all handlers for the
  * key in ascending order. It invokes each handler whose target is still live and unsubscribes the
@@ -226,6 +226,116 @@ public static class MessengerCenter<T, U>
         }
     }
 }
+/// <summary>
+/// Same pattern with three arguments.
+/// </summary>
+public static class MessengerCenter<T, U, V>
+{
+    public static void AddListener(object msgType, Action<T, U, V> handler, int order = 0)
+    {
+        MessengerInternal.AddListener(msgType,handler,order);
+    }
+
+    public static void AddListener<TReturn>(object msgType, Func<T, U, V, TReturn> handler, int order = 0)
+    {
+        MessengerInternal.AddListener(msgType,handler,order);
+    }
+
+    public static void Post(object msgType, T arg1, U arg2, V arg3, MessengerMode mode = MessengerMode.DONT_REQUIRE_LISTENER)
+    {
+        MessengerInternal.OnBroadcasting(msgType,mode);
+        var actions = MessengerInternal.GetInvocationList<Action<T, U, V>>(msgType);
+        foreach (var msgDelegate in actions)
+        {
+            if (MessengerInternal.CheckDelegate(msgDelegate))
+            {
+                msgDelegate.Invoke(arg1,arg2,arg3);
+            }
+            else
+            {
+                MessengerInternal.RemoveListener(msgType,msgDelegate);
+            }
+        }
+    }
+
+    public static void Post<TReturn>(object msgType, T arg1, U arg2, V arg3, Action<TReturn> returnCall,
+        MessengerMode mode = MessengerMode.DONT_REQUIRE_LISTENER)
+    {
+        MessengerInternal.OnBroadcasting(msgType,mode);
+        var methods = MessengerInternal.GetInvocationList<Func<T, U, V,TReturn>>(msgType);
+        foreach (var method in methods)
+        {
+            if (MessengerInternal.CheckDelegate(method))
+            {
+                var ret = method.Invoke(arg1,arg2,arg3);
+                if (MessengerInternal.CheckDelegate(returnCall))
+                {
+                    returnCall.Invoke(ret);
+                }
+            }
+            else
+            {
+                MessengerInternal.RemoveListener(msgType,method);
+            }
+        }
+    }
+}
+
+/// <summary>
+/// Same pattern with four arguments.
+/// </summary>
+public static class MessengerCenter<T, U, V, W>
+{
+    public static void AddListener(object msgType, Action<T, U, V, W> handler, int order = 0)
+    {
+        MessengerInternal.AddListener(msgType,handler,order);
+    }
+
+    public static void AddListener<TReturn>(object msgType, Func<T, U, V, W, TReturn> handler, int order = 0)
+    {
+        MessengerInternal.AddListener(msgType,handler,order);
+    }
+
+    public static void Post(object msgType, T arg1, U arg2, V arg3, W arg4, MessengerMode mode = MessengerMode.DONT_REQUIRE_LISTENER)
+    {
+        MessengerInternal.OnBroadcasting(msgType,mode);
+        var actions = MessengerInternal.GetInvocationList<Action<T, U, V, W>>(msgType);
+        foreach (var msgDelegate in actions)
+        {
+            if (MessengerInternal.CheckDelegate(msgDelegate))
+            {
+                msgDelegate.Invoke(arg1,arg2,arg3,arg4);
+            }
+            else
+            {
+                MessengerInternal.RemoveListener(msgType,msgDelegate);
+            }
+        }
+    }
+
+    public static void Post<TReturn>(object msgType, T arg1, U arg2, V arg3, W arg4, Action<TReturn> returnCall,
+        MessengerMode mode = MessengerMode.DONT_REQUIRE_LISTENER)
+    {
+        MessengerInternal.OnBroadcasting(msgType,mode);
+        var methods = MessengerInternal.GetInvocationList<Func<T, U, V, W,TReturn>>(msgType);
+        foreach (var method in methods)
+        {
+            if (MessengerInternal.CheckDelegate(method))
+            {
+                var ret = method.Invoke(arg1,arg2,arg3,arg4);
+                if (MessengerInternal.CheckDelegate(returnCall))
+                {
+                    returnCall.Invoke(ret);
+                }
+            }
+            else
+            {
+                MessengerInternal.RemoveListener(msgType,method);
+            }
+        }
+    }
+}
+
 /// <summary>
 /// A concrete, Serializable subclass of UnityEvent&lt;Vector2&gt;, so Unity can serialize fields of
 /// this type.
