@@ -156,7 +156,7 @@ public class ActiveSkill{
     /// A counterattack (isCounter) skips the cost and global cooldown checks, but still needs a
     /// grid in range, a valid target type and a finished cooldown.
     /// </summary>
-    public bool CheckSkillLegitimacy(StageGrid gd, bool isCounter){
+    public bool CheckSkillLegitimacy(StageGrid gd, bool isCounter = false){
         return CheckTargetCarryLegitimacy(gd) && CheckTargetTypeLegitimacy(gd) && CheckCostLegitimacy(isCounter) && CurrentCd <= 0
             && (isCounter || !Gcd);
     }
@@ -168,7 +168,7 @@ public class ActiveSkill{
     /// <summary>
     /// A visible grid needs the LightGrid flag. A hidden grid needs DarkGrid only for player-camp
     /// users, so other camps may still pick hidden grids. The camp flags need a living character,
-    /// which Character.CheckCamp then judges; for example, EnemyCamp on an empty grid returns
+    /// which Character.CheckCamp then judges; for example, Enemy on an empty grid returns
     /// false.
     /// </summary>
     public bool CheckTargetTypeLegitimacy(StageGrid gd, e_TargetSelect flag){
@@ -181,7 +181,7 @@ public class ActiveSkill{
                     return false;
                 }
             }else{
-                if(!flag.HasFlag(e_TargetSelect.DarkGrid) && user.CharacterCamp == e_CharacterCamp.Player){
+                if(!flag.HasFlag(e_TargetSelect.DarkGrid) && user.CharacterCamp == CharacterCamp.Player){
                     return false;
                 }
             }
@@ -190,7 +190,7 @@ public class ActiveSkill{
         if(cu != null && flag.HasFlag(e_TargetSelect.NoCharacter)){
             return false;
         }
-        if((flag&(e_TargetSelect.SelfCamp|e_TargetSelect.EnemyCamp)) > 0){
+        if((flag&(e_TargetSelect.Help|e_TargetSelect.Enemy)) > 0){
             if(cu == null || cu.Cha.IsDead){
                 return false;
             }
@@ -322,7 +322,7 @@ public class ActiveSkill{
     /// </summary>
     List<StageGrid> tars;
 
-    public IEnumerator Execute(StageGrid tar, bool beatBack){
+    public IEnumerator Execute(StageGrid tar = null, bool beatBack = false){
         if(user.IsDead){
             yield break;
         }
@@ -519,7 +519,7 @@ public class ActiveSkill{
         // left on any target grid, so the skill cannot hang on units that disappear mid-animation.
         yield return SuperTimer.WaitUntil((_) => {
             return user.IsDead
-                || ((config.target_select & (e_TargetSelect.SelfCamp | e_TargetSelect.EnemyCamp)) > 0 && !tars.Exists((t) => {
+                || ((config.target_select & (e_TargetSelect.Help | e_TargetSelect.Enemy)) > 0 && !tars.Exists((t) => {
                     return t.Character != null;
                 }))
                 || skillWait <= 0;
@@ -657,7 +657,7 @@ public class ActiveSkill{
                     // the hit grid, and has its AI woken at once.
                     for(int j = 0; j < config.arg_unit[i].Count; j++){
                         c_EnemyUnit cu = config.arg_unit[i][j];
-                        CharacterUnit cu2 = new Character(cu, user.CharacterCamp, (int)user.GetProperty(e_GameProperty.Level)).CreateUnit(false);
+                        CharacterUnit cu2 = new Character(cu, user.CharacterCamp, (int)user.GetProperty(e_GameProperty.Level), true).CreateUnit(false);
                         Stage.Instance.SetOnto(sg, cu2);
                         cu2.ai.Awake = true;
                     }

@@ -277,7 +277,7 @@ public class Ai : IDisposable
 			// Damage × damage_hate_mul is truncated before it is multiplied by hateRate: 50 × 1.5
 			// → 75, × 2 → 150. HatePipe may hand parts to other characters through the parallel
 			// lists tars and hs, and its return value is what the attacker keeps.
-			int hatePower = (int)(dmg.damage * config.damage_hate_mul) * dmg.hateRate;
+			int hatePower = (int)((int)(dmg.damage * config.damage_hate_mul) * dmg.hateRate);
 			hatePower = dmgSourceCha.stateContainer.HatePipe(hatePower, out List<Character> tars, out List<int> hs);
 			for (int i = 0; i < tars.Count; i++)
 			{
@@ -527,7 +527,7 @@ public class Ai : IDisposable
 		{
 			// Skips grid-targeting skills and any skill not ready or not affordable. The first
 			// remaining skill with a legitimate grid in reach is used on a random such grid.
-			if (( (int)_skill.config.target_select & (int)( e_TargetSelect.HeavyGrid | e_TargetSelect.LightGrid ) ) > 0 || _skill.CurrentCd > 0 ||
+			if (( (int)_skill.config.target_select & (int)( e_TargetSelect.DarkGrid | e_TargetSelect.LightGrid ) ) > 0 || _skill.CurrentCd > 0 ||
 			    _skill.Gcd || !_skill.CheckMpCost() || !_skill.CheckApCost() || !_skill.CheckPpCost() || !_skill.CheckHpCost()) continue;
 			var cagGrid = character.Unit.Blow.GetDistance(_skill.Carry);		//可攻击到的所有格子
 			if (cagGrid.Count > 0)

@@ -471,7 +471,7 @@ public class BattleEvent: IDisposable
             }
             // Only distinct grids are kept, so overlapping areas are not counted twice in
             // Highlight.
-            g.GetDistance(range: r).ForEach(grid => {
+            g.GetDistance(0, r).ForEach(grid => {
                 if (!res.Contains(grid)) {
                     res.Add(grid);
                 }

@@ -492,14 +492,14 @@ public class Character : IRounder, IDisposable
             {
                 foreach (var key in storeHero.battleState)
                 {
-                    stateContainer.AddState(new State(ConfigDataBase<c_State>.Get(key)));
+                    stateContainer.AddState(new State(ConfigDataBase<c_State>.Get(key), this));
                 }
             }
             else if (CharacterCamp == CharacterCamp.Enemy)
             {
                 foreach (var key in StoreManager.Instance.storeExplore.battleStateToEnemy)
                 {
-                    stateContainer.AddState(new State(ConfigDataBase<c_State>.Get(key)));
+                    stateContainer.AddState(new State(ConfigDataBase<c_State>.Get(key), this));
                 }
             }
         }
@@ -951,7 +951,7 @@ public class Character : IRounder, IDisposable
         else if (tar.stateContainer.Induced())
             yield break;
 
-        yield return NomalSkill.ExecuteAndCheck(tar.Unit.Blow);
+        yield return NomalSkill.ExecuteAndCheck(tar.Unit.Blow, true);
     }
 
     /// <summary>

@@ -72,9 +72,9 @@ public class CharacterStatement : MonoBehaviour
             {
                 last = current;
                 HearIcon.sprite = SuperResource.GetObject<GameObject>(current.Cha.config.Face).GetComponent<SpriteRenderer>().sprite;
-                // Non-Independence units get colors[2]; Independence units get colors[0] or
+                // Non-Player units get colors[2]; Player units get colors[0] or
                 // colors[1] by CanControl.
-                if (current.Cha.CharacterCamp != Faction.Independence)
+                if (current.Cha.CharacterCamp != CharacterCamp.Player)
                 {
                     border.color = colors[2];
                 }

@@ -98,8 +98,8 @@ public class GameStateBattle : GameState
                 if (enemyGroup.lv_fix != null)
                     lvFix = enemyGroup.lv_fix[i][j];
 
-                Character character = new Character(units[j], CharacterCamp.Enemy, enemyLv + lvFix);
-                CharacterUnit unit = character.CreateUnit();
+                Character character = new Character(units[j], CharacterCamp.Enemy, enemyLv + lvFix, false);
+                CharacterUnit unit = character.CreateUnit(false);
                 group.Enqueue(unit);
                 //AI重定义
                 if (enemyGroup.ai_fix != null && enemyGroup.ai_fix.Count - 1 >= i && enemyGroup.ai_fix[i] != null && enemyGroup.ai_fix[i][j] != null)

@@ -59,10 +59,10 @@ public class HeadIcon : MonoBehaviour
     /// <summary>决定索引值</summary>
     private int ColorIndex(Character cha)
     {
-        // 0 for factions other than Independence; Independence units get 1 if controllable, else
+        // 0 for camps other than Player; Player units get 1 if controllable, else
         // 2, indexing the border array.
         int i = 0;
-        if (cha.CharacterCamp == Faction.Independence)
+        if (cha.CharacterCamp == CharacterCamp.Player)
         {
             i = cha.Unit.CanControl ? 1 : 2;
         }

@@ -2,7 +2,7 @@
  * Gives a unit passive skills that put configured states on nearby characters, chosen by the
  * skill's passive type. The constructor subscribes to unit move and action messages and to round
  * messages. Active, Round and OnKill skills put new bound states on each target that passes the
- * RPN conditions. A Move skill keeps an aura instead: impactDic records which states it put on
+ * RPN conditions. A Halo skill keeps an aura instead: impactDic records which states it put on
  * each character, so they can be taken off when that character leaves range or the skill is
  * disposed. Callers must invoke OnKill and OnAttack, and call Dispose to strip aura states and
  * detach listeners.
@@ -39,7 +39,7 @@ public class PassiveSkill : IDisposable
         {
             // Ignores every message while the user has no unit or grid, for instance after death.
             if (user.Unit == null || user.Unit.Blow == null) return;
-            if (config.passive_type == LegendWarProConfigCenter.e_PassiveType.Move)
+            if (config.passive_type == LegendWarProConfigCenter.e_PassiveType.Halo)
             {
                 if(user.Unit == unit)
                 {
@@ -88,7 +88,7 @@ public class PassiveSkill : IDisposable
                 }
             }
             // Runs for every passive type so stayCount stays correct even when the skill is not a
-            // Move skill.
+            // Halo skill.
             if (user.Unit == unit)
             {
                 OnMove();

@@ -579,7 +579,7 @@ public class StageGrid : MonoBehaviour, ISuperTouchRecever
         {
             if (tar.IsBlock && targetSelect.HasFlag(e_TargetSelect.NoBlock))
                 return false;
-            if (center.Character != null && center.Character.CharacterCamp == e_Camp.召唤师)
+            if (center.Character != null && center.Character.CharacterCamp == CharacterCamp.Player)
             {
                 if (!tar.Visible && targetSelect.HasFlag(e_TargetSelect.LightGrid))
                     return false;

@@ -443,13 +443,13 @@ public class State : IDisposable
     /// <returns>属性增加数量</returns>
     public Property PropertyInc()
     {
-        // A fresh Property is bound under the "inc" prefix, so PropertyAdd RPNs write their
+        // A fresh Property is bound under the "inc" prefix, so PropertyInc RPNs write their
         // bonuses into this returned object instead of into the owner. Any other effect, or a
         // failed condition, returns an empty Property.
         var property = new Property();
         var effect = config.state_effect;
 
-        if (effect == e_StateEffect.PropertyAdd)
+        if (effect == e_StateEffect.PropertyInc)
         {
             if (!ConditionCheck())
             {

@@ -127,7 +127,11 @@ namespace LegendWarProConfigCenter
         DarkGrid = 8,
         NoCharacter = 16,
         NoBlock = 32,
-        ExceptSelf = 64
+        ExceptSelf = 64,
+        OnlyCharacter = 128,
+        ExceptSoulless = 256,
+        NoEmpty = 512,
+        NoSelf = 1024
     }
 
     public enum e_TriggerType

@@ -471,7 +471,7 @@ namespace LegendWarProConfigCenter
                 if (cu != null)
                     if (u.Cha.CharacterCamp != CharacterCamp.Enemy)
                         if (arg_enemy2.Contains(cu))
-                            MessengerBulider.Post<Character, float>(MSG_Character.Hatred, u.Cha, arg_num2[0], MessengerMode.DONT_REQUIRE_LISTENER);
+                            MessengerBulider.Post<Character, int>(MSG_Character.Hatred, u.Cha, (int)arg_num2[0], MessengerMode.DONT_REQUIRE_LISTENER);
             }
         }
 
