@@ -34,6 +34,7 @@ public class GameStateCity : GameState
             // save.
             store.firstGame = false;
             store.Change = true;
+            Daily.Instance.DayPass();
             LegendWarProConfigCenter.ConfigExtend.Play(SuperConfig.ConfigDataBase<LegendWarProConfigCenter.c_Plot>.First, () =>
             {
                 SoundMgr.Instance.TryPlay("event:/UI引导/1");

@@ -140,9 +140,10 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string version { get { return "1.0"; } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
+        /// <summary>As in the editor: the Assets folder (beside the program).</summary>
+        public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Assets"); } }
         public static string persistentDataPath { get { return PlayerPrefs.Folder; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         public static bool runInBackground { get; set; }
         public static event Action quitting;
 
