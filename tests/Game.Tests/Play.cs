@@ -27,6 +27,10 @@ public static class Play
         Engine.Reset();
         PlayerPrefs.Reload();
         Debug.Errors.Clear();
+        // The builders still listening let go first, so none is left to unsubscribe from the
+        // cleared tables when it is finalized.
+        var builders = (IDictionary)typeof(MessengerBulider).GetField("AllBulider", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        foreach (var builder in builders.Values.Cast<MessengerBulider>().ToList()) builder.Dispose();
         foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
         {
             foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
