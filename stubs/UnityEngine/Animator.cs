@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine's Animator (a renderer part; no clip is sampled). It keeps its
 // parameters, and each state plays at once: a state listed in the view with a condition on a
-// parameter (or, without one, any parameter) starts when a change meets it, and on the next frame
-// its clip events are sent to the object (SendMessage) and its StateMachineBehaviours get
-// OnStateEnter and OnStateExit.
+// parameter starts when a change meets it, one without a parameter is the entry state and starts
+// when the animator first runs; on the next frame its clip events are sent to the object
+// (SendMessage) and its StateMachineBehaviours get OnStateEnter and OnStateExit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,7 +37,7 @@ namespace UnityEngine
     public class AnimatorState
     {
         public string name = "";
-        /// <summary>The parameter whose change starts this state; empty: any parameter.</summary>
+        /// <summary>The parameter whose change starts this state; empty: the entry state.</summary>
         public string param = "";
         /// <summary>The value it must take ("true", "false", a number; empty: any value).</summary>
         public string value = "";
@@ -49,6 +49,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly List<AnimatorState> pending = new List<AnimatorState>();
+        bool entered;
         public List<AnimatorState> states = new List<AnimatorState>();
         public float speed = 1;
         public bool applyRootMotion;
@@ -62,7 +63,7 @@ namespace UnityEngine
             if (!changed) return;
             foreach (var s in states)
             {
-                if (s.param.Length > 0 && s.param != name) continue;
+                if (s.param != name) continue;
                 if (s.value.Length > 0 && !string.Equals(s.value, Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase)) continue;
                 if (!pending.Contains(s)) pending.Add(s);
             }
@@ -92,7 +93,13 @@ namespace UnityEngine
         /// <summary>Plays the states started since the last frame.</summary>
         internal void Tick()
         {
-            if (!isActiveAndEnabled || pending.Count == 0) return;
+            if (!isActiveAndEnabled) return;
+            if (!entered)
+            {
+                entered = true;
+                pending.InsertRange(0, states.Where(s => s.param.Length == 0));
+            }
+            if (pending.Count == 0) return;
             var playing = pending.ToList();
             pending.Clear();
             foreach (var s in playing)
