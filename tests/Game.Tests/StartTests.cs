@@ -85,4 +85,20 @@ public class StartTests
         Assert.Equal(1, Daily.storeUnitDaily.today);
         Assert.NotEqual("Kept", StoreManager.Instance.Get<StoreHero>(hero.Key).heroName);
     }
+
+    [Fact]
+    public void OverflowProcessing_drops_the_saved_game_and_keeps_the_save_version()
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        Locker.Instance.Set("hall", false);
+        Engine.Frame();
+        GameManager.Instance.OverflowProcessing();
+        Assert.Equal(GameManager.Instance.saveVer, PlayerPrefs.GetInt("saveVer"));
+
+        Play.Restart();
+        Play.ToCity();
+        Assert.True(Locker.Instance.IsLock("hall"));
+        Assert.Equal(1, Daily.storeUnitDaily.today);
+    }
 }
