@@ -101,6 +101,14 @@ public class EnemyAttackProgress : MonoBehaviour, IDisposable
     }
 
     /// <summary>
+    /// 销毁时回收（静态的消息生成器缓存持有本对象，析构函数不会执行）
+    /// </summary>
+    private void OnDestroy()
+    {
+        Dispose();
+    }
+
+    /// <summary>
     /// 全面回收
     /// </summary>
     ~EnemyAttackProgress()

@@ -1,0 +1,184 @@
+// J5, J28: the City's day cycle by the next-day click (the day shown, the first heroes in the
+// hero bar, hall recruits, healing, explorers coming back) and the story: the first plot played
+// through by clicks, the battle's dialogue advanced by the player's key.
+using System.Linq;
+using LegendWarProConfigCenter;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class CityTests
+{
+    /// <summary>A new game in the City with the next-day button unlocked, as the first mission does.</summary>
+    static void ToCityUnlocked()
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        Locker.Instance.Set("dailyButton", false);
+        Locker.Instance.Set("fallBack", false);
+        Engine.Frame();
+    }
+
+    /// <summary>The player clicks Next Day and waits until the title's animation has passed the day.</summary>
+    static void NextDay()
+    {
+        var day = Daily.storeUnitDaily.today;
+        CityTitle.Instance.nextDay.OnPointerClick(new PointerEventData(null));
+        Assert.True(Engine.RunUntil(() => Daily.storeUnitDaily.today == day + 1, 100));
+        Engine.RunFrames(2);
+    }
+
+    static HeroBoxBottom Card(Character hero)
+    {
+        return HeroBoxBottom.All.Single(b => b.heroName.text == hero.storeHero.heroName);
+    }
+
+    [Fact]
+    public void Next_day_click_passes_one_day_shows_it_and_the_first_heroes_are_in_the_hero_bar()
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        var title = CityTitle.Instance;
+        Assert.Equal("第1天", title.todayText.text);
+        Assert.Equal(StoreManager.Instance.heros.Select(h => h.storeHero.heroName).OrderBy(n => n),
+            HeroBoxBottomManager.Instance.heroAddPos.GetComponentsInChildren<HeroBoxBottom>().Select(b => b.heroName.text).OrderBy(n => n));
+        Assert.False(title.nextDay.gameObject.activeSelf);
+
+        // The hospital's tutorial shows the button, but days pass only after the first mission.
+        Locker.Instance.Set("dailyButton", false);
+        Engine.Frame();
+        Assert.True(title.nextDay.gameObject.activeSelf);
+        title.nextDay.OnPointerClick(new PointerEventData(null));
+        Engine.RunFrames(10);
+        Assert.Equal(1, Daily.storeUnitDaily.today);
+
+        Locker.Instance.Set("fallBack", false);
+        title.nextDay.OnPointerClick(new PointerEventData(null));
+        title.nextDay.OnPointerClick(new PointerEventData(null));
+        Assert.Equal("第2天", title.tomorrowText.text);
+        Engine.RunFrames(10);
+        Assert.Equal(2, Daily.storeUnitDaily.today);
+        Assert.Equal("第2天", title.todayText.text);
+        Assert.False(title.ani.GetBool("ani"));
+        Assert.Equal(2, HeroBoxBottom.All.Count);
+        Assert.Empty(Debug.Errors);
+
+        Play.Restart();
+        Play.ToCity();
+        Assert.Equal("第2天", CityTitle.Instance.todayText.text);
+    }
+
+    [Fact]
+    public void Hall_recruits_are_made_on_day_one_and_renewed_every_hero_refresh_day()
+    {
+        ToCityUnlocked();
+        var store = StoreManager.Instance.storeGame;
+        var first = store.notRecruitedKey.ToList();
+        Assert.InRange(first.Count, 2, 3);
+        NextDay();
+        NextDay();
+        Assert.Equal(first, store.notRecruitedKey);
+
+        NextDay();
+        Assert.Equal(4, Daily.storeUnitDaily.today);
+        Assert.InRange(store.notRecruitedKey.Count, 2, 3);
+        Assert.Empty(store.notRecruitedKey.Intersect(first));
+        Assert.All(first, k => Assert.DoesNotContain(k, StoreManager.Instance.SaveStr));
+        Assert.Equal(2, StoreManager.Instance.heros.Count);
+    }
+
+    [Fact]
+    public void Heroes_heal_faster_in_hospital_and_leave_it_when_whole_and_an_explorer_comes_back_on_its_day()
+    {
+        ToCityUnlocked();
+        var patient = StoreManager.Instance.heros[0];
+        var other = StoreManager.Instance.heros[1];
+        patient.storeHero.state = HeroState.InTherapy;
+        patient.SetProperty(e_GameProperty.CurrentHp, 10, false);
+        other.SetProperty(e_GameProperty.CurrentHp, 10, false);
+        Engine.Frame();
+        Assert.Equal("治疗中", Card(patient).stateIndicatorText.text);
+
+        NextDay();
+        Assert.Equal(60, patient.storeHero.currentHp);
+        Assert.Equal(20, other.storeHero.currentHp);
+        Assert.Equal(HeroState.InTherapy, patient.storeHero.state);
+        NextDay();
+        Assert.Equal(100, patient.storeHero.currentHp);
+        Assert.Equal(HeroState.Free, patient.storeHero.state);
+        Assert.False(Card(patient).stateIndicator.activeSelf);
+
+        other.storeHero.state = HeroState.OnExplore;
+        other.storeHero.exploreDay = Daily.storeUnitDaily.today;
+        other.storeHero.exploreBackPassDate = 2;
+        NextDay();
+        Assert.Equal(HeroState.OnExplore, other.storeHero.state);
+        Assert.Equal("1天后回归", Card(other).stateIndicatorText.text);
+        NextDay();
+        Assert.Equal(HeroState.Free, other.storeHero.state);
+        Assert.False(Card(other).stateIndicator.activeSelf);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void The_first_plot_plays_frame_by_frame_on_clicks_and_ends_with_its_callback()
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        var plot = PlotMgr.Instance;
+        var click = plot.container.GetComponent<Button>();
+        Engine.RunSeconds(2);
+        Assert.Equal("战火烧到了小镇。", plot.text.text);
+        Assert.False(SoundMgr.Instance.Playing);
+
+        // A click during the fade between frames is ignored.
+        click.Click();
+        click.Click();
+        Engine.Frame();
+        click.Click();
+        Engine.RunSeconds(3);
+        Assert.Equal("召集英雄，守住这里。", plot.text.text);
+        Assert.True(plot.container.activeSelf);
+
+        click.Click();
+        Assert.True(Engine.RunUntil(() => !plot.container.activeSelf, 300));
+        Assert.True(SoundMgr.Instance.Playing);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void The_battle_dialogue_shows_each_line_on_the_key_and_hides_at_the_end()
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        Object.Instantiate(Resources.Load<GameObject>("Screens/Battle/Dialogue"));
+        var dialogue = DialogueManager.Instance;
+        dialogue.SetContent(c_Dialogue.Get("dialogue_story_1"));
+        Assert.True(dialogue.bg.gameObject.activeSelf);
+        Assert.Equal("敌人就在前面。", dialogue.content.text);
+        Assert.True(dialogue.aniTg.activeSelf);
+        Assert.Equal(1, dialogue.p1.childCount);
+        Assert.False(ClickLimit.AlowClick);
+
+        // The key that may have opened it does not skip the first line.
+        Input.PressKey(KeyCode.Space);
+        Engine.RunFrames(2);
+        Assert.Equal("敌人就在前面。", dialogue.content.text);
+
+        Engine.RunFrames(15);
+        Input.PressKey(KeyCode.Space);
+        Engine.Frame();
+        Assert.Equal("<color=#808080>敌人就在前面。\r\n\r\n</color>那就打过去。", dialogue.content.text);
+        Assert.Equal(1, dialogue.p2.childCount);
+        Assert.False(dialogue.aniTg.activeSelf);
+
+        Input.PressKey(KeyCode.Space);
+        Engine.Frame();
+        Assert.False(dialogue.IsShow);
+        Assert.False(dialogue.bg.gameObject.activeSelf);
+        Engine.RunFrames(6);
+        Assert.True(ClickLimit.AlowClick);
+        Assert.Empty(Debug.Errors);
+    }
+}
