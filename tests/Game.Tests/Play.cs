@@ -30,7 +30,13 @@ public static class Play
         // The builders still listening let go first, so none is left to unsubscribe from the
         // cleared tables when it is finalized.
         var builders = (IDictionary)typeof(MessengerBulider).GetField("AllBulider", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        foreach (var builder in builders.Values.Cast<MessengerBulider>().ToList()) builder.Dispose();
+        foreach (var builder in builders.Values.Cast<MessengerBulider>().ToList())
+        {
+            // A builder whose listener the messenger already dropped (its owner was destroyed)
+            // cannot unsubscribe; it is let go without its finalizer.
+            try { builder.Dispose(); }
+            catch (System.Exception) { System.GC.SuppressFinalize(builder); }
+        }
         foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
         {
             foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
