@@ -396,7 +396,7 @@ public class MineManager
         }
 
         var temp = StoreUnitMine.mineCurrent[mine.ToString()];
-        StoreUnitMine.mineCurrent[mine.ToString()] += production;
+        StoreUnitMine.mineCurrent[mine.ToString()] += result;
         int limit = GetMaxLimit(mine);
         if (StoreUnitMine.mineCurrent[mine.ToString()] > limit)
         {

@@ -1,0 +1,191 @@
+// J8, J9, J10, J11: the hospital, the warehouse, the mines and alchemy, played from the City
+// once their buildings are unlocked, with the refusals the code checks.
+using System.Linq;
+using LegendWarProConfigCenter;
+using SuperConfig;
+using SuperUI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class WorksTests
+{
+    static void Click(Component c, string child = null)
+    {
+        var t = child == null ? c.transform : c.transform.Find(child);
+        t.GetComponent<IPointerClickHandler>().OnPointerClick(new PointerEventData(null));
+        Engine.Frame();
+    }
+
+    static string LastTip()
+    {
+        var tips = Tip.Instance.transform;
+        return tips.GetChild(tips.childCount - 1).GetComponent<Text>().text;
+    }
+
+    static void Fill(string bag, string item, int count)
+    {
+        for (var i = 0; i < count; i++)
+            BagManager.Instance.GetBag(bag).AddItem(new ItemData(ConfigDataBase<c_Item>.Get(item)));
+    }
+
+    // The first mission's dialog unlocks the buildings (Locker.Action1, which needs the mission
+    // rows of the trip's area); mine and alchemy nothing unlocks yet. Their flags are cleared here
+    // as Locker does.
+    static void ToUnlockedCity(string building)
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        Locker.Instance.Set(building, false);
+    }
+
+    [Fact]
+    public void Hospital_beds_a_hero_from_the_list_and_treats_it_for_gold_only_when_paid()
+    {
+        ToUnlockedCity("hospital");
+        Click(Hospital.Instance);
+        var page = HospitalPage.Instance;
+        var boxes = page.heroPos.GetComponentsInChildren<HeroBoxLeft>();
+        Assert.Equal(2, boxes.Length);
+
+        Click(boxes[0]);
+        Assert.True(boxes[0].IsOn);
+        Assert.Same(boxes[0].cha, page.heroIcons[0].Character);
+        Assert.Equal("花费：50", page.cost.text);
+
+        Click(page.treatment);
+        Assert.Equal("金币不足", LastTip());
+        Assert.Equal(HeroState.Free, boxes[0].cha.storeHero.state);
+
+        MineManager.Instance.AddCurrentMine(e_Mine.Gold, 80);
+        Click(page.treatment);
+        Assert.Equal(HeroState.InTherapy, boxes[0].cha.storeHero.state);
+        Assert.Equal(30, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
+        Assert.Single(page.heroPos.GetComponentsInChildren<HeroBoxLeft>());
+
+        Assert.True(Locker.Instance.IsLock("dailyButton"));
+        Click(page, "Close");
+        Assert.False(page.gameObject.activeInHierarchy);
+        Assert.Equal(1, Hospital.Instance.headIconPos.childCount);
+        Assert.False(Locker.Instance.IsLock("dailyButton"));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void Warehouse_shows_both_bags_filters_and_picks_trophies_until_the_inventory_is_full()
+    {
+        ToUnlockedCity("warehouse");
+        Fill("battle", "iron_sword", 1);
+        Fill("battle", "bone", 1);
+        Fill("inventory", "bone", 48);
+        Click(Object.FindObjectOfType<WarehouseCard>());
+        var w = Warehouse.Instance;
+        Assert.Equal(2, w.trophy.bagGrids.Count(g => g.Item != null));
+        Assert.Equal(48, w.inventory.bagGrids.Count(g => g.Item != null));
+
+        Click(w, "Next");
+        Assert.Equal("1/1", w.pageText.text);
+
+        Click(w.t2);
+        Item Icon(string key) => w.trophy.bagGrids.First(g => g.Item != null && g.Item.data.config.key == key).Item;
+        Assert.NotEqual(Color.white, Icon("iron_sword").iconPos.GetComponentInChildren<Image>().color);
+        Assert.Equal(Color.white, Icon("bone").iconPos.GetComponentInChildren<Image>().color);
+
+        Click(w, "PickAll");
+        Assert.Equal("背包已满", LastTip());
+        Engine.RunFrames(2);
+        Assert.Equal(1, BagManager.Instance.GetBag("battle").ItemCount);
+        Assert.Equal(49, BagManager.Instance.GetBag("inventory").ItemCount);
+        Click(w, "Close");
+        Assert.False(w.gameObject.activeInHierarchy);
+        Assert.Empty(Debug.Errors);
+
+        Play.Restart();
+        Play.ToCity();
+        Assert.True(BagManager.Instance.GetBag("inventory").Exist(ConfigDataBase<c_Item>.Get("iron_sword")));
+        Assert.Equal(1, BagManager.Instance.GetBag("battle").ItemCount);
+    }
+
+    [Fact]
+    public void Mines_take_workers_by_step_upgrade_from_reserves_and_mine_them_each_day()
+    {
+        ToUnlockedCity("mine");
+        MineManager.Instance.AddMine(e_Mine.Gold, 150);
+        MineManager.Instance.ChangeWorkers(10);
+        Click(MineCard.Instance);
+        var mine = Object.FindObjectOfType<Mine>();
+        var item = mine.items.GetComponentInChildren<ResourceItem>();
+
+        Click(mine.toggle.triggers[1]);
+        Click(item, "Add");
+        Assert.Equal("10", item.exploit.text);
+        Assert.Equal("0/1000", mine.works.text);
+        Click(item, "Add");
+        Assert.Equal("无法调整工人数量", LastTip());
+
+        Click(item, "Upgrade");
+        var up = MineUpgrade.Instance;
+        Assert.Equal("100 (150)", up.cost.text);
+        Click(up, "Content/Upgrade");
+        Assert.Equal("5", item.increase.text);
+        Assert.Equal("50", item.reserves.text);
+        Click(up, "Content/Upgrade");
+        Assert.Equal("资源存量不足", LastTip());
+
+        // A day adds the level's 5 to the reserves, then 10 workers mine 100 a day but only the
+        // 55 held; 1 of the 10 dies at this stage's rate.
+        Daily.Instance.DayPass();
+        Engine.Frame();
+        Assert.Equal("55", item.current.text);
+        Assert.Equal("0", item.reserves.text);
+        Assert.Equal("9", item.exploit.text);
+
+        Assert.Equal("11.86~14.49%", item.deathRate.text);
+        Click(item, "DeathRateUpgrade");
+        Assert.Equal("8.10~9.90%", item.deathRate.text);
+
+        MineManager.Instance.AddMine(e_Mine.Gold, 200);
+        Click(item, "Upgrade");
+        Click(up, "Content/Upgrade");
+        Click(up, "Content/Upgrade");
+        Assert.Equal("无法再升级", LastTip());
+        Assert.Equal("--", up.after.text);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void Alchemy_crafts_the_picked_equipment_into_the_bag_only_with_resources_and_room()
+    {
+        ToUnlockedCity("alchemy");
+        Click(Object.FindObjectOfType<AlchemyCard>());
+        var page = Object.FindObjectOfType<AlchemyPage>();
+        var level = page.lvPos.GetComponentInChildren<AlchemyLevelItem>();
+        Assert.Equal("1级", level.text.text);
+        Click(level);
+        Click(page.eqpItemPos.GetComponentInChildren<EqpSelectItem>());
+        Assert.Equal("铁剑", page.eqpTemplate.eqpName.text);
+        var costs = page.costPos.GetComponentsInChildren<EqpCost>();
+        Assert.Equal(new[] { "金币", "铁矿" }, costs.Select(c => c.res.text));
+        Assert.Equal("<color=red>30</color>/0", costs[0].num.text);
+
+        var inventory = BagManager.Instance.GetBag("inventory");
+        Click(page.b1);
+        Assert.Equal("资源不足", LastTip());
+        Assert.Equal(0, inventory.ItemCount);
+
+        MineManager.Instance.AddCurrentMine(e_Mine.Gold, 70);
+        MineManager.Instance.AddCurrentMine(e_Mine.Iron_1, 10);
+        Click(page.b1);
+        Engine.RunFrames(3);
+        Assert.Equal(1, inventory.ItemCount);
+        Assert.NotNull(page.createGirdPos.GetComponentInChildren<BagGird>().Item);
+        Assert.Equal(40, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
+
+        Fill("inventory", "bone", 48);
+        Click(page.b1);
+        Assert.Equal("背包已满", LastTip());
+        Assert.Equal(40, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
+        Assert.Empty(Debug.Errors);
+    }
+}
