@@ -1,7 +1,7 @@
 // Test support: each test plays on a fresh player. Restart does what quitting and starting the
 // program again would: the engine's objects, and the game's static singletons and shared lists,
 // are dropped, while the saved data (PlayerPrefs, cloud tables) stays in its folder; NewPlayer
-// also gives the player an empty data folder.
+// also gives the player an empty data folder and the same random draws each time.
 using System;
 using System.Collections;
 using System.IO;
@@ -19,6 +19,7 @@ public static class Play
         var folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         PlayerPrefs.Folder = folder;
         cn.bmob.api.BmobUnity.DataFolder = Path.Combine(folder, "bmob");
+        UnityEngine.Random.InitState(1);
         Restart();
     }
 
