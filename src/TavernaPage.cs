@@ -164,6 +164,7 @@ public class TavernaPage : MonoBehaviour
             }
             SuperTimer.CoroutineStop("TavernaPage", CoroutineStopMode.Normal);//这里会有一个顺序问题，因为到这里时魂块已经脱离模块，因此刷新时降不会计算它的东西
             SuperTimer.CoroutineStart(RefreshHeroProperty(), "TavernaPage");
+            HeroBoxInHall.Selected.character.RefreshPro();
             RefreshTotleSoul(HeroBoxInHall.Selected.character);
 
             if (!costEnough)
@@ -172,7 +173,6 @@ public class TavernaPage : MonoBehaviour
             }
 
             HeroBoxInHall.Selected.character.RefreshSkill();
-            HeroBoxInHall.Selected.character.RefreshPro();
             },10);
         #endregion
 
@@ -289,6 +289,8 @@ public class TavernaPage : MonoBehaviour
     private void RefreshTalent(HeroBoxInHall boxInHall, int select = -1)
     {
         SuperTool.Clear(talentPos);
+        // The cleared nodes stay listed until the end of the frame; the new ones follow them.
+        int first = Talent.talents.Count;
         if (boxInHall != null)
         {
             c_PlayerUnit player = boxInHall.character.config.GetPlayer();
@@ -310,7 +312,7 @@ public class TavernaPage : MonoBehaviour
         }
         if (select > -1)
         {
-            Talent.AutoSelect(select);
+            Talent.AutoSelect(first + select);
         }
         else
         {

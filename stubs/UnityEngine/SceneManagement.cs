@@ -56,10 +56,11 @@ namespace UnityEngine.SceneManagement
             sceneLoaded?.Invoke(active, mode);
         }
 
-        /// <summary>Back to the empty first scene (Engine.Reset).</summary>
+        /// <summary>Back to the empty first scene, with no one listening (Engine.Reset).</summary>
         internal static void Reset()
         {
             active = new Scene { name = "", buildIndex = 0 };
+            sceneLoaded = null;
         }
     }
 }

@@ -1,0 +1,308 @@
+// J6, J7: the hall (choosing and recruiting a hero, the hall's hero limit) and the tavern (soul
+// modules dragged onto the soul block and a standby slot, learning and forgetting talents,
+// equipment folded into the hero's level, firing a hero, the list of heroes away), played from
+// the City's building cards.
+using System.Linq;
+using LegendWarProConfigCenter;
+using SuperConfig;
+using SuperUI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class HallTests
+{
+    static void Click(Component c)
+    {
+        c.GetComponent<IPointerClickHandler>().OnPointerClick(new PointerEventData(null));
+        Engine.RunFrames(3);
+    }
+
+    static void Drag(Component what, Transform to)
+    {
+        var drag = what.GetComponent<SuperDrag>();
+        var e = new PointerEventData(null) { position = Camera.main.WorldToScreenPoint(to.position) };
+        drag.OnBeginDrag(e);
+        drag.OnDrag(e);
+        drag.OnEndDrag(e);
+        Engine.RunFrames(3);
+    }
+
+    static int Tips(string key)
+    {
+        return Tip.Instance.GetComponentsInChildren<Text>().Count(t => t.text == c_Language._(key));
+    }
+
+    static void Give(string key, int lv = 1)
+    {
+        var data = new ItemData(ConfigDataBase<c_Item>.Get(key), lv);
+        data.InitStore();
+        BagManager.Instance.GetBag("inventory").AddItem(data);
+    }
+
+    /// <summary>A new game in the City, the items given, then the building unlocked and opened.</summary>
+    static void Open(string building, params string[] items)
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        foreach (var key in items) Give(key);
+        Locker.Instance.Set(building, false);
+        Click(building == "hall" ? (Component)HallCard.Instance : Object.FindObjectOfType<TavernCard>());
+    }
+
+    static Transform EmptyHole(TavernaPage page)
+    {
+        var blocker = page.soulBlock.GetComponentInChildren<SoulBlocker>();
+        return blocker.transform.Cast<Transform>().First(t => t.GetComponent<Image>().color == blocker.emptyColor);
+    }
+
+    static Item BagItem(string key)
+    {
+        return TavernPage3.Instance.bag.bagGrids.Select(g => g.Item).First(i => i != null && i.data.config.key == key);
+    }
+
+    [Fact]
+    public void A_recruit_chosen_in_the_hall_becomes_a_hero_and_leaves_the_list()
+    {
+        Open("hall");
+        var recruits = StoreManager.Instance.storeGame.notRecruitedKey.ToList();
+        var hall = Hall.Instance;
+        var boxes = hall.heroPos.GetComponentsInChildren<HeroBoxInHall>();
+        Assert.Equal(recruits, boxes.Select(b => b.storeHero.Key));
+        Assert.Equal(recruits.Count, HallCard.Instance.headIconPos.childCount);
+
+        Click(boxes[0]);
+        Assert.Equal(11, hall.propertyPos.childCount);
+        Assert.Equal("100", hall.propertyPos.GetChild(0).GetComponent<ProPair>().value.text);
+        Assert.NotNull(hall.soulBlock.GetComponentInChildren<SoulBlocker>());
+        Assert.Equal(2, hall.talentPos.childCount);
+        Assert.Equal("item_torch", hall.itemSale.Item.data.config.key);
+
+        Click(hall.recruit);
+        var key = boxes[0].storeHero.Key;
+        Assert.Equal(3, StoreManager.Instance.heros.Count);
+        Assert.DoesNotContain(key, StoreManager.Instance.storeGame.notRecruitedKey);
+        Assert.True(boxes[0].soldObj.activeSelf);
+        Assert.Equal("3/6", hall.heroNum.text);
+        Assert.Equal(3, HeroBoxBottomManager.Instance.heroAddPos.childCount);
+        Assert.Equal(recruits.Count - 1, HallCard.Instance.headIconPos.childCount);
+        Assert.Empty(Debug.Errors);
+
+        Play.Restart();
+        Play.ToCity();
+        Assert.Contains(key, StoreManager.Instance.storeGame.heroKeys);
+        Assert.Equal(boxes[0].storeHero.heroName, StoreManager.Instance.heros.Last().Name);
+    }
+
+    [Fact]
+    public void The_hall_refuses_a_recruit_once_the_heroes_reach_its_limit()
+    {
+        Open("hall");
+        var max = ConfigDataBase<c_Parameters>.First.max_hero_num[0];
+        // Each hall refresh brings two or three recruits; the third refresh is past the limit.
+        for (var round = 0; Tips("tip_hero_max") == 0 && round < 3; round++)
+        {
+            if (round > 0)
+            {
+                BuildingPage.Instance.mask.GetComponent<Button>().Click();
+                for (var day = 0; day < 3; day++) Daily.Instance.DayPass();
+                Click(HallCard.Instance);
+            }
+            foreach (var box in Hall.Instance.heroPos.GetComponentsInChildren<HeroBoxInHall>())
+            {
+                Click(box);
+                Click(Hall.Instance.recruit);
+            }
+        }
+        Assert.Equal(max, StoreManager.Instance.heros.Count);
+        var refused = Hall.Instance.heroPos.GetComponentsInChildren<HeroBoxInHall>().Where(b => !b.Sold).ToList();
+        Assert.NotEmpty(refused);
+        Assert.Equal(refused.Count, Tips("tip_hero_max"));
+        Assert.All(refused, b => Assert.Contains(b.storeHero.Key, StoreManager.Instance.storeGame.notRecruitedKey));
+        Assert.Equal(max, HeroBoxBottomManager.Instance.heroAddPos.childCount);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void A_module_on_the_soul_block_and_a_learned_talent_change_the_hero_and_are_saved()
+    {
+        Open("tavern", "item_module", "item_module");
+        var page = TavernaPage.Instance;
+        var hero = HeroBoxInHall.Selected.storeHero;
+        var modules = page.modelDownPos.GetComponentsInChildren<SoulModuleObject>();
+        var bound = modules.Select(m => m.module.Store.Key).ToList();
+
+        Drag(modules[0], EmptyHole(page));
+        Assert.Equal(new[] { bound[0] }, hero.storeBlocker.sbDic.Keys);
+        Assert.Equal("2", page.jin.text);
+        Drag(modules[1], page.standbyLanders[1].transform);
+        Assert.Equal(bound[1], hero.standbySoulModel[1]);
+        Assert.Empty(BagManager.Instance.GetBag("inventory").GetAllItem());
+
+        // The module's spirit pays for the talent the hero starts with; it can be forgotten and learned again.
+        Click(page.group.triggers[1]);
+        Assert.Equal("1/2", page.souls[0].text);
+        Click(page.talentPos.GetComponentsInChildren<Talent>()[0]);
+        Click(page.bt_forget);
+        Assert.False(hero.activeTalent[0]);
+        Assert.Equal("2/2", page.souls[0].text);
+        Click(page.bt_learn);
+        Assert.True(hero.activeTalent[0]);
+        Assert.Equal("1/2", page.souls[0].text);
+        Assert.Empty(Debug.Errors);
+
+        Play.Restart();
+        Play.ToCity();
+        var again = StoreManager.Instance.heros.Single(h => h.storeHero.Key == hero.Key);
+        Assert.Equal(2, again.GetProperty(e_GameProperty.Spirit));
+        Assert.True(again.storeHero.activeTalent[0]);
+        Assert.Equal(bound[1], again.GetStandby(1).Store.Key);
+    }
+
+    [Fact]
+    public void Talents_need_the_soul_and_the_level_and_a_module_the_level()
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        Give("item_module", 2);
+        Give("item_module");
+        Locker.Instance.Set("tavern", false);
+        Click(Object.FindObjectOfType<TavernCard>());
+        var page = TavernaPage.Instance;
+        var hero = HeroBoxInHall.Selected.storeHero;
+        var modules = page.modelDownPos.GetComponentsInChildren<SoulModuleObject>().OrderBy(m => m.module.Lv).ToList();
+
+        Drag(modules[1], EmptyHole(page));
+        Assert.Equal(1, Tips("tip_lv_not_enough"));
+        Assert.Empty(hero.storeBlocker.sbDic);
+        Assert.Equal(2, BagManager.Instance.GetBag("inventory").GetAllItem().Count);
+
+        Click(page.group.triggers[1]);
+        Click(page.talentPos.GetComponentsInChildren<Talent>()[0]);
+        Click(page.bt_forget);
+        Click(page.bt_learn);
+        Assert.Equal(1, Tips("tip_soul_not_enough"));
+        Assert.False(hero.activeTalent[0]);
+        Click(page.talentPos.GetComponentsInChildren<Talent>()[1]);
+        Click(page.bt_learn);
+        Assert.Equal(2, Tips("tip_lv_not_enough"));
+        Assert.False(hero.activeTalent[1]);
+
+        // A module taken off the soul block takes back the soul its talent was learned with.
+        Click(page.group.triggers[0]);
+        Drag(modules[0], EmptyHole(page));
+        Click(page.group.triggers[1]);
+        Click(page.talentPos.GetComponentsInChildren<Talent>()[0]);
+        Click(page.bt_learn);
+        Assert.True(hero.activeTalent[0]);
+        Click(page.group.triggers[0]);
+        Drag(modules[0], page.standbyLanders[0].transform);
+        Assert.Empty(hero.storeBlocker.sbDic);
+        Assert.False(hero.activeTalent[0]);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void An_upgrade_folds_four_fitting_items_into_the_heros_level()
+    {
+        Open("tavern", "item_ring", "item_ring", "item_ring", "item_ring", "item_ring");
+        Click(TavernaPage.Instance.group.triggers[2]);
+        var page = TavernPage3.Instance;
+        var hero = HeroBoxInHall.Selected.character;
+        var defense = hero.GetProperty(e_GameProperty.Defense);
+        Assert.Equal(SupperButtonState.Failure, page.upgradeButton.ButtonState);
+
+        var worn = page.eqps.Select(slot =>
+        {
+            var item = BagItem("item_ring");
+            Drag(item, slot.transform);
+            return item.data.store;
+        }).ToList();
+        Assert.Equal(worn.Select(s => s.Key), hero.storeHero.eqp);
+        Assert.Equal(defense + 8, hero.GetProperty(e_GameProperty.Defense));
+        Assert.Single(BagManager.Instance.GetBag("inventory").GetAllItem());
+
+        Click(page.upgradeButton);
+        Assert.Equal(2, hero.Level);
+        Assert.Equal(defense + 8, hero.GetProperty(e_GameProperty.Defense));
+        Assert.All(hero.storeHero.eqp, Assert.Null);
+        Assert.All(worn, s => Assert.True(s.Delete));
+        Assert.All(page.eqps, slot => Assert.Null(slot.Item));
+
+        // The level-1 item left no longer fits the level-2 hero.
+        Drag(BagItem("item_ring"), page.eqps[0].transform);
+        Assert.Equal(1, Tips("tip_item_lv_not_enough"));
+        Assert.Null(hero.storeHero.eqp[0]);
+        Assert.Empty(Debug.Errors);
+
+        Play.Restart();
+        Play.ToCity();
+        var again = StoreManager.Instance.heros.Single(h => h.storeHero.Key == hero.storeHero.Key);
+        Assert.Equal(2, again.Level);
+        Assert.Equal(defense + 8, again.GetProperty(e_GameProperty.Defense));
+    }
+
+    [Fact]
+    public void An_equipment_slot_takes_only_equipment_that_fits_it_and_the_upgrade_waits_for_four()
+    {
+        Open("tavern", "item_module", "item_helmet");
+        Click(TavernaPage.Instance.group.triggers[2]);
+        var page = TavernPage3.Instance;
+        var hero = HeroBoxInHall.Selected.character;
+
+        Drag(BagItem("item_module"), page.eqps[0].transform);
+        Assert.Equal(1, Tips("text_not_eqp"));
+        Drag(BagItem("item_helmet"), page.eqps[1].transform);
+        Assert.Equal(1, Tips("text_eqp_pos_leg"));
+        Assert.All(hero.storeHero.eqp, Assert.Null);
+        Assert.Equal(2, BagManager.Instance.GetBag("inventory").GetAllItem().Count);
+
+        Drag(BagItem("item_helmet"), page.eqps[0].transform);
+        Assert.NotNull(hero.storeHero.eqp[0]);
+        Click(page.upgradeButton);
+        Assert.Equal(1, hero.Level);
+        Assert.NotNull(hero.storeHero.eqp[0]);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void A_hero_away_can_be_fired_from_the_tavern_but_not_the_last_one()
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        var heroes = StoreManager.Instance.heros.ToList();
+        StoreManager.Instance.SetTripHero(heroes);
+        ExploreManager.BackToCity();
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Loading"));
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "City"));
+        Engine.RunFrames(5);
+        var card = Object.FindObjectOfType<TavernCard>();
+        var away = card.infPos.GetComponentInChildren<HeroBackBar>();
+        Assert.Equal(c_Language._("text_出征未回归").Replace("%n%", "1"), away.text.text);
+        Assert.Equal(2, away.pos.childCount);
+
+        Locker.Instance.Set("tavern", false);
+        Click(card);
+        var page = TavernaPage.Instance;
+        var fired = HeroBoxInHall.Selected.character;
+        Click(page.bt_fireHero);
+        Assert.True(MsgBox.Instance.IsActive);
+        var ok = MsgBox.Instance.bt_longPress.GetComponent<SuperButton>();
+        ok.OnPointerDown(new PointerEventData(null));
+        Engine.RunSeconds(1);
+        Engine.RunFrames(3);
+        Assert.Equal(heroes.Except(new[] { fired }), StoreManager.Instance.heros);
+        Assert.DoesNotContain(fired.storeHero.Key, StoreManager.Instance.storeGame.heroKeys);
+        Assert.True(fired.storeHero.Delete);
+        Assert.Single(page.heroPos.GetComponentsInChildren<HeroBoxInHall>());
+        Assert.Equal(1, HeroBoxBottomManager.Instance.heroAddPos.childCount);
+        Assert.Equal(1, card.infPos.GetComponentInChildren<HeroBackBar>().pos.childCount);
+
+        Click(page.bt_fireHero);
+        Assert.Equal(1, Tips("tip_无法解雇"));
+        Assert.Single(StoreManager.Instance.heros);
+        Assert.Empty(Debug.Errors);
+    }
+}
