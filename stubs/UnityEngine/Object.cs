@@ -173,6 +173,7 @@ namespace UnityEngine
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (r != null && GetComponent(r) == null) AddComponent(r, wake);
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillDefaults(c);
             c.Attach(this);
             components.Add(c);
             if (!isAsset) Engine.ComponentAdded(c, wake);
