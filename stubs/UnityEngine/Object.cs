@@ -173,6 +173,11 @@ namespace UnityEngine
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (r != null && GetComponent(r) == null) AddComponent(r, wake);
             var c = (Component)Activator.CreateInstance(type, true);
+            // As Unity's serializer does, a serialized UnityEvent field is never left null.
+            for (var t = type; t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null && Cloner.Serialized(f))
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType, true));
             c.Attach(this);
             components.Add(c);
             if (!isAsset) Engine.ComponentAdded(c, wake);
