@@ -85,7 +85,7 @@ public class CityTests
         Assert.InRange(store.notRecruitedKey.Count, 2, 3);
         Assert.Empty(store.notRecruitedKey.Intersect(first));
         Assert.All(first, k => Assert.DoesNotContain(k, StoreManager.Instance.SaveStr));
-        Assert.Equal(2, StoreManager.Instance.heros.Count);
+        Assert.Equal(3, StoreManager.Instance.heros.Count);
     }
 
     [Fact]

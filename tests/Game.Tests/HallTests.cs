@@ -78,15 +78,15 @@ public class HallTests
         Assert.Equal("100", hall.propertyPos.GetChild(0).GetComponent<ProPair>().value.text);
         Assert.NotNull(hall.soulBlock.GetComponentInChildren<SoulBlocker>());
         Assert.Equal(2, hall.talentPos.childCount);
-        Assert.Equal("item_torch", hall.itemSale.Item.data.config.key);
+        Assert.Equal("potion", hall.itemSale.Item.data.config.key);
 
         Click(hall.recruit);
         var key = boxes[0].storeHero.Key;
-        Assert.Equal(3, StoreManager.Instance.heros.Count);
+        Assert.Equal(4, StoreManager.Instance.heros.Count);
         Assert.DoesNotContain(key, StoreManager.Instance.storeGame.notRecruitedKey);
         Assert.True(boxes[0].soldObj.activeSelf);
-        Assert.Equal("3/6", hall.heroNum.text);
-        Assert.Equal(3, HeroBoxBottomManager.Instance.heroAddPos.childCount);
+        Assert.Equal("4/6", hall.heroNum.text);
+        Assert.Equal(4, HeroBoxBottomManager.Instance.heroAddPos.childCount);
         Assert.Equal(recruits.Count - 1, HallCard.Instance.headIconPos.childCount);
         Assert.Empty(Debug.Errors);
 

@@ -21,7 +21,7 @@ public class StartTests
         Assert.True(Player.RunUntilState("City"));
 
         Assert.Equal(1, Daily.storeUnitDaily.today);
-        Assert.Equal(2, StoreManager.Instance.heros.Count);
+        Assert.Equal(3, StoreManager.Instance.heros.Count);
         Assert.True(Locker.Instance.IsLock("hall"));
         Assert.True(PlotMgr.Instance.container.activeSelf);
         var row = BmobUnity.ReadTable(DataStatistics.TableName).Single();
