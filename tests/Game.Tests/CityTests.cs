@@ -61,7 +61,7 @@ public class CityTests
         Assert.Equal(2, Daily.storeUnitDaily.today);
         Assert.Equal("第2天", title.todayText.text);
         Assert.False(title.ani.GetBool("ani"));
-        Assert.Equal(2, HeroBoxBottom.All.Count);
+        Assert.Equal(3, HeroBoxBottom.All.Count);
         Assert.Empty(Debug.Errors);
 
         Play.Restart();

@@ -165,7 +165,7 @@ public class ExploreTests
         Click(Slot(0));
         var iron = MineManager.Instance.GetReservesMine(e_Mine.Iron_1);
         Assert.InRange(iron, 3, 5);
-        Assert.Equal($"发现了{iron}单位Iron_1。", MsgText);
+        Assert.Equal($"发现了{iron}单位{c_Language._("Iron_1")}。", MsgText);
         MsgBox.Instance.ok2.GetComponent<Button>().Click();
         Assert.Equal("opt_path", Slot(0).config.key);
         Assert.Equal(0.2f.ToString("P0"), Object.FindObjectOfType<DiscoveryLevel>().level.text);

@@ -281,25 +281,30 @@ public class HallTests
         var card = Object.FindObjectOfType<TavernCard>();
         var away = card.infPos.GetComponentInChildren<HeroBackBar>();
         Assert.Equal(c_Language._("text_出征未回归").Replace("%n%", "1"), away.text.text);
-        Assert.Equal(2, away.pos.childCount);
+        Assert.Equal(3, away.pos.childCount);
 
         Locker.Instance.Set("tavern", false);
         Click(card);
         var page = TavernaPage.Instance;
+        void Fire()
+        {
+            Click(page.bt_fireHero);
+            Assert.True(MsgBox.Instance.IsActive);
+            var ok = MsgBox.Instance.bt_longPress.GetComponent<SuperButton>();
+            ok.OnPointerDown(new PointerEventData(null));
+            Engine.RunSeconds(1);
+            Engine.RunFrames(3);
+        }
         var fired = HeroBoxInHall.Selected.character;
-        Click(page.bt_fireHero);
-        Assert.True(MsgBox.Instance.IsActive);
-        var ok = MsgBox.Instance.bt_longPress.GetComponent<SuperButton>();
-        ok.OnPointerDown(new PointerEventData(null));
-        Engine.RunSeconds(1);
-        Engine.RunFrames(3);
+        Fire();
         Assert.Equal(heroes.Except(new[] { fired }), StoreManager.Instance.heros);
         Assert.DoesNotContain(fired.storeHero.Key, StoreManager.Instance.storeGame.heroKeys);
         Assert.True(fired.storeHero.Delete);
-        Assert.Single(page.heroPos.GetComponentsInChildren<HeroBoxInHall>());
-        Assert.Equal(1, HeroBoxBottomManager.Instance.heroAddPos.childCount);
-        Assert.Equal(1, card.infPos.GetComponentInChildren<HeroBackBar>().pos.childCount);
+        Assert.Equal(2, page.heroPos.GetComponentsInChildren<HeroBoxInHall>().Length);
+        Assert.Equal(2, HeroBoxBottomManager.Instance.heroAddPos.childCount);
+        Assert.Equal(2, card.infPos.GetComponentInChildren<HeroBackBar>().pos.childCount);
 
+        Fire();
         Click(page.bt_fireHero);
         Assert.Equal(1, Tips("tip_无法解雇"));
         Assert.Single(StoreManager.Instance.heros);

@@ -46,7 +46,7 @@ public static class Play
                 var value = f.GetValue(null);
                 if (value is IDictionary d) d.Clear();
                 else if (value is IList l && !l.IsFixedSize) l.Clear();
-                else if (!f.IsInitOnly && (f.FieldType == type || f.Name.TrimStart('_').ToLowerInvariant() == "instance"))
+                else if (!f.IsInitOnly && (f.Name.TrimStart('_').ToLowerInvariant() == "instance" || f.Name == "<Instance>k__BackingField"))
                     f.SetValue(null, null);
             }
         }

@@ -47,7 +47,7 @@ public class WorksTests
         Click(Hospital.Instance);
         var page = HospitalPage.Instance;
         var boxes = page.heroPos.GetComponentsInChildren<HeroBoxLeft>();
-        Assert.Equal(2, boxes.Length);
+        Assert.Equal(3, boxes.Length);
 
         Click(boxes[0]);
         Assert.True(boxes[0].IsOn);
@@ -62,7 +62,7 @@ public class WorksTests
         Click(page.treatment);
         Assert.Equal(HeroState.InTherapy, boxes[0].cha.storeHero.state);
         Assert.Equal(30, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
-        Assert.Single(page.heroPos.GetComponentsInChildren<HeroBoxLeft>());
+        Assert.Equal(2, page.heroPos.GetComponentsInChildren<HeroBoxLeft>().Length);
 
         Assert.True(Locker.Instance.IsLock("dailyButton"));
         Click(page, "Close");
