@@ -956,8 +956,8 @@ public class Character : IRounder, IDisposable
 
     /// <summary>
     /// Returns without effect when already dead or when DeathCheck refuses. Otherwise it marks the
-    /// character dead, notifies states, posts Die, plays the effect only in the Battle scene, then
-    /// releases everything through Clear.
+    /// character dead, notifies states, records an enemy's kill, posts Die, plays the effect only in
+    /// the Battle scene, then releases everything through Clear.
     /// </summary>
     public void OnDead()
     {
@@ -965,6 +965,9 @@ public class Character : IRounder, IDisposable
             return;
         IsDead = true;
         stateContainer?.OnChaDie();
+        // 记录击杀(敌人, 等级模板)，供结算和战利品读取；在Die之前，胜利时已计入
+        if (CharacterCamp == CharacterCamp.Enemy)
+            StoreManager.Instance.storeBattle.killMonster.Add(new IntVec(config.GetEnemy().id, ConfigDataBase<c_EnemyPropertyTemplate>.Find(t => t.lv == Level).id));
 
         MessengerBulider.Post(MSG_Character.Die, this);
         if (GameDispatcher.Instance.Current.Name == "Battle")

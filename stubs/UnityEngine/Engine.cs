@@ -245,7 +245,9 @@ namespace UnityEngine
         /// <summary>Destroys every object, scene and coroutine, so a test starts from an empty player.</summary>
         public static void Reset()
         {
-            foreach (var go in objects.Where(o => o.transform.parent == null).ToList()) DestroyNow(go);
+            // OnDestroy handlers may create objects (a timer host); those go too.
+            while (objects.Any(o => !o.destroyed && o.transform.parent == null))
+                foreach (var go in objects.Where(o => !o.destroyed && o.transform.parent == null).ToList()) DestroyNow(go);
             objects.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();
