@@ -46,6 +46,7 @@ public static class Play
                 var value = f.GetValue(null);
                 if (value is IDictionary d) d.Clear();
                 else if (value is IList l && !l.IsFixedSize) l.Clear();
+                else if (value is IEnumerable && !(value is string) && value.GetType().GetMethod("Clear", Type.EmptyTypes) is MethodInfo clear) clear.Invoke(value, null);
                 else if (!f.IsInitOnly && (f.Name.TrimStart('_').ToLowerInvariant() == "instance" || f.Name == "<Instance>k__BackingField"))
                     f.SetValue(null, null);
             }
