@@ -966,7 +966,7 @@ public class Character : IRounder, IDisposable
         IsDead = true;
         stateContainer?.OnChaDie();
         // 记录击杀(敌人, 等级模板)，供结算和战利品读取；在Die之前，胜利时已计入
-        if (CharacterCamp == CharacterCamp.Enemy)
+        if (config.Camp == CharacterCamp.Enemy)
             StoreManager.Instance.storeBattle.killMonster.Add(new IntVec(config.GetEnemy().id, ConfigDataBase<c_EnemyPropertyTemplate>.Find(t => t.lv == Level).id));
 
         MessengerBulider.Post(MSG_Character.Die, this);

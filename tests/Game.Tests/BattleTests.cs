@@ -12,12 +12,10 @@ public class BattleTests
     /// <summary>Starts a battle as Option.OnClick does and runs until the first turn is given.</summary>
     static void Fight(string map, string group, List<Character> heroes = null, params string[] events)
     {
-        // Play.Restart nulls a static of its own type; a fresh start holds the world properties.
-        Property.worldPropertys ??= new Property();
         var battle = (GameStateBattle)GameDispatcher.Instance.GetGameStateInstance("Battle");
         battle.map = ConfigDataBase<c_Map>.Get(map);
         battle.enemyGroup = ConfigDataBase<c_EnemyGroup>.Get(group);
-        battle.playerCharacters = heroes ?? StoreManager.Instance.heros;
+        battle.playerCharacters = heroes ?? StoreManager.Instance.heros.Take(2).ToList();
         battle.extraEvents = events.Select(ConfigDataBase<c_Event>.Get).ToList();
         battle.enemyLv = 1;
         battle.brightness = 2;
@@ -31,7 +29,7 @@ public class BattleTests
     static void Explore(params string[] events)
     {
         var mission = ConfigDataBase<c_Mission>.Get("mission_raid");
-        StoreManager.Instance.SetTripHero(StoreManager.Instance.heros);
+        StoreManager.Instance.SetTripHero(StoreManager.Instance.heros.Take(2).ToList());
         StoreManager.Instance.storeExplore.NewMission(mission);
         OptionDataMgr.Instance.Init(mission);
         GameDispatcher.Instance.Switch("Explore");
