@@ -233,6 +233,8 @@ public class EnemyAttackProgress : MonoBehaviour, IDisposable
     /// </summary>
     private IEnumerator Process(int interval, int remaining, c_DaliyBattle config)
     {
+        //上一次检测的移动结束后再移动，以免旧的天数最后显示
+        yield return SuperTimer.WaitUntil(_ => !Moving);
         Moving = true;
         SuperUIBase.AlowFun += LockButton;
         //第一次启动首先将进度条出现

@@ -246,6 +246,8 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in objects.Where(o => o.transform.parent == null).ToList()) DestroyNow(go);
+            // Objects made meanwhile (an OnDisable starting a routine host) go too.
+            foreach (var go in objects.Where(o => !o.destroyed).ToList()) DestroyNow(go);
             objects.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -173,6 +174,11 @@ namespace UnityEngine
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (r != null && GetComponent(r) == null) AddComponent(r, wake);
             var c = (Component)Activator.CreateInstance(type, true);
+            // As Unity's serializer does, a serialized UnityEvent is never left null.
+            for (var t = type; t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && Cloner.Serialized(f) && f.GetValue(c) == null)
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType, true));
             c.Attach(this);
             components.Add(c);
             if (!isAsset) Engine.ComponentAdded(c, wake);
