@@ -47,7 +47,8 @@ public static class Play
                 if (value is IDictionary d) d.Clear();
                 else if (value is IList l && !l.IsFixedSize) l.Clear();
                 else if (value is IEnumerable && !(value is string) && value.GetType().GetMethod("Clear", Type.EmptyTypes) is MethodInfo clear) clear.Invoke(value, null);
-                else if (!f.IsInitOnly && (f.Name.TrimStart('_').ToLowerInvariant() == "instance" || f.Name == "<Instance>k__BackingField"))
+                else if (!f.IsInitOnly && (f.Name.TrimStart('_').ToLowerInvariant() == "instance" || f.Name == "<Instance>k__BackingField"
+                                           || typeof(Delegate).IsAssignableFrom(f.FieldType)))
                     f.SetValue(null, null);
             }
         }
