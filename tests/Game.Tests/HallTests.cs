@@ -273,6 +273,7 @@ public class HallTests
         Play.NewPlayer();
         Play.ToCity();
         var heroes = StoreManager.Instance.heros.ToList();
+        Locker.Instance.Set("tavern", false);
         StoreManager.Instance.SetTripHero(heroes);
         ExploreManager.BackToCity();
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Loading"));
@@ -283,7 +284,6 @@ public class HallTests
         Assert.Equal(c_Language._("text_出征未回归").Replace("%n%", "1"), away.text.text);
         Assert.Equal(3, away.pos.childCount);
 
-        Locker.Instance.Set("tavern", false);
         Click(card);
         var page = TavernaPage.Instance;
         void Fire()

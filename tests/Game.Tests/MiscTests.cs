@@ -130,10 +130,10 @@ public class MiscTests
         Assert.True(page.container.activeSelf);
         Assert.False(progress.textContainer.activeSelf);
         Assert.True(attack.isAttack);
-        Assert.Equal(2, attack.heroData.Count);
+        Assert.Equal(3, attack.heroData.Count);
         Assert.False(CityTitle.Instance.nextDay.gameObject.activeSelf);
         var boxes = page.heroPos.GetComponentsInChildren<HeroBoxLeft>();
-        Assert.Equal(2, boxes.Length);
+        Assert.Equal(3, boxes.Length);
 
         // The page can be closed and opened again from the title.
         Click(page, "Container/Close");
@@ -149,7 +149,7 @@ public class MiscTests
         Click(boxes[1]);
         Assert.True(boxes[0].IsOn);
         Assert.False(boxes[1].IsOn);
-        Assert.Equal("出征人数已满", LastTip());
+        Assert.Equal(c_Language._("text_trip_hero_full"), LastTip());
         Assert.Equal(new[] { boxes[0].cha }, page.tripList.Characters);
 
         // Taking the hero out of the party frees its place for another.
@@ -407,7 +407,8 @@ public class MiscTests
         ToCity();
         var heroes = StoreManager.Instance.heros;
         heroes[0].storeHero.heroName = "Old";
-        heroes[1].storeHero.heroName = "New";
+        heroes[1].storeHero.heroName = "Mid";
+        heroes[2].storeHero.heroName = "New";
         var sort = SortSwitch.Instance;
         Assert.Equal("最新", sort.text.text);
         List<string> Cards()
@@ -419,9 +420,9 @@ public class MiscTests
 
         Click(sort, "Next");
         Assert.Equal("最早", sort.text.text);
-        Assert.Equal(new[] { "Old", "New" }, Cards());
+        Assert.Equal(new[] { "Old", "Mid", "New" }, Cards());
         Click(sort, "Prev");
-        Assert.Equal(new[] { "New", "Old" }, Cards());
+        Assert.Equal(new[] { "New", "Mid", "Old" }, Cards());
         Click(sort, "Prev");
         Assert.Equal("职业", sort.text.text);
 
