@@ -225,7 +225,9 @@ public class ExploreTests
         Assert.Equal(party, battle.playerCharacters);
         Assert.Equal(17, Daily.Instance.ExploreTime);
         AssertClean();
-        Assert.True(Engine.RunUntil(() => StoreManager.Instance.GameState == "Battle", 200));
+        Assert.True(Player.RunUntilState("Battle"));
+        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit != null, 600));
+        AssertClean();
     }
 
     [Fact]
