@@ -179,7 +179,9 @@ public class MiscTests
         Assert.Equal(1, battle.enemyLv);
         Assert.False(battle.createEnemyRandomPosition);
         Assert.Equal("attack_1", attack.daliyBattle);
-        Assert.Equal("Battle", StoreManager.Instance.GameState);
+        Assert.True(Player.RunUntilState("Battle"));
+        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit != null, 600));
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]
