@@ -2,24 +2,17 @@
 // parameters, and each state plays at once: a state listed in the view with a condition on a
 // parameter starts when a change meets it, one without a parameter is the entry state and starts
 // when the animator first runs; on the next frame its clip events are sent to the object
-// (SendMessage) and its StateMachineBehaviours get OnStateEnter and OnStateExit.
+// (SendMessage) and its StateMachineBehaviours get OnStateExit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public struct AnimatorStateInfo
-    {
-        public int fullPathHash, shortNameHash;
-        public float normalizedTime, length;
-        public bool IsName(string name) { return Animator.StringToHash(name) == shortNameHash; }
-    }
+    public struct AnimatorStateInfo { }
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
@@ -28,9 +21,6 @@ namespace UnityEngine
     {
         public string function;
         public string stringParameter;
-        public float floatParameter;
-        public int intParameter;
-        public Object objectReferenceParameter;
     }
 
     [Serializable]
@@ -52,15 +42,11 @@ namespace UnityEngine
         bool entered;
         public List<AnimatorState> states = new List<AnimatorState>();
         public float speed = 1;
-        public bool applyRootMotion;
 
-        public static int StringToHash(string name) { return name.GetHashCode(); }
-
-        void Set(string name, object v, bool trigger = false)
+        void Set(string name, object v)
         {
-            var changed = trigger || !parameters.TryGetValue(name, out var old) || !Equals(old, v);
+            if (parameters.TryGetValue(name, out var old) && Equals(old, v)) return;
             parameters[name] = v;
-            if (!changed) return;
             foreach (var s in states)
             {
                 if (s.param != name) continue;
@@ -72,23 +58,7 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { Set(name, value); }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && (bool)v; }
         public void SetInteger(string name, int value) { Set(name, value); }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? (int)v : 0; }
         public void SetFloat(string name, float value) { Set(name, value); }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) ? (float)v : 0; }
-        public void SetTrigger(string name) { Set(name, true, true); }
-        public void ResetTrigger(string name) { parameters[name] = false; }
-        public void SetBool(int id, bool value) { SetBool(id.ToString(), value); }
-
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0)
-        {
-            var s = states.FirstOrDefault(x => x.name == stateName);
-            if (s != null && !pending.Contains(s)) pending.Add(s);
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo { normalizedTime = 1, length = 0 };
-        }
 
         /// <summary>Plays the states started since the last frame.</summary>
         internal void Tick()
@@ -104,19 +74,15 @@ namespace UnityEngine
             pending.Clear();
             foreach (var s in playing)
             {
-                var info = new AnimatorStateInfo { shortNameHash = StringToHash(s.name), fullPathHash = StringToHash(s.name), normalizedTime = 1 };
-                foreach (var b in s.behaviours) b.OnStateEnter(this, info, 0);
                 foreach (var e in s.events)
                 {
                     if (destroyed) return;
-                    object arg = e.objectReferenceParameter != null ? e.objectReferenceParameter
-                        : e.stringParameter != null ? e.stringParameter : (object)e.floatParameter;
-                    gameObject.SendMessage(e.function, arg, SendMessageOptions.DontRequireReceiver);
+                    gameObject.SendMessage(e.function, e.stringParameter);
                 }
                 foreach (var b in s.behaviours)
                 {
                     if (destroyed) return;
-                    b.OnStateExit(this, info, 0);
+                    b.OnStateExit(this, new AnimatorStateInfo(), 0);
                 }
             }
         }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's coroutines: StartCoroutine runs a routine to its first yield at
-// once, then each frame resumes it after Update (yield null, WaitForSeconds, WaitUntil, WaitWhile,
+// once, then each frame resumes it after Update (yield null, WaitForSeconds, WaitUntil,
 // an AsyncOperation or another Coroutine) or at the end of the frame (WaitForEndOfFrame). A yielded
 // IEnumerator runs nested. Coroutines stop with their owner.
 using System;
@@ -18,7 +18,6 @@ namespace UnityEngine
         internal readonly IEnumerator routine;
         internal object waitFor;
         internal bool done;
-        internal string invokeName;
 
         internal Coroutine(IEnumerator routine, MonoBehaviour owner)
         {
@@ -35,16 +34,7 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -61,31 +51,19 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !predicate(); } }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     internal sealed class CoroutineRunner
     {
         internal enum Phase { Update, EndOfFrame }
 
         readonly List<Coroutine> running = new List<Coroutine>();
-        string nextInvokeName;
-
         internal Coroutine Start(IEnumerator routine, MonoBehaviour owner)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
-            var co = new Coroutine(routine, owner) { invokeName = nextInvokeName };
-            nextInvokeName = null;
+            var co = new Coroutine(routine, owner);
             running.Add(co);
             Advance(co);
             return co;
         }
-
-        internal void MarkInvoke(string name) { nextInvokeName = name; }
 
         internal void Stop(Coroutine co)
         {
@@ -107,12 +85,6 @@ namespace UnityEngine
         internal void StopAll(GameObject go)
         {
             foreach (var co in running.Where(c => c.owner != null && ReferenceEquals(c.owner.gameObject, go)).ToList()) Stop(co);
-        }
-
-        internal void StopInvokes(MonoBehaviour owner, string name)
-        {
-            foreach (var co in running.Where(c => ReferenceEquals(c.owner, owner) && c.invokeName != null && (name == null || c.invokeName == name)).ToList())
-                Stop(co);
         }
 
         internal void Clear() { running.Clear(); }
