@@ -213,7 +213,6 @@ namespace UnityEngine
             foreach (var mb in snapshot)
                 if (mb.started && Live(mb)) Message(mb, "OnGUI", null);
             Coroutines.Step(CoroutineRunner.Phase.EndOfFrame);
-            Input.EndFrame();
             OnFrame?.Invoke();
         }
 

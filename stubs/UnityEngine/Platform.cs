@@ -17,14 +17,9 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale = 1;
-        public static float fixedDeltaTime = 0.02f;
-        public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
 
         internal static void Advance(float dt)
         {
-            frameCount++;
             unscaledDeltaTime = dt;
             unscaledTime += dt;
             deltaTime = dt * timeScale;
@@ -34,32 +29,20 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        None = 0, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
-        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-        KeypadPeriod, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
-        UpArrow, DownArrow, RightArrow, LeftArrow,
-        LeftShift = 304, RightShift = 303, LeftControl = 306, RightControl = 305, LeftAlt = 308, RightAlt = 307,
-        Mouse0 = 323, Mouse1, Mouse2,
+        E = 101, Q = 113, R = 114, W = 119,
+        KeypadEnter = 271,
     }
 
     public static class Input
     {
         static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         static readonly bool[] buttons = new bool[3];
-        static readonly bool[] buttonsLast = new bool[3];
         static readonly bool[] buttonsNow = new bool[3];
 
         public static Vector3 mousePosition { get; set; }
-        public static bool anyKey { get { return held.Count > 0 || buttonsNow.Any(b => b); } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
-        public static bool touchSupported { get { return false; } }
-        public static int touchCount { get { return 0; } }
 
         /// <summary>The player presses a key: it is down during the next frame, then released.</summary>
         public static void PressKey(KeyCode key) { pending.Add(key); }
@@ -70,87 +53,50 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             down.Clear();
-            up.Clear();
-            foreach (var k in pending) { down.Add(k); held.Add(k); }
+            down.UnionWith(pending);
             pending.Clear();
-            for (var i = 0; i < 3; i++)
-            {
-                buttonsLast[i] = buttonsNow[i];
-                buttonsNow[i] = buttons[i];
-            }
-        }
-
-        internal static void EndFrame()
-        {
-            foreach (var k in down) { held.Remove(k); up.Add(k); }
+            for (var i = 0; i < 3; i++) buttonsNow[i] = buttons[i];
         }
 
         internal static void Reset()
         {
-            pending.Clear(); down.Clear(); held.Clear(); up.Clear();
-            for (var i = 0; i < 3; i++) buttons[i] = buttonsLast[i] = buttonsNow[i] = false;
+            pending.Clear();
+            down.Clear();
+            for (var i = 0; i < 3; i++) buttons[i] = buttonsNow[i] = false;
         }
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(ToKey(name)); }
-        public static bool GetKey(string name) { return GetKey(ToKey(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(ToKey(name)); }
-        public static bool GetMouseButton(int button) { return buttonsNow[button]; }
-        public static bool GetMouseButtonDown(int button) { return buttonsNow[button] && !buttonsLast[button]; }
-        public static bool GetMouseButtonUp(int button) { return !buttonsNow[button] && buttonsLast[button]; }
-        public static float GetAxis(string axisName) { return 0; }
-
-        static KeyCode ToKey(string name)
+        /// <summary>By name: a digit is its key on the number row.</summary>
+        public static bool GetKeyDown(string name)
         {
-            if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
-            if (name == "enter") return KeyCode.KeypadEnter;
-            if (name.StartsWith("[") && name.EndsWith("]") && name.Length == 3 && char.IsDigit(name[1])) return KeyCode.Keypad0 + (name[1] - '0');
-            return (KeyCode)Enum.Parse(typeof(KeyCode), name.Replace(" ", ""), true);
+            return GetKeyDown(name.Length == 1 && char.IsDigit(name[0]) ? KeyCode.Alpha0 + (name[0] - '0') : (KeyCode)Enum.Parse(typeof(KeyCode), name, true));
         }
+        public static bool GetMouseButton(int button) { return buttonsNow[button]; }
     }
 
     public static class Screen
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static float dpi { get { return 96; } }
-        public static bool fullScreen { get; set; }
-
         public static void SetResolution(int w, int h, bool fullscreen)
         {
             width = w;
             height = h;
-            fullScreen = fullscreen;
         }
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17,
+        WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13,
     }
 
     public static class Application
     {
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate = -1;
-        public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-        public static string version { get { return "1.0"; } }
         /// <summary>As in the editor: the Assets folder (beside the program).</summary>
         public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Assets"); } }
-        public static string persistentDataPath { get { return PlayerPrefs.Folder; } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static bool runInBackground { get; set; }
-        public static event Action quitting;
-
-        public static void Quit()
-        {
-            quitting?.Invoke();
-        }
     }
 
     public static class SystemInfo
@@ -159,12 +105,7 @@ namespace UnityEngine
         {
             get { return Environment.GetEnvironmentVariable("UNITY_DEVICE_ID") ?? "device-" + Environment.MachineName; }
         }
-        public static string deviceModel { get { return "stand-in"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
     }
-
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -175,11 +116,7 @@ namespace UnityEngine
         public static bool Verbose = Environment.GetEnvironmentVariable("UNITY_VERBOSE") == "1";
 
         public static void Log(object message) { if (Verbose) Console.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { if (Verbose) Console.WriteLine("warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 
         public static void LogError(object message)
         {
@@ -187,8 +124,6 @@ namespace UnityEngine
             Console.Error.WriteLine("error: " + message);
         }
 
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
         public static void LogException(Exception exception)
         {
@@ -196,15 +131,7 @@ namespace UnityEngine
             Console.Error.WriteLine("exception: " + exception);
         }
 
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
 
-        public static void Assert(bool condition, object message = null)
-        {
-            if (!condition) LogError("Assertion failed: " + message);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0) { }
     }
 
     public static class PlayerPrefs
@@ -290,17 +217,9 @@ namespace UnityEngine
         }
     }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public sealed class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
-        public float fieldOfView = 60;
-        public float depth;
-        public Color backgroundColor = Color.black;
-        public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
-        public int cullingMask = -1;
 
         public static Camera main
         {
@@ -309,8 +228,6 @@ namespace UnityEngine
                 return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
             }
         }
-
-        public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); } }
 
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
@@ -334,13 +251,5 @@ namespace UnityEngine
         {
             return ScreenToWorldPoint(new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z));
         }
-
-        public Vector3 WorldToViewportPoint(Vector3 w)
-        {
-            var s = WorldToScreenPoint(w);
-            return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z); }
     }
 }
