@@ -103,7 +103,7 @@ namespace UnityEngine
         {
             var ext = Path.GetExtension(file).ToLowerInvariant();
             if (ext == ".prefab") return type.IsAssignableFrom(typeof(GameObject)) || typeof(Component).IsAssignableFrom(type) || type.IsInterface;
-            if (ext == ".png" || ext == ".jpg") return type.IsAssignableFrom(typeof(Sprite)) || type == typeof(Texture2D) || type == typeof(Texture);
+            if (ext == ".png") return type.IsAssignableFrom(typeof(Sprite));
             if (ext == ".mat") return type.IsAssignableFrom(typeof(Material));
             return type.IsAssignableFrom(typeof(TextAsset));
         }
@@ -126,9 +126,8 @@ namespace UnityEngine
                 var ext = Path.GetExtension(file).ToLowerInvariant();
                 var name = Path.GetFileNameWithoutExtension(file);
                 if (ext == ".prefab") asset = Prefab.LoadAsset(File.ReadAllText(file), name);
-                else if (ext == ".mat") asset = new Material((Shader)null) { name = name };
-                else if (type == typeof(Texture2D) || type == typeof(Texture)) asset = new Texture2D(1, 1) { name = name };
-                else if (ext == ".png" || ext == ".jpg") asset = Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+                else if (ext == ".mat") asset = new Material();
+                else if (ext == ".png") asset = new Sprite();
                 else asset = new TextAsset(File.ReadAllBytes(file));
                 asset.name = name;
                 cache[key] = asset;
