@@ -19,9 +19,6 @@ namespace UnityEngine
         internal static readonly List<Action> frameActions = new List<Action>();
         internal static readonly CoroutineRunner Coroutines = new CoroutineRunner();
 
-        /// <summary>Seconds a frame lasts; by default one frame of Application.targetFrameRate (60 when unset).</summary>
-        public static float FrameTime = 0;
-
         /// <summary>Raised once a frame after LateUpdate, where the host prints or a test watches.</summary>
         public static event Action OnFrame;
 
@@ -181,7 +178,8 @@ namespace UnityEngine
         /// <summary>Runs one frame.</summary>
         public static void Frame()
         {
-            var dt = FrameTime > 0 ? FrameTime : 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
+            // A frame lasts one frame of Application.targetFrameRate (60 when unset).
+            var dt = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
             Time.Advance(dt);
             Input.BeginFrame();
 

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's UnityEvent: listeners bound in a view (persistent calls: a target
-// object, a method name and an optional fixed argument) run first, then those added by code.
+// Stand-in for the Unity engine's UnityEvent: the listeners bound in a view (persistent calls: a
+// target object, a method name and an optional fixed argument) run in order when it is invoked.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -8,12 +8,6 @@ using System.Reflection;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-
     [Serializable]
     public class PersistentCall
     {
@@ -58,7 +52,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
-        readonly List<Delegate> listeners = new List<Delegate>();
 
         internal void AddPersistentListener(Object target, string method, object argument)
         {
@@ -68,50 +61,27 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(call);
         }
 
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].m_Target; }
-        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].m_MethodName; }
-
-        protected void AddDelegate(Delegate d) { listeners.Add(d); }
-        protected void RemoveDelegate(Delegate d) { listeners.Remove(d); }
-        public void RemoveAllListeners() { listeners.Clear(); }
-
         protected void InvokeAll(params object[] args)
         {
             foreach (var call in m_PersistentCalls.ToList()) call.Invoke(args);
-            foreach (var d in listeners.ToList()) d.DynamicInvoke(args);
         }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
         public void Invoke() { InvokeAll(); }
     }
 
     [Serializable]
     public abstract class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
         public void Invoke(T0 arg0) { InvokeAll(arg0); }
     }
 
     [Serializable]
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
         public void Invoke(T0 arg0, T1 arg1) { InvokeAll(arg0, arg1); }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveDelegate(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokeAll(arg0, arg1, arg2); }
     }
 }

@@ -15,9 +15,6 @@ namespace UnityEngine
     {
         Action<AsyncOperation> m_Completed;
         public bool isDone { get; private set; }
-        public float progress { get { return isDone ? 1 : 0; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed
         {
@@ -56,10 +53,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] m_Bytes;
-
-        public TextAsset() : this("") { }
-
-        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
 
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 
@@ -136,8 +129,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
         public static Object Load(string path, Type systemTypeInstance)
@@ -145,8 +136,6 @@ namespace UnityEngine
             var file = Candidates(path).FirstOrDefault(f => Fits(f, systemTypeInstance));
             return file == null ? null : LoadFile(file, systemTypeInstance);
         }
-
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 
@@ -156,8 +145,6 @@ namespace UnityEngine
             request.Schedule(() => request.m_Asset = Load(path, type));
             return request;
         }
-
-        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 
         public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 
@@ -171,7 +158,5 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation().Schedule(); }
-
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }

@@ -7,59 +7,45 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene : IEquatable<Scene>
     {
+        internal int handle;
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-        public bool isLoaded { get { return name != null; } }
-        public bool IsValid() { return name != null; }
 
-        public bool Equals(Scene other) { return name == other.name && buildIndex == other.buildIndex; }
+        public bool Equals(Scene other) { return name == other.name && handle == other.handle; }
         public override bool Equals(object o) { return o is Scene s && Equals(s); }
-        public override int GetHashCode() { return (name ?? "").GetHashCode() ^ buildIndex; }
+        public override int GetHashCode() { return (name ?? "").GetHashCode() ^ handle; }
         public static bool operator ==(Scene a, Scene b) { return a.Equals(b); }
         public static bool operator !=(Scene a, Scene b) { return !a.Equals(b); }
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {
         static int loads;
-        static Scene active = new Scene { name = "", buildIndex = 0 };
+        static Scene active = new Scene { name = "" };
 
-        internal static readonly Scene DontDestroyOnLoadScene = new Scene { name = "DontDestroyOnLoad", buildIndex = -1 };
+        internal static readonly Scene DontDestroyOnLoadScene = new Scene { name = "DontDestroyOnLoad", handle = -1 };
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
-
-        public static int sceneCount { get { return 1; } }
 
         public static Scene GetActiveScene() { return active; }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            return new AsyncOperation().Schedule(() => Load(sceneName, mode));
+            return new AsyncOperation().Schedule(() => LoadScene(sceneName));
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Load(sceneName, mode); }
-
-        static void Load(string sceneName, LoadSceneMode mode)
+        public static void LoadScene(string sceneName)
         {
-            var old = active;
-            if (mode == LoadSceneMode.Single)
-            {
-                Engine.UnloadScene();
-                sceneUnloaded?.Invoke(old);
-            }
-            active = new Scene { name = sceneName, buildIndex = ++loads };
-            activeSceneChanged?.Invoke(old, active);
-            sceneLoaded?.Invoke(active, mode);
+            Engine.UnloadScene();
+            active = new Scene { name = sceneName, handle = ++loads };
+            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
 
         /// <summary>Back to the empty first scene, with no one listening (Engine.Reset).</summary>
         internal static void Reset()
         {
-            active = new Scene { name = "", buildIndex = 0 };
+            active = new Scene { name = "" };
             sceneLoaded = null;
         }
     }
