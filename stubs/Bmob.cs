@@ -32,12 +32,10 @@ namespace cn.bmob.response
     public class CreateCallbackData
     {
         public string objectId { get; internal set; }
-        public string createdAt { get; internal set; }
     }
 
     public class UpdateCallbackData
     {
-        public string updatedAt { get; internal set; }
     }
 
     public class QueryCallbackData<T>
@@ -78,14 +76,10 @@ namespace cn.bmob.io
     {
         public virtual string table { get { return GetType().Name; } }
         public string objectId { get; set; }
-        public string createdAt { get; set; }
-        public string updatedAt { get; set; }
 
         public virtual void readFields(BmobInput input)
         {
             objectId = input.getString("objectId");
-            createdAt = input.getString("createdAt");
-            updatedAt = input.getString("updatedAt");
         }
 
         public virtual void write(BmobOutput output, bool all) { }
@@ -167,8 +161,6 @@ namespace cn.bmob.api
             });
         }
 
-        static string Now() { return DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"); }
-
         public void Create(string tableName, BmobTable data, cn.bmob.http.BmobCallback<CreateCallbackData> callback)
         {
             Answer(callback, () =>
@@ -177,14 +169,11 @@ namespace cn.bmob.api
                 data.write(output, true);
                 var row = output.row;
                 var id = Guid.NewGuid().ToString("N").Substring(0, 10);
-                var created = Now();
                 row["objectId"] = id;
-                row["createdAt"] = created;
-                row["updatedAt"] = created;
                 var rows = ReadTable(tableName);
                 rows.Add(row);
                 WriteTable(tableName, rows);
-                return new CreateCallbackData { objectId = id, createdAt = created };
+                return new CreateCallbackData { objectId = id };
             });
         }
 
@@ -202,10 +191,8 @@ namespace cn.bmob.api
                     output.row.Remove(p.Key);
                     row[p.Key] = p.Value;
                 }
-                var updated = Now();
-                row["updatedAt"] = updated;
                 WriteTable(tableName, rows);
-                return new UpdateCallbackData { updatedAt = updated };
+                return new UpdateCallbackData();
             });
         }
 

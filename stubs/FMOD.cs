@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace FMOD
 {
-    public enum RESULT { OK, ERR_EVENT_NOTFOUND, ERR_INVALID_HANDLE, ERR_FILE_NOTFOUND }
+    public enum RESULT { OK, ERR_EVENT_NOTFOUND, ERR_INVALID_HANDLE }
 }
 
 namespace FMOD.Studio
@@ -30,7 +30,6 @@ namespace FMOD.Studio
         public EventData ev;
         public float volume = 1;
         public float startedAt = -1;
-        public bool released;
     }
 
     public struct EventDescription
@@ -48,7 +47,7 @@ namespace FMOD.Studio
     {
         internal InstanceData data;
 
-        public bool isValid() { return data != null && !data.released; }
+        public bool isValid() { return data != null; }
 
         public RESULT start()
         {
@@ -83,12 +82,6 @@ namespace FMOD.Studio
             if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
             if (data.startedAt >= 0 && (data.ev.length < 0 || UnityEngine.Time.time - data.startedAt < data.ev.length))
                 state = PLAYBACK_STATE.PLAYING;
-            return RESULT.OK;
-        }
-
-        public RESULT release()
-        {
-            if (data != null) data.released = true;
             return RESULT.OK;
         }
     }
@@ -152,8 +145,6 @@ namespace FMODUnity
         }
 
         public static void UnloadBank(string bankName) { banks.Remove(bankName); }
-
-        public static bool HasBankLoaded(string bankName) { return banks.ContainsKey(bankName); }
 
         public static FMOD.Studio.EventInstance CreateInstance(string path)
         {
