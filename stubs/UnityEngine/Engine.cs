@@ -58,11 +58,11 @@ namespace UnityEngine
             }
         }
 
-        internal static void ComponentAdded(Component c, bool wake)
+        internal static void ComponentAdded(Component c)
         {
             if (!(c is MonoBehaviour mb)) return;
             RegisterBehaviour(mb);
-            if (wake && c.gameObject.activeInHierarchy) Wake(mb);
+            if (c.gameObject.activeInHierarchy) Wake(mb);
         }
 
         internal static void RegisterBehaviour(MonoBehaviour mb) { behaviours.Add(mb); }

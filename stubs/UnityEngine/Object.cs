@@ -58,7 +58,7 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.SetScene(SceneManager.DontDestroyOnLoadScene);
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, true); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false); }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 
@@ -123,10 +123,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        public Component AddComponent(Type type) { return AddComponent(type, true); }
-
-        /// <summary>Adds a component; without wake its Awake waits for Engine.Awaken (views filled in first).</summary>
-        internal Component AddComponent(Type type, bool wake)
+        public Component AddComponent(Type type)
         {
             if (type == typeof(Transform)) return m_Transform;
             if (type == typeof(RectTransform))
@@ -136,12 +133,12 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (r != null && GetComponent(r) == null) AddComponent(r, wake);
+                    if (r != null && GetComponent(r) == null) AddComponent(r);
             var c = (Component)Activator.CreateInstance(type, true);
             Cloner.FillDefaults(c);
             c.Attach(this);
             components.Add(c);
-            if (!isAsset) Engine.ComponentAdded(c, wake);
+            if (!isAsset) Engine.ComponentAdded(c);
             return c;
         }
 
