@@ -199,7 +199,7 @@ namespace UnityEngine
             foreach (var a in actions) a();
 
             Coroutines.Step(CoroutineRunner.Phase.Update);
-            foreach (var anim in snapshot.Count == 0 ? Enumerable.Empty<Animator>() : Object.FindObjectsOfType<Animator>()) anim.Tick();
+            foreach (var anim in Object.FindObjectsOfType<Animator>()) anim.Tick();
             foreach (var mb in snapshot)
                 if (mb.started && Live(mb)) Message(mb, "LateUpdate", null);
             var due = pendingDestroy.Where(p => p.Value <= Time.time).ToList();
