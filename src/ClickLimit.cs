@@ -1,7 +1,8 @@
 /*
  * Global input lock held while actions animate: each owner (a skill, a moving or dying unit, the
  * stage summoning, the dialogue) takes the lock and gives it back, and clicks are allowed only
- * while no owner holds it. An owner holds it once however often it locks.
+ * while no owner holds it. An owner holds it once however often it locks. An owner destroyed while
+ * holding it (a unit dying in its own move, whose routines stop with it) holds it no more.
  */
 using System.Collections.Generic;
 
@@ -9,7 +10,14 @@ public static class ClickLimit
 {
     static readonly HashSet<object> owners = new HashSet<object>();
 
-    public static bool AlowClick => owners.Count == 0;
+    public static bool AlowClick
+    {
+        get
+        {
+            owners.RemoveWhere(o => o is UnityEngine.Object u && u == null);
+            return owners.Count == 0;
+        }
+    }
 
     /// <summary>
     /// The callers pass level 1 for animations (move, death, summon, departure) and 0 for a skill

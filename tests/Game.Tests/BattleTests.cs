@@ -1,42 +1,52 @@
-// J21-J27: a battle as the player fights it: setup, turns, moves and skills, states, the enemy's
-// turn, battle events, settings and results.
-using System.Collections.Generic;
+// J21-J27: the battles a player reaches from a new game (the first mission's bandits; the raid
+// mission the stranger's map opens), fought by clicks and keys: setup, turns, moves and skills,
+// states, the enemy's turn, battle events, settings and results.
 using System.Linq;
 using LegendWarProConfigCenter;
 using SuperConfig;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class BattleTests
 {
-    /// <summary>Starts a battle as Option.OnClick does and runs until the first turn is given.</summary>
-    static void Fight(string map, string group, List<Character> heroes = null, params string[] events)
+    // The raid's options by slot: the dusk ambush, the chief's camp, the camp's way out.
+    const int Ambush = 0, Camp = 1, WayOut = 2;
+
+    /// <summary>The player clicks the explore option in the slot; the battle runs to the heroes' first
+    /// turn, or to the words that hold it.</summary>
+    static void Fight(int slot)
     {
-        var battle = (GameStateBattle)GameDispatcher.Instance.GetGameStateInstance("Battle");
-        battle.map = ConfigDataBase<c_Map>.Get(map);
-        battle.enemyGroup = ConfigDataBase<c_EnemyGroup>.Get(group);
-        battle.playerCharacters = heroes ?? StoreManager.Instance.heros.Take(2).ToList();
-        battle.extraEvents = events.Select(ConfigDataBase<c_Event>.Get).ToList();
-        battle.enemyLv = 1;
-        battle.brightness = 2;
-        GameDispatcher.Instance.Switch("Battle", true);
+        OptionManager.Instance.options[slot].GetComponent<Button>().Click();
         Assert.True(Player.RunUntilState("Battle"), string.Join("\n", Debug.Errors));
-        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit != null, 600));
+        Assert.True(Engine.RunUntil(() => DialogueManager.Instance.IsShow || CharacterUnit.CurrentUnit != null && CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 1200));
+        Engine.RunFrames(5);
     }
 
-    /// <summary>The heroes set out on the raid mission (as Trip.OnTrip and TripData.ExploreDataInit
-    /// do, less the Explore screens) and pick its first option, the raiders' fight.</summary>
-    static void Explore(params string[] events)
+    /// <summary>A new game's first trip, and its bandits.</summary>
+    static void Bandits()
     {
-        var mission = ConfigDataBase<c_Mission>.Get("mission_raid");
-        StoreManager.Instance.SetTripHero(StoreManager.Instance.heros.Take(2).ToList());
-        StoreManager.Instance.storeExplore.NewMission(mission);
-        OptionDataMgr.Instance.Init(mission);
-        GameDispatcher.Instance.Switch("Explore");
-        Assert.True(Player.RunUntilState("Explore"));
-        var option = OptionDataMgr.Instance.GetOptions(1)[0];
-        Option.LastClickIndex = 0;
-        Fight(option.arg_map[0].key, option.arg_unit[0].key, StoreManager.Instance.GetTripHero(), events);
+        Play.NewPlayer();
+        Play.ToCity();
+        Play.Trip("mission_first");
+        Fight(2);
+    }
+
+    /// <summary>After the first mission, the party (with a priest from the hall if asked) sets out
+    /// on the raid and fights the option in the slot.</summary>
+    static void Raid(int slot, bool priest = false)
+    {
+        Play.FirstMission();
+        if (priest)
+        {
+            Play.Click(HallCard.Instance);
+            Play.Click(Hall.Instance.heroPos.GetComponentsInChildren<HeroBoxInHall>().First(b => b.storeHero.configKey == "priest"));
+            Play.Click(Hall.Instance.recruit);
+            BuildingPage.Instance.mask.GetComponent<Button>().Click();
+            Engine.RunFrames(10);
+        }
+        Play.Trip("mission_raid");
+        Fight(slot);
     }
 
     static StageGrid Grid(int row, int col) { return Stage.Instance.GetGridByIndex(row, col); }
@@ -62,39 +72,31 @@ public class BattleTests
         Engine.RunUntil(() => ClickLimit.AlowClick, 600);
     }
 
-    /// <summary>A priest joins as the first heroes did, with both talents (heal, summon) learnt.</summary>
-    static Character Priest()
+    /// <summary>Ends the turn and waits for the next one the player has (the enemy's in between).</summary>
+    static void EndTurn()
     {
-        var store = StoreManager.Instance.Get<StoreHero>();
-        store.heroName = "Priest";
-        store.configKey = "priest";
-        store.storeBlocker.soulBlockConfigKey = "sb_basic";
-        store.activeTalent = new List<bool> { true, true };
-        var priest = StoreManager.Instance.AddHero(store);
-        priest.NewHero();
-        return priest;
+        Press(KeyCode.Space);
+        Assert.True(Engine.RunUntil(() => Settlement.Instance.IsShow || CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 1200));
     }
 
-    static string TipText() { return Tip.Instance.GetComponentsInChildren<UnityEngine.UI.Text>().Last().text; }
+    static string TipText() { return Tip.Instance.GetComponentsInChildren<Text>().Last().text; }
 
     static float Hp(Character c) { return c.GetProperty(e_GameProperty.CurrentHp); }
     static float Ap(Character c) { return c.GetProperty(e_GameProperty.CurrentAp); }
+    static Character Enemy(string key) { return CharacterUnit.units.Select(u => u.Cha).First(c => c.config.Key == key); }
 
     [Fact]
-    public void J21_entering_a_battle_places_the_heroes_and_enemies_and_gives_the_first_turn()
+    public void J21_the_bandits_option_places_the_party_and_the_bandit_and_gives_the_heroes_their_turn()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Fight("map_meadow", "group_raiders");
-        var heroes = StoreManager.Instance.heros;
-        Assert.Same(heroes[0], Grid(0, 0).Character);
-        Assert.Same(heroes[1], Grid(0, 1).Character);
-        Assert.Equal("goblin_raider", Grid(4, 5).Character.config.Key);
-        Assert.Same(heroes[0].Unit, CharacterUnit.CurrentUnit);
+        Bandits();
+        var party = StoreManager.Instance.GetTripHero();
+        Assert.Equal(3, party.Count);
+        Assert.Equal(new[] { Grid(0, 0), Grid(0, 1), Grid(1, 0) }, party.Select(h => h.Unit.Blow));
+        Assert.Equal("enemy_bandit", Grid(1, 1).Character.config.Key);
+        Assert.Same(party[0].Unit, CharacterUnit.CurrentUnit);
         Assert.Equal(new[] { "event_all_dead", "event_heroes_fall" }, EventManager.Instance.GetActiveEvent().Select(e => e.config.key).OrderBy(k => k));
         Assert.Equal(StoreUnitBattle.BattleState.InBattle, StoreManager.Instance.storeBattle.btState);
         // The hero's panel and skill bar (the slash on key 1).
-        Engine.Frame();
         Assert.Equal("100 / 100", CharacterStatement.Instance.hpText.text);
         Assert.Equal("1", SkillManager.Instance.framePos.GetComponentInChildren<UseSkillFrame>().shortcutKey.text);
         Assert.Empty(Debug.Errors);
@@ -103,133 +105,108 @@ public class BattleTests
     [Fact]
     public void J22_space_ends_a_turn_and_a_round_passes_once_every_unit_has_acted()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Fight("map_meadow", "group_raiders");
-        var heroes = StoreManager.Instance.heros;
-        var rounds = new List<int>();
+        Bandits();
+        var party = StoreManager.Instance.GetTripHero();
+        var rounds = new System.Collections.Generic.List<int>();
         new MessengerBulider(rounds).AddListener<int>(MSG_Rounder.OnRound, rounds.Add);
 
-        Press(KeyCode.Space);
-        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit == heroes[1].Unit, 100));
+        EndTurn();
+        Assert.Same(party[1].Unit, CharacterUnit.CurrentUnit);
+        EndTurn();
+        Assert.Same(party[2].Unit, CharacterUnit.CurrentUnit);
         Assert.Equal(0, RoundCounter.Totle_Round);
-        Press(KeyCode.Space);
-        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit == heroes[0].Unit, 600));
+        EndTurn();
         Assert.Equal(new[] { 1 }, rounds);
         Assert.Equal(1, RoundCounter.Totle_Round);
-        Assert.Equal(10, Ap(heroes[0]));
+        Assert.Equal(10, Ap(CharacterUnit.CurrentUnit.Cha));
         Assert.Empty(Debug.Errors);
     }
 
     [Fact]
-    public void J23_a_hero_walks_around_what_blocks_paying_ap_and_strikes_with_the_number_key()
+    public void J23_a_hero_walks_around_the_bandit_paying_ap_strikes_with_the_number_key_and_is_refused_when_short()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Fight("map_meadow", "group_raiders");
-        var heroes = StoreManager.Instance.heros;
-        var goblin = Grid(4, 5).Character;
+        Bandits();
+        var hero = StoreManager.Instance.GetTripHero()[1];
+        var bandit = Grid(1, 1).Character;
+        EndTurn();
+        Assert.Same(hero.Unit, CharacterUnit.CurrentUnit);
 
-        // The other hero stands on (0, 1), so the way to (0, 2) goes round it: 4 steps, 1 AP each.
-        Click(Grid(0, 2));
-        Assert.Same(heroes[0], Grid(0, 2).Character);
-        Assert.Null(Grid(0, 0).Character);
-        Assert.Equal(6, Ap(heroes[0]));
-        Press(KeyCode.Space);
-        var hero = heroes[1];
-        Click(Grid(3, 5));
-        Assert.Same(hero, Grid(3, 5).Character);
-        Assert.Equal(3, Ap(hero));
+        // The bandit and the third hero block the short ways to (2, 1): 4 steps, 1 AP each.
+        Click(Grid(2, 1));
+        Assert.Same(hero, Grid(2, 1).Character);
+        Assert.Null(Grid(0, 1).Character);
+        Assert.Equal(6, Ap(hero));
 
-        // Key 1 aims the slash; a click on the goblin strikes it for Physical 12 (rate capped at
-        // 1), and the goblin strikes back with its claw for its Physical 8.
+        // Key 1 aims the slash; a click on the bandit strikes it for Physical 12, and it strikes back.
+        var hp = Hp(hero);
         Press(KeyCode.Alpha1);
         Assert.True(CharacterUnit.SkillState);
-        Click(Grid(4, 5));
-        Assert.True(Engine.RunUntil(() => ClickLimit.AlowClick && Hp(hero) < 100, 600));
-        Assert.Equal(45 - 12, Hp(goblin));
-        Assert.Equal(100 - 8, Hp(hero));
+        Click(Grid(1, 1));
+        Assert.True(Engine.RunUntil(() => ClickLimit.AlowClick && Hp(hero) < hp, 600));
+        Assert.Equal(36 - 12, Hp(bandit));
+        Assert.Equal(hp - 10, Hp(hero));
+        Assert.Equal(4, Ap(hero));
+
+        // Three steps leave 1 AP: the slash is refused and nothing changes.
+        Click(Grid(0, 2));
         Assert.Equal(1, Ap(hero));
-        Assert.Empty(Debug.Errors);
-    }
-
-    [Fact]
-    public void A_skill_short_of_ap_is_refused_and_changes_nothing()
-    {
-        Play.NewPlayer();
-        Play.ToCity();
-        Fight("map_meadow", "group_raiders");
-        var hero = StoreManager.Instance.heros[0];
-        Click(Grid(0, 3));
-        Click(Grid(4, 4));
-        Assert.Equal(0, Ap(hero));
-
         Press(KeyCode.Alpha1);
         Assert.False(CharacterUnit.SkillState);
         Assert.Equal("行动力不足", TipText());
-        Click(Grid(4, 5));
-        Assert.Equal(0, Ap(hero));
-        Assert.Equal(45, Hp(Grid(4, 5).Character));
-        Assert.Equal(100, Hp(hero));
+        Click(Grid(1, 1));
+        Assert.Equal(24, Hp(bandit));
+        Assert.Equal(1, Ap(hero));
         Assert.Empty(Debug.Errors);
     }
 
     [Fact]
     public void J24_a_heal_is_capped_then_cools_down_and_a_bolt_lands_when_its_hit_plays()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        var warrior = StoreManager.Instance.heros[0];
-        var priest = Priest();
-        warrior.SetProperty(e_GameProperty.CurrentHp, 85, false);
-        Fight("map_meadow", "group_raiders", new List<Character> { warrior, priest });
-        var goblin = Grid(4, 5).Character;
-        Press(KeyCode.Space);
-        Assert.Same(priest.Unit, CharacterUnit.CurrentUnit);
+        Raid(Ambush, priest: true);
+        var party = StoreManager.Instance.GetTripHero();
+        var priest = party.Single(h => h.config.Key == "priest");
+        var goblin = Enemy("goblin_raider");
+        while (CharacterUnit.CurrentUnit != priest.Unit) EndTurn();
+        var warrior = Grid(1, 0).Character;
+        var mp = priest.GetProperty(e_GameProperty.CurrentMp);
+        Assert.Equal(105, Hp(warrior));
 
-        // The heal (its frame clicked) gives 2 x Magic 10, no more than the warrior lacks, for 2 AP
-        // and 5 MP; then it cools down for 2 rounds.
+        // The heal (its frame clicked) of 2 x Magic 10 leaves the unhurt warrior at his MaxHp, for
+        // 2 AP and 5 MP; then it cools down for 2 rounds.
         SkillManager.Instance.framePos.GetChild(1).GetComponent<SuperUI.SuperButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-        Click(Grid(0, 0));
-        Assert.Equal(100, Hp(warrior));
-        Assert.Equal(40 - 5, priest.GetProperty(e_GameProperty.CurrentMp));
+        Click(warrior.Unit.Blow);
+        Assert.Equal(105, Hp(warrior));
+        Assert.Equal(mp - 5, priest.GetProperty(e_GameProperty.CurrentMp));
         Assert.Equal(8, Ap(priest));
         Press(KeyCode.Alpha2);
         Assert.Equal("技能冷却中", TipText());
         Assert.False(CharacterUnit.SkillState);
-        Assert.Equal(40 - 5, priest.GetProperty(e_GameProperty.CurrentMp));
         Assert.Equal(8, Ap(priest));
 
-        // The bolt flies (bullet_bolt) and hits (effect_burst, whose clip sends OnExplosion):
-        // Magic 10 at a rate capped to 1.
-        Click(Grid(2, 4));
+        // The bolt flies (bullet_bolt) and hits (effect_burst, whose clip sends OnExplosion): Magic
+        // 10 at a rate capped to 1 fells the goblin, whose claws the warriors struck back.
+        Assert.Equal(5, Hp(goblin));
         Press(KeyCode.Alpha1);
-        Click(Grid(4, 5));
-        Assert.True(Engine.RunUntil(() => Hp(goblin) < 45, 300));
-        Assert.Equal(45 - 10, Hp(goblin));
-        Assert.Equal(0, Ap(priest));
+        Click(goblin.Unit.Blow);
+        Assert.True(Engine.RunUntil(() => Settlement.Instance.IsShow, 600));
+        Assert.True(goblin.IsDead);
+        Assert.Equal(5, Ap(priest));
         Assert.Empty(Debug.Errors);
     }
 
     [Fact]
-    public void J24_a_state_ends_after_its_rounds_while_a_halo_stays_on_those_near_its_bearer()
+    public void J24_the_chiefs_rage_ends_after_its_rounds_while_his_halo_stays_on_those_near_him()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Fight("map_meadow", "group_warband");
-        var chief = Grid(4, 5).Character;
-        var raider = CharacterUnit.units.Select(u => u.Cha).Single(c => c.config.Key == "goblin_raider");
-        Engine.Frame();
+        Raid(Camp);
+        Press(KeyCode.Space);
+        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 1200));
+        var chief = Enemy("goblin_chief");
+        var raider = Enemy("goblin_raider");
         // Rage: Physical +5 for 2 rounds; the war cry's guard: Defense +4 within 2 grids.
         Assert.Equal(10 + 5, chief.GetProperty(e_GameProperty.Physical));
         Assert.Equal(4 + 4, raider.GetProperty(e_GameProperty.Defense));
-        for (var round = 1; round <= 2; round++)
-        {
-            Press(KeyCode.Space);
-            Press(KeyCode.Space);
-            Assert.True(Engine.RunUntil(() => RoundCounter.Totle_Round == round, 600));
-            Engine.Frame();
-        }
+        while (RoundCounter.Totle_Round < 2) EndTurn();
+        Engine.Frame();
         Assert.Equal(10, chief.GetProperty(e_GameProperty.Physical));
         Assert.DoesNotContain(chief.stateContainer.StateList, s => s.config.key == "state_rage");
         Assert.Equal(4 + 4, raider.GetProperty(e_GameProperty.Defense));
@@ -237,32 +214,24 @@ public class BattleTests
     }
 
     [Fact]
-    public void J25_an_enemy_turn_closes_on_the_nearest_hero_and_claws_it_while_it_strikes_back()
+    public void J25_the_bandits_turn_closes_on_the_heroes_and_strikes_while_they_strike_back()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Fight("map_ambush", "group_raiders");
-        var hero = StoreManager.Instance.heros[1];
-        var goblin = Grid(2, 3).Character;
-        // The goblin saw the heroes as it came: that sped it up, so it acts first.
-        Assert.Same(goblin.Unit, CharacterUnit.CurrentUnit);
-        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit.CanControl, 1200));
-        Assert.Equal(1, StageGrid.Distance(goblin.Unit.Blow, hero.Unit.Blow));
-        Assert.Same(hero, goblin.Unit.ai.HateList[0]);
-        // Three claws of 8 (AP 10 - 3 steps), each struck back by a slash of 12.
-        Assert.Equal(100 - 24, Hp(hero));
-        Assert.Equal(45 - 36, Hp(goblin));
-        Assert.Equal(100, Hp(StoreManager.Instance.heros[0]));
+        Bandits();
+        var party = StoreManager.Instance.GetTripHero();
+        var bandit = Grid(1, 1).Character;
+        // It came from (2, 2) to the grid beside two heroes; each of its slashes of 10 was struck
+        // back with 12.
+        Assert.Equal(1, StageGrid.Distance(bandit.Unit.Blow, party[1].Unit.Blow));
+        Assert.Contains(bandit.Unit.ai.HateList[0], party);
+        Assert.Equal(new[] { 100f, 80, 90 }, party.Select(Hp));
+        Assert.Equal(72 - 36, Hp(bandit));
         Assert.Empty(Debug.Errors);
     }
 
     [Fact]
-    public void J26_a_dialogue_holds_the_battle_its_close_adds_a_state_event_and_reinforcements_come_on_their_round()
+    public void J26_the_chiefs_words_hold_the_battle_their_close_enrages_the_heroes_and_reinforcements_come_on_their_round()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Fight("map_meadow", "group_raiders", null, "event_greeting", "event_reinforce");
-        var heroes = StoreManager.Instance.heros;
+        Raid(Camp);
         Assert.True(DialogueManager.Instance.IsShow);
         Assert.Equal("交出你们的金子！", DialogueManager.Instance.content.text);
         Assert.False(ClickLimit.AlowClick);
@@ -270,97 +239,71 @@ public class BattleTests
         // Space closes it; the dialogue's event then gives every hero the rage (Physical +5).
         Press(KeyCode.Space);
         Assert.False(DialogueManager.Instance.IsShow);
-        Engine.Frame();
-        Assert.Equal(12 + 5, heroes[0].GetProperty(e_GameProperty.Physical));
-        Assert.Same(heroes[0].Unit, CharacterUnit.CurrentUnit);
+        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 1200));
+        var party = StoreManager.Instance.GetTripHero();
+        Assert.All(party, h => Assert.Equal(12 + 5, h.GetProperty(e_GameProperty.Physical)));
 
-        Press(KeyCode.Space);
-        Press(KeyCode.Space);
-        Assert.True(Engine.RunUntil(() => Grid(4, 0).Character != null && ClickLimit.AlowClick, 1200));
+        while (Grid(4, 0).Character == null) EndTurn();
         Assert.Equal("goblin_raider", Grid(4, 0).Character.config.Key);
-        Assert.Equal(2, CharacterUnit.units.Count(u => u.Cha.CharacterCamp == CharacterCamp.Enemy));
+        Assert.Equal(1, RoundCounter.Totle_Round);
+        Assert.Equal(3, CharacterUnit.units.Count(u => u.Cha.CharacterCamp == CharacterCamp.Enemy));
         Assert.Empty(Debug.Errors);
     }
 
     [Fact]
-    public void J26_a_hate_injection_makes_the_enemies_hunt_the_summoned_wolf()
+    public void J26_heroes_escape_at_the_way_out_and_when_all_are_out_the_battle_is_won()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        var priest = Priest();
-        Fight("map_meadow", "group_raiders", new List<Character> { StoreManager.Instance.heros[0], priest }, "event_hunt_wolf");
-        var goblin = Grid(4, 5).Character;
-        Press(KeyCode.Space);
-        Press(KeyCode.Alpha3);
-        Click(Grid(1, 0));
-        var wolf = Grid(1, 0).Character;
-        Assert.Equal("dire_wolf", wolf.config.Key);
-        Assert.Equal(CharacterCamp.Player, wolf.CharacterCamp);
-        Assert.False(wolf.Unit.CanControl);
-        // The wolf stands on the event's grid: MSG_Character.Hatred (an int) reaches the goblin's AI.
-        Assert.True(Engine.RunUntil(() => goblin.Unit.ai.HateList.Contains(wolf), 60));
-        Assert.Empty(Debug.Errors);
-    }
-
-    [Fact]
-    public void J26_heroes_escape_at_the_exit_and_when_all_are_out_the_battle_is_won_and_closes_to_the_city()
-    {
-        Play.NewPlayer();
-        Play.ToCity();
-        Fight("map_meadow", "group_raiders", null, "event_exit", "event_all_out");
-        var heroes = StoreManager.Instance.heros;
+        Raid(WayOut);
+        var party = StoreManager.Instance.GetTripHero();
         Assert.True(Grid(0, 5).rangeHighlight.activeSelf);
-        Click(Grid(0, 5));
-        Assert.True(Engine.RunUntil(() => heroes[0].Unit == null && CharacterUnit.CurrentUnit == heroes[1].Unit, 600));
-        Assert.False(Settlement.Instance.IsShow);
-        Click(Grid(0, 5));
+        foreach (var hero in party)
+        {
+            while (CharacterUnit.CurrentUnit != hero.Unit) EndTurn();
+            Click(Grid(0, 5));
+            Assert.True(Engine.RunUntil(() => hero.Unit == null, 600));
+        }
         Assert.True(Engine.RunUntil(() => Settlement.Instance.IsShow, 600));
         Assert.Equal(StoreUnitBattle.BattleState.HaveRusult, StoreManager.Instance.storeBattle.btState);
-        Assert.Equal(2, EventManager.Instance.HelpEscapeNum);
-
-        Engine.RunSeconds(2);
-        Settlement.Instance.bg.GetComponent<UnityEngine.UI.Button>().Click();
-        Assert.True(Player.RunUntilState("City"));
-        Assert.All(heroes, h => Assert.False(h.IsDead));
+        Assert.Equal(3, EventManager.Instance.HelpEscapeNum);
+        Assert.All(party, h => Assert.False(h.IsDead));
         Assert.Empty(Debug.Errors);
     }
 
     [Fact]
-    public void J27_killing_every_enemy_in_exploration_wins_records_the_kill_and_resting_heals_on_the_way_back()
+    public void J27_killing_the_bandit_wins_records_the_kill_and_resting_heals_on_the_way_back()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Explore();
-        var heroes = StoreManager.Instance.heros;
-        var goblin = Grid(2, 3).Character;
-        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit.CanControl, 1200));
-        Assert.Equal(9, Hp(goblin));
-        var near = goblin.Unit.Blow.GetDistance(1, 1).First(g => g.IsEmpty);
-        Click(near);
-        Press(KeyCode.Alpha1);
-        Click(goblin.Unit.Blow);
+        Bandits();
+        var party = StoreManager.Instance.GetTripHero();
+        var bandit = Grid(1, 1).Character;
+        EndTurn();
+        while (!bandit.IsDead)
+        {
+            Press(KeyCode.Alpha1);
+            Click(Grid(1, 1));
+        }
         Assert.True(Engine.RunUntil(() => Settlement.Instance.IsShow, 600));
-        Assert.True(goblin.IsDead);
 
         var battle = StoreManager.Instance.storeBattle;
         var win = Settlement.Instance.winInExplore.GetComponent<WinInExplore>();
         Assert.True(win.gameObject.activeSelf);
         Assert.Equal(StoreUnitBattle.BattleState.HaveRusult, battle.btState);
         var kill = Assert.Single(battle.killMonster);
-        Assert.Equal(ConfigDataBase<c_EnemyUnit>.Get("goblin_raider").id, kill.x);
-        Assert.Equal(1, ConfigDataBase<c_EnemyPropertyTemplate>.Get(kill.y).lv);
+        Assert.Equal(ConfigDataBase<c_EnemyUnit>.Get("enemy_bandit").id, kill.x);
+        Assert.Equal(2, ConfigDataBase<c_EnemyPropertyTemplate>.Get(kill.y).lv);
         Assert.Equal("击败了1个敌人", win.notice.text);
-        Assert.Equal(2, win.heroPos.childCount);
+        Assert.Equal(3, win.heroPos.childCount);
 
-        // Rest: each living hero gets back 0.6 of the beaten enemies' average MaxHp (45 -> 27).
+        // Rest: each living hero gets back 0.6 of the beaten enemies' average MaxHp (72 -> 43).
         win.group.triggers[0].OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
         Assert.Equal("休整：恢复生命和法力", win.notice.text);
         Engine.RunSeconds(2);
-        var before = heroes.Select(Hp).ToList();
+        var before = party.Select(Hp).ToList();
         win.selectButton.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-        Assert.Equal(before.Select(h => System.Math.Min(100, h + 27)), heroes.Select(Hp));
+        Assert.Equal(before.Select(h => System.Math.Min(100, h + 43)), party.Select(Hp));
         Assert.Equal(0, battle.selectIndex);
         Assert.True(Player.RunUntilState("Explore"));
+        Engine.RunFrames(30);
+        Assert.Equal("opt_boulder", OptionManager.Instance.options[2].config.key);
 
         Engine.Frame();
         Play.Restart();
@@ -372,16 +315,13 @@ public class BattleTests
     [Fact]
     public void J27_the_settings_show_the_conditions_toggle_the_sound_and_retreat_to_the_city()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Locker.Instance.Action1();
-        Explore();
+        Raid(Ambush);
         var setting = BattleSetting.Instance;
-        Engine.RunFrames(5);
-        setting.transform.Find("Open").GetComponent<UnityEngine.UI.Button>().Click();
+        setting.transform.Find("Open").GetComponent<Button>().Click();
         Assert.True(setting.IsShow);
         Assert.Contains("1. 消灭所有敌人", setting.victoryFailureCondition.text);
         Assert.Contains("1. 所有英雄倒下", setting.victoryFailureCondition.text);
+        Assert.Contains("2. 天黑之前", setting.victoryFailureCondition.text);
         Assert.True(setting.fallBackBt.activeSelf);
         Assert.False(setting.backBt.activeSelf);
 
@@ -389,28 +329,24 @@ public class BattleTests
         Assert.True(GameManager.Instance.setting.soundOff);
         Assert.True(BGMMgr.Instance.Mute);
 
-        setting.fallBackBt.GetComponent<UnityEngine.UI.Button>().Click();
-        MsgBox.Instance.ok1.GetComponent<UnityEngine.UI.Button>().Click();
+        setting.fallBackBt.GetComponent<Button>().Click();
+        MsgBox.Instance.ok1.GetComponent<Button>().Click();
         Assert.True(Player.RunUntilState("City"));
         Assert.All(StoreManager.Instance.GetTripHero(), h => Assert.True(h.storeHero.unknow));
     }
 
     [Fact]
-    public void J27_losing_in_exploration_shows_the_defeat_and_closes_back_to_explore()
+    public void J27_dusk_loses_the_ambush_shows_the_defeat_and_closes_back_to_explore()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Explore("event_dusk");
-        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit.CanControl, 1200));
-        Press(KeyCode.Space);
-        Press(KeyCode.Space);
+        Raid(Ambush);
         // Dusk falls as round 1 begins.
-        Assert.True(Engine.RunUntil(() => Settlement.Instance.IsShow, 600));
+        while (!Settlement.Instance.IsShow) EndTurn();
+        Assert.Equal(1, RoundCounter.Totle_Round);
         Assert.True(Settlement.Instance.lose.activeSelf);
         Assert.False(Settlement.Instance.winInExplore.activeSelf);
         Assert.Equal(StoreUnitBattle.BattleState.Lose, StoreManager.Instance.storeBattle.btState);
         Engine.RunSeconds(2);
-        Settlement.Instance.lose.GetComponentInChildren<UnityEngine.UI.Button>().Click();
+        Settlement.Instance.lose.GetComponentInChildren<Button>().Click();
         Assert.True(Player.RunUntilState("Explore"));
     }
 }

@@ -265,7 +265,7 @@ public class ExploreTests
 
         Assert.True(Locker.Instance.IsLock("hall"));
         Click(Shown()[0]);
-        Assert.Equal(new[] { "mission_wild" }, explore.unlockMission);
+        Assert.Equal(new[] { "mission_wild", "mission_raid" }, explore.unlockMission);
         Assert.False(Locker.Instance.IsLock("hall"));
         Assert.Equal(-1, explore.GetLife("opt_fight"));
 
@@ -281,7 +281,7 @@ public class ExploreTests
         Assert.All(party, c => Assert.False(c.storeHero.unknow));
         Assert.All(party, c => Assert.Equal(1, c.storeHero.exploreBackPassDate));
         var shown = Object.FindObjectOfType<TransmitterDoor>().infPos.GetComponentsInChildren<TransDoorInf>();
-        Assert.Equal("3天后重置", shown.Single().day.text);
+        Assert.Equal(new[] { "3天后重置", "3天后重置" }, shown.Select(i => i.day.text));
         AssertClean();
     }
 

@@ -58,12 +58,12 @@ public class MiscTests
         Settle();
     }
 
+    /// <summary>A new game through its first mission (the next-day button and retreat open), once
+    /// the attack bar has settled.</summary>
     static void ToCityUnlocked()
     {
-        ToCity();
-        Locker.Instance.Set("dailyButton", false);
-        Locker.Instance.Set("fallBack", false);
-        Engine.Frame();
+        Play.FirstMission();
+        Settle();
     }
 
     static void NextDay()
@@ -79,11 +79,37 @@ public class MiscTests
         while (Daily.storeUnitDaily.today < day) NextDay();
     }
 
-    /// <summary>A new game played to the first attack's day (day 20).</summary>
-    static void ToAttackDay()
+    /// <summary>A new game played to the first attack's day (day 20), a priest recruited on the
+    /// way if asked.</summary>
+    static void ToAttackDay(bool priest = false)
     {
         ToCityUnlocked();
+        if (priest)
+        {
+            Click(HallCard.Instance);
+            Click(Hall.Instance.heroPos.GetComponentsInChildren<HeroBoxInHall>().First(b => b.storeHero.configKey == "priest"));
+            Click(Hall.Instance.recruit);
+            BuildingPage.Instance.mask.GetComponent<Button>().Click();
+        }
         ToDay(20);
+    }
+
+    /// <summary>The sortie of the hero of that class, the battle played by ending each turn until it
+    /// is settled.</summary>
+    static void Defend(string heroClass)
+    {
+        var page = EnemyAttackPage.Instance;
+        Click(page.heroPos.GetComponentsInChildren<HeroBoxLeft>().First(b => b.cha.config.Key == heroClass));
+        Click(page.bt_fight);
+        Assert.True(Player.RunUntilState("Battle"));
+        while (!Settlement.Instance.IsShow)
+        {
+            Assert.True(Engine.RunUntil(() => Settlement.Instance.IsShow || CharacterUnit.CurrentUnit != null && CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 2400));
+            Engine.RunFrames(30);
+            Input.PressKey(KeyCode.Space);
+            Engine.Frame();
+        }
+        Engine.RunSeconds(2);
     }
 
     static void WaitCity()
@@ -185,12 +211,14 @@ public class MiscTests
     }
 
     [Fact]
-    public void Winning_the_attack_drops_its_rewards_and_the_countdown_waits_for_the_next_attack()
+    public void A_warrior_holds_off_the_attack_its_win_drops_the_rewards_and_the_countdown_waits_for_the_next()
     {
         ToAttackDay();
-        var win = Object.Instantiate(Resources.Load<GameObject>("Screens/Battle/WinInAttack")).GetComponent<WinInAttack>();
-        win.Init(c_DaliyBattle.Get("attack_1"));
-        var grids = win.grids.GetComponentsInChildren<BagGird>();
+        Defend("warrior");
+        var settlement = Settlement.Instance;
+        Assert.True(settlement.winInAttack.activeSelf);
+        Assert.False(settlement.gameOver.activeSelf);
+        var grids = settlement.winInAttack.GetComponent<WinInAttack>().grids.GetComponentsInChildren<BagGird>();
         Assert.Equal(2, grids.Length);
         Assert.All(grids, g => Assert.True(g.Locked && g.Item.data.config.key == "war_trophy"));
         Assert.Equal(2, BagManager.Instance.GetBag("battle").ItemCount);
@@ -200,8 +228,9 @@ public class MiscTests
         Assert.Empty(SavedDays());
 
         // Back in the City: the next attack (day 40) is further than the bar shows.
-        GameDispatcher.Instance.Switch("City");
-        WaitCity();
+        settlement.winInAttack.GetComponentInChildren<Button>().Click();
+        Assert.True(Player.RunUntilState("City"));
+        Engine.RunFrames(5);
         Settle();
         Assert.False(EnemyAttackProgress.Instance.contain.activeSelf);
         Assert.False(EnemyAttackPage.Instance.container.activeSelf);
@@ -210,10 +239,13 @@ public class MiscTests
     }
 
     [Fact]
-    public void Game_over_offers_the_saved_days_before_the_last_and_one_takes_the_game_back_before_the_attack()
+    public void A_priest_falls_to_the_attack_and_game_over_takes_the_game_back_to_a_saved_day()
     {
-        ToAttackDay();
-        var over = Object.Instantiate(Resources.Load<GameObject>("Screens/Battle/GameOver")).GetComponent<GameOver>();
+        ToAttackDay(priest: true);
+        Defend("priest");
+        var over = Settlement.Instance.gameOver.GetComponent<GameOver>();
+        Assert.True(over.gameObject.activeSelf);
+        Assert.Equal(StoreUnitBattle.BattleState.Lose, StoreManager.Instance.storeBattle.btState);
         var days = Texts(over.opPos);
         Assert.Equal(9, days.Count);
         Assert.Equal("第11天（9天前）", days[0]);
@@ -236,39 +268,35 @@ public class MiscTests
     {
         ToCityUnlocked();
         var setting = Setting.Instance;
-        Click(setting, "Open");
-        Assert.False(setting.backtracking.gameObject.activeSelf);
-        Click(setting, "Board/Close");
-
-        Locker.Instance.Set("backtracking", false);
         NextDay();
-        var hero = StoreManager.Instance.heros[0].storeHero;
-        var name = hero.heroName;
-        hero.heroName = "Later";
-        hero.Change = true;
+        Click(HallCard.Instance);
+        Click(Hall.Instance.heroPos.GetComponentInChildren<HeroBoxInHall>());
+        Click(Hall.Instance.recruit);
+        BuildingPage.Instance.mask.GetComponent<Button>().Click();
+        Assert.Equal(4, StoreManager.Instance.heros.Count);
         NextDay();
-        Assert.Equal(new[] { 1, 2, 3 }, SavedDays());
+        Assert.Equal(new[] { 1, 2, 3, 4 }, SavedDays());
 
         Click(setting, "Open");
         Click(setting.backtracking);
         var ui = BacktrackingUi.Instance;
         Assert.True(ui.container.activeSelf);
-        Assert.Equal(new[] { "第1天（2天前）", "第2天（1天前）" }, Texts(ui.opPos));
+        Assert.Equal(new[] { "第1天（3天前）", "第2天（2天前）", "第3天（1天前）" }, Texts(ui.opPos));
 
-        Click(ui.opPos.GetChild(1));
+        Click(ui.opPos.GetChild(2));
         Answer(false);
-        Assert.Equal(3, Daily.storeUnitDaily.today);
-        Click(ui.opPos.GetChild(1));
+        Assert.Equal(4, Daily.storeUnitDaily.today);
+        Click(ui.opPos.GetChild(2));
         Answer(true);
         Rewind();
-        Assert.Equal(2, Daily.storeUnitDaily.today);
-        Assert.Equal(name, StoreManager.Instance.heros[0].storeHero.heroName);
-        Assert.Equal("第2天", CityTitle.Instance.todayText.text);
-        Assert.Equal(new[] { 1, 2 }, SavedDays());
+        Assert.Equal(3, Daily.storeUnitDaily.today);
+        Assert.Equal(3, StoreManager.Instance.heros.Count);
+        Assert.Equal("第3天", CityTitle.Instance.todayText.text);
+        Assert.Equal(new[] { 1, 2, 3 }, SavedDays());
 
         // Days go on from there, saved again.
         NextDay();
-        Assert.Equal(new[] { 1, 2, 3 }, SavedDays());
+        Assert.Equal(new[] { 1, 2, 3, 4 }, SavedDays());
         Assert.Empty(Debug.Errors);
     }
 

@@ -8,6 +8,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -61,5 +63,50 @@ public static class Play
         Assert.True(Player.ClickLogin(), "Login took no click");
         Assert.True(Player.RunUntilState("City"), "the game did not reach the City");
         Engine.RunFrames(5);
+    }
+
+    /// <summary>The player clicks the view and waits for what follows.</summary>
+    public static void Click(Component c)
+    {
+        foreach (var h in c.GetComponents<IPointerClickHandler>()) h.OnPointerClick(new PointerEventData(null));
+        Engine.RunFrames(10);
+    }
+
+    /// <summary>The player passes a day by the title's button.</summary>
+    public static void NextDay()
+    {
+        var day = Daily.storeUnitDaily.today;
+        Click(CityTitle.Instance.nextDay);
+        Assert.True(Engine.RunUntil(() => Daily.storeUnitDaily.today == day + 1 && !EnemyAttackProgress.Instance.Moving, 300));
+    }
+
+    /// <summary>Through the transmitter with every healthy hero to the mission, past its shop.</summary>
+    public static void Trip(string mission)
+    {
+        Click(UnityEngine.Object.FindObjectOfType<TransmitterDoor>());
+        var page1 = global::Trip.Instance.page1;
+        Click(page1.missionIconPos.GetComponentsInChildren<MissionIcon>().First(i => i.config.key == mission));
+        foreach (var box in page1.heroPos.GetComponentsInChildren<HeroBoxLeft>()) Click(box);
+        Click(page1.tripBoard.tripButton);
+        var page2 = global::Trip.Instance.page2;
+        if (page2.gameObject.activeInHierarchy) page2.transform.Find("Go").GetComponent<Button>().Click();
+        Assert.True(Player.RunUntilState("Explore"));
+        Engine.RunFrames(30);
+    }
+
+    /// <summary>A new game's first mission: the stranger's talk (pray, then take his map, which
+    /// opens the next missions and the buildings), the door home, and the next day, when the
+    /// party is back.</summary>
+    public static void FirstMission()
+    {
+        NewPlayer();
+        ToCity();
+        Trip("mission_first");
+        Click(OptionManager.Instance.options[0]);
+        for (var i = 0; i < 3; i++) Click(DialogMgr.Instance.optionAdd.GetComponentsInChildren<DialogOption>()[i == 0 ? 1 : 0]);
+        Click(OptionManager.Instance.options[0]);
+        Assert.True(Player.RunUntilState("City"));
+        Engine.RunFrames(5);
+        NextDay();
     }
 }
