@@ -79,6 +79,15 @@ public class BattleTests
         Assert.True(Engine.RunUntil(() => Settlement.Instance.IsShow || CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 1200));
     }
 
+    /// <summary>Space shows the chief's words' second line, then closes them; the heroes' turn follows.</summary>
+    static void CloseWords()
+    {
+        Press(KeyCode.Space);
+        Press(KeyCode.Space);
+        Assert.False(DialogueManager.Instance.IsShow);
+        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 1200));
+    }
+
     static string TipText() { return Tip.Instance.GetComponentsInChildren<Text>().Last().text; }
 
     static float Hp(Character c) { return c.GetProperty(e_GameProperty.CurrentHp); }
@@ -198,8 +207,7 @@ public class BattleTests
     public void J24_the_chiefs_rage_ends_after_its_rounds_while_his_halo_stays_on_those_near_him()
     {
         Raid(Camp);
-        Press(KeyCode.Space);
-        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 1200));
+        CloseWords();
         var chief = Enemy("goblin_chief");
         var raider = Enemy("goblin_raider");
         // Rage: Physical +5 for 2 rounds; the war cry's guard: Defense +4 within 2 grids.
@@ -229,17 +237,11 @@ public class BattleTests
     }
 
     [Fact]
-    public void J26_the_chiefs_words_hold_the_battle_their_close_enrages_the_heroes_and_reinforcements_come_on_their_round()
+    public void J26_closing_the_chiefs_words_enrages_the_heroes_and_reinforcements_come_on_their_round()
     {
         Raid(Camp);
-        Assert.True(DialogueManager.Instance.IsShow);
-        Assert.Equal("交出你们的金子！", DialogueManager.Instance.content.text);
-        Assert.False(ClickLimit.AlowClick);
-
-        // Space closes it; the dialogue's event then gives every hero the rage (Physical +5).
-        Press(KeyCode.Space);
-        Assert.False(DialogueManager.Instance.IsShow);
-        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 1200));
+        CloseWords();
+        // The words' event gives every hero the rage (Physical +5).
         var party = StoreManager.Instance.GetTripHero();
         Assert.All(party, h => Assert.Equal(12 + 5, h.GetProperty(e_GameProperty.Physical)));
 
@@ -247,6 +249,38 @@ public class BattleTests
         Assert.Equal("goblin_raider", Grid(4, 0).Character.config.Key);
         Assert.Equal(1, RoundCounter.Totle_Round);
         Assert.Equal(3, CharacterUnit.units.Count(u => u.Cha.CharacterCamp == CharacterCamp.Enemy));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void J28_the_chiefs_words_show_line_by_line_on_the_key_and_hold_the_battle_until_they_end()
+    {
+        Raid(Camp);
+        var dialogue = DialogueManager.Instance;
+        Assert.True(dialogue.IsShow);
+        Assert.Equal("交出你们的金子！", dialogue.content.text);
+        Assert.True(dialogue.aniTg.activeSelf);
+        Assert.Equal(1, dialogue.p1.childCount);
+        Assert.False(ClickLimit.AlowClick);
+
+        // A key in its first frames does not skip the first line.
+        Input.PressKey(KeyCode.Space);
+        Engine.RunFrames(2);
+        Assert.Equal("交出你们的金子！", dialogue.content.text);
+
+        Engine.RunFrames(15);
+        Input.PressKey(KeyCode.Space);
+        Engine.Frame();
+        Assert.Equal("<color=#808080>交出你们的金子！\r\n\r\n</color>那就打过去。", dialogue.content.text);
+        Assert.Equal(1, dialogue.p2.childCount);
+        Assert.False(dialogue.aniTg.activeSelf);
+
+        Input.PressKey(KeyCode.Space);
+        Engine.Frame();
+        Assert.False(dialogue.IsShow);
+        Assert.False(dialogue.bg.gameObject.activeSelf);
+        Engine.RunFrames(6);
+        Assert.True(ClickLimit.AlowClick);
         Assert.Empty(Debug.Errors);
     }
 

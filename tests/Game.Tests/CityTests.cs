@@ -1,6 +1,6 @@
 // J5, J28: the City's day cycle by the next-day click (the day shown, the first heroes in the
 // hero bar, hall recruits, healing, explorers coming back) and the story: the first plot played
-// through by clicks, the battle's dialogue advanced by the player's key.
+// through by clicks (the battle's dialogue is in BattleTests).
 using System.Linq;
 using LegendWarProConfigCenter;
 using UnityEngine;
@@ -144,41 +144,6 @@ public class CityTests
         click.Click();
         Assert.True(Engine.RunUntil(() => !plot.container.activeSelf, 300));
         Assert.True(SoundMgr.Instance.Playing);
-        Assert.Empty(Debug.Errors);
-    }
-
-    [Fact]
-    public void The_battle_dialogue_shows_each_line_on_the_key_and_hides_at_the_end()
-    {
-        Play.NewPlayer();
-        Play.ToCity();
-        Object.Instantiate(Resources.Load<GameObject>("Screens/Battle/Dialogue"));
-        var dialogue = DialogueManager.Instance;
-        dialogue.SetContent(c_Dialogue.Get("dialogue_story_1"));
-        Assert.True(dialogue.bg.gameObject.activeSelf);
-        Assert.Equal("敌人就在前面。", dialogue.content.text);
-        Assert.True(dialogue.aniTg.activeSelf);
-        Assert.Equal(1, dialogue.p1.childCount);
-        Assert.False(ClickLimit.AlowClick);
-
-        // The key that may have opened it does not skip the first line.
-        Input.PressKey(KeyCode.Space);
-        Engine.RunFrames(2);
-        Assert.Equal("敌人就在前面。", dialogue.content.text);
-
-        Engine.RunFrames(15);
-        Input.PressKey(KeyCode.Space);
-        Engine.Frame();
-        Assert.Equal("<color=#808080>敌人就在前面。\r\n\r\n</color>那就打过去。", dialogue.content.text);
-        Assert.Equal(1, dialogue.p2.childCount);
-        Assert.False(dialogue.aniTg.activeSelf);
-
-        Input.PressKey(KeyCode.Space);
-        Engine.Frame();
-        Assert.False(dialogue.IsShow);
-        Assert.False(dialogue.bg.gameObject.activeSelf);
-        Engine.RunFrames(6);
-        Assert.True(ClickLimit.AlowClick);
         Assert.Empty(Debug.Errors);
     }
 }
