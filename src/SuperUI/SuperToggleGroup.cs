@@ -55,8 +55,12 @@ namespace SuperUI
             triggers.Clear();
         }
 
+        /// <summary>
+        /// The trigger added while none is on turns on (callers wanting none set TurnOnByIndex = -1 after).
+        /// </summary>
         public void AddTrigger(SuperTrigger trigger)
         {
+            if (OnIndex < 0) trigger.IsOn = true;
             trigger.group = this;
             triggers.Add(trigger);
         }

@@ -416,4 +416,29 @@ public class ExploreTests
         Assert.All(party, c => Assert.False(c.storeHero.unknow));
         AssertClean();
     }
+
+    [Fact]
+    public void The_blessing_clicked_before_a_hero_is_picked_goes_to_the_first_hero()
+    {
+        NewGame();
+        TripTo("mission_first");
+        // The stranger's map opens the wild; the party is back in the City the next day.
+        Click(Slot(0));
+        DialogOption Shown(string text) => DialogMgr.Instance.optionAdd.GetComponentsInChildren<DialogOption>().First(o => o.text.text == text);
+        Click(Shown("一起祈祷"));
+        Click(Shown("收下地图"));
+        Click(Shown("告辞"));
+        Click(Slot(0));
+        Assert.True(Player.RunUntilState("City"));
+        Engine.RunFrames(5);
+        var day = Daily.storeUnitDaily.today;
+        Click(CityTitle.Instance.nextDay);
+        Assert.True(Engine.RunUntil(() => Daily.storeUnitDaily.today == day + 1, 100));
+        TripTo("mission_wild");
+        var party = StoreManager.Instance.GetTripHero();
+        Click(OptionManager.Instance.options.First(o => o.config.key == "opt_bless"));
+        Assert.Equal(new[] { "state_blessed" }, party[0].storeHero.battleState);
+        Assert.True(ExploreCharacerManager.Instance.heroBox[0].GetComponent<SuperTrigger>().IsOn);
+        AssertClean();
+    }
 }
