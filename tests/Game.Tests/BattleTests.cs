@@ -122,6 +122,28 @@ public class BattleTests
     }
 
     [Fact]
+    public void A_long_press_on_a_unit_shows_its_information_until_closed()
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        Fight("map_meadow", "group_raiders");
+        Engine.RunFrames(20);
+        Input.mousePosition = Camera.main.WorldToScreenPoint(Grid(4, 5).transform.position);
+        Input.SetMouseButton(0, true);
+        Engine.RunSeconds(1);
+        Input.SetMouseButton(0, false);
+        Engine.Frame();
+        var inf = UnitInf.Instance;
+        Assert.True(inf.container.activeSelf);
+        Assert.Equal("哥布林劫匪", inf.unitName.text);
+        var hp = inf.propertyPos.GetChild(0).GetComponent<ProPair>();
+        Assert.Equal("45", hp.value.text);
+        inf.container.transform.Find("Close").GetComponent<UnityEngine.UI.Button>().Click();
+        Assert.False(inf.container.activeSelf);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
     public void J23_a_hero_walks_around_what_blocks_paying_ap_and_strikes_with_the_number_key()
     {
         Play.NewPlayer();
