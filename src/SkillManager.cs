@@ -1,7 +1,8 @@
 /*
  * Skill bar of the battle screen. SetCharacter rebuilds it with one "UseSkillFrame" per active
  * skill of the unit that has just become active; the frames show shortcut keys 1 to 9 and 0, and
- * OnShortKey uses the skill of the frame under that key. Instance exists only in a battle.
+ * OnShortKey uses the skill of the frame under that key. Its end-of-turn button (OnSpaceButton)
+ * acts as the Space key. Instance exists only in a battle.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -41,5 +42,13 @@ public class SkillManager : MonoBehaviour
         int i = (n + 9) % 10;
         if (i < frames.Count)
             frames[i].UseSkill();
+    }
+
+    /// <summary>
+    /// A view binds only to a component, so the button reaches KeyBoard through here.
+    /// </summary>
+    public void OnSpaceButton()
+    {
+        KeyBoard.Instance.OnSpaceButton();
     }
 }

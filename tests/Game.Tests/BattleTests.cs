@@ -101,7 +101,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J22_space_ends_a_turn_and_a_round_passes_once_every_unit_has_acted()
+    public void J22_the_end_turn_button_or_space_ends_a_turn_and_a_round_passes_once_every_unit_has_acted()
     {
         Play.NewPlayer();
         Play.ToCity();
@@ -110,7 +110,9 @@ public class BattleTests
         var rounds = new List<int>();
         new MessengerBulider(rounds).AddListener<int>(MSG_Rounder.OnRound, rounds.Add);
 
-        Press(KeyCode.Space);
+        // The skill bar's end-of-turn button ends the first turn, the Space key the second.
+        Engine.RunFrames(30);
+        SkillManager.Instance.transform.Find("EndTurn").GetComponent<UnityEngine.UI.Button>().Click();
         Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit == heroes[1].Unit, 100));
         Assert.Equal(0, RoundCounter.Totle_Round);
         Press(KeyCode.Space);
