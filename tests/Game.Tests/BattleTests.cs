@@ -112,15 +112,17 @@ public class BattleTests
     }
 
     [Fact]
-    public void J22_space_ends_a_turn_and_a_round_passes_once_every_unit_has_acted()
+    public void J22_the_end_turn_button_or_space_ends_a_turn_and_a_round_passes_once_every_unit_has_acted()
     {
         Bandits();
         var party = StoreManager.Instance.GetTripHero();
         var rounds = new System.Collections.Generic.List<int>();
         new MessengerBulider(rounds).AddListener<int>(MSG_Rounder.OnRound, rounds.Add);
 
-        EndTurn();
-        Assert.Same(party[1].Unit, CharacterUnit.CurrentUnit);
+        // The skill bar's end-of-turn button ends the first turn, the Space key the second.
+        Engine.RunFrames(30);
+        SkillManager.Instance.transform.Find("EndTurn").GetComponent<Button>().Click();
+        Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit == party[1].Unit, 100));
         EndTurn();
         Assert.Same(party[2].Unit, CharacterUnit.CurrentUnit);
         Assert.Equal(0, RoundCounter.Totle_Round);
@@ -128,6 +130,26 @@ public class BattleTests
         Assert.Equal(new[] { 1 }, rounds);
         Assert.Equal(1, RoundCounter.Totle_Round);
         Assert.Equal(10, Ap(CharacterUnit.CurrentUnit.Cha));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void A_long_press_on_a_unit_shows_its_information_until_closed()
+    {
+        Bandits();
+        Engine.RunFrames(20);
+        Input.mousePosition = Camera.main.WorldToScreenPoint(Grid(1, 1).transform.position);
+        Input.SetMouseButton(0, true);
+        Engine.RunSeconds(1);
+        Input.SetMouseButton(0, false);
+        Engine.Frame();
+        var inf = UnitInf.Instance;
+        Assert.True(inf.container.activeSelf);
+        Assert.Equal("强盗", inf.unitName.text);
+        var hp = inf.propertyPos.GetChild(0).GetComponent<ProPair>();
+        Assert.Equal("36", hp.value.text);
+        inf.container.transform.Find("Close").GetComponent<Button>().Click();
+        Assert.False(inf.container.activeSelf);
         Assert.Empty(Debug.Errors);
     }
 

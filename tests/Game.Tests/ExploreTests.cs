@@ -416,4 +416,16 @@ public class ExploreTests
         Assert.All(party, c => Assert.False(c.storeHero.unknow));
         AssertClean();
     }
+
+    [Fact]
+    public void The_blessing_clicked_before_a_hero_is_picked_goes_to_the_first_hero()
+    {
+        Play.FirstMission();
+        Play.Trip("mission_wild");
+        var party = StoreManager.Instance.GetTripHero();
+        Click(OptionManager.Instance.options.First(o => o.config.key == "opt_bless"));
+        Assert.Equal(new[] { "state_blessed" }, party[0].storeHero.battleState);
+        Assert.True(ExploreCharacerManager.Instance.heroBox[0].GetComponent<SuperTrigger>().IsOn);
+        AssertClean();
+    }
 }
