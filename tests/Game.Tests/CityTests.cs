@@ -10,16 +10,6 @@ using Xunit;
 
 public class CityTests
 {
-    /// <summary>A new game in the City with the next-day button unlocked, as the first mission does.</summary>
-    static void ToCityUnlocked()
-    {
-        Play.NewPlayer();
-        Play.ToCity();
-        Locker.Instance.Set("dailyButton", false);
-        Locker.Instance.Set("fallBack", false);
-        Engine.Frame();
-    }
-
     /// <summary>The player clicks Next Day and waits until the title's animation has passed the day.</summary>
     static void NextDay()
     {
@@ -45,15 +35,10 @@ public class CityTests
             HeroBoxBottomManager.Instance.heroAddPos.GetComponentsInChildren<HeroBoxBottom>().Select(b => b.heroName.text).OrderBy(n => n));
         Assert.False(title.nextDay.gameObject.activeSelf);
 
-        // The hospital's tutorial shows the button, but days pass only after the first mission.
-        Locker.Instance.Set("dailyButton", false);
-        Engine.Frame();
+        // The first mission opens it; a second click while the day turns is ignored.
+        Play.TakeTheMap();
+        title = CityTitle.Instance;
         Assert.True(title.nextDay.gameObject.activeSelf);
-        title.nextDay.OnPointerClick(new PointerEventData(null));
-        Engine.RunFrames(10);
-        Assert.Equal(1, Daily.storeUnitDaily.today);
-
-        Locker.Instance.Set("fallBack", false);
         title.nextDay.OnPointerClick(new PointerEventData(null));
         title.nextDay.OnPointerClick(new PointerEventData(null));
         Assert.Equal("第2天", title.tomorrowText.text);
@@ -72,11 +57,10 @@ public class CityTests
     [Fact]
     public void Hall_recruits_are_made_on_day_one_and_renewed_every_hero_refresh_day()
     {
-        ToCityUnlocked();
+        Play.FirstMission();
         var store = StoreManager.Instance.storeGame;
         var first = store.notRecruitedKey.ToList();
         Assert.InRange(first.Count, 2, 3);
-        NextDay();
         NextDay();
         Assert.Equal(first, store.notRecruitedKey);
 
@@ -89,35 +73,34 @@ public class CityTests
     }
 
     [Fact]
-    public void Heroes_heal_faster_in_hospital_and_leave_it_when_whole_and_an_explorer_comes_back_on_its_day()
+    public void Explorers_come_back_on_their_day_and_heroes_heal_faster_in_hospital_and_leave_it_when_whole()
     {
-        ToCityUnlocked();
+        Play.NewPlayer();
+        Play.ToCity();
+        Play.TakeTheMap();
         var patient = StoreManager.Instance.heros[0];
         var other = StoreManager.Instance.heros[1];
+        Assert.Equal(HeroState.OnExplore, other.storeHero.state);
+        Assert.Equal("1天后回归", Card(other).stateIndicatorText.text);
+        NextDay();
+        Assert.Equal(HeroState.Free, other.storeHero.state);
+        Assert.False(Card(other).stateIndicator.activeSelf);
+
         patient.storeHero.state = HeroState.InTherapy;
         patient.SetProperty(e_GameProperty.CurrentHp, 10, false);
         other.SetProperty(e_GameProperty.CurrentHp, 10, false);
         Engine.Frame();
         Assert.Equal("治疗中", Card(patient).stateIndicatorText.text);
 
+        // A day gives half the MaxHp (105 since the prayer) in hospital, a tenth elsewhere.
         NextDay();
-        Assert.Equal(60, patient.storeHero.currentHp);
+        Assert.Equal(62, patient.storeHero.currentHp);
         Assert.Equal(20, other.storeHero.currentHp);
         Assert.Equal(HeroState.InTherapy, patient.storeHero.state);
         NextDay();
-        Assert.Equal(100, patient.storeHero.currentHp);
+        Assert.Equal(105, patient.storeHero.currentHp);
         Assert.Equal(HeroState.Free, patient.storeHero.state);
         Assert.False(Card(patient).stateIndicator.activeSelf);
-
-        other.storeHero.state = HeroState.OnExplore;
-        other.storeHero.exploreDay = Daily.storeUnitDaily.today;
-        other.storeHero.exploreBackPassDate = 2;
-        NextDay();
-        Assert.Equal(HeroState.OnExplore, other.storeHero.state);
-        Assert.Equal("1天后回归", Card(other).stateIndicatorText.text);
-        NextDay();
-        Assert.Equal(HeroState.Free, other.storeHero.state);
-        Assert.False(Card(other).stateIndicator.activeSelf);
         Assert.Empty(Debug.Errors);
     }
 

@@ -411,7 +411,8 @@ public class MiscTests
         Assert.False(buildings.hall.activeSelf);
         Assert.True(buildings.transmitter.activeSelf);
 
-        Locker.Instance.Set("warehouse", false);
+        Play.TakeTheMap();
+        buildings = BuildingLocker.Instance;
         Assert.True(buildings.warehouse.activeSelf);
         var page = BuildingPage.Instance;
         var history = DataStatistics.Instance.recorder.playHistory.Count;
@@ -427,7 +428,7 @@ public class MiscTests
 
         ToCity(false);
         Assert.True(BuildingLocker.Instance.warehouse.activeSelf);
-        Assert.False(BuildingLocker.Instance.hospital.activeSelf);
+        Assert.False(BuildingLocker.Instance.mine.activeSelf);
         Assert.Empty(Debug.Errors);
     }
 
@@ -435,10 +436,7 @@ public class MiscTests
     public void Sort_switch_cycles_the_hero_cards_order_both_ways_and_keeps_it()
     {
         ToCity();
-        var heroes = StoreManager.Instance.heros;
-        heroes[0].storeHero.heroName = "Old";
-        heroes[1].storeHero.heroName = "Mid";
-        heroes[2].storeHero.heroName = "New";
+        var names = StoreManager.Instance.heros.Select(h => h.storeHero.heroName).ToList();
         var sort = SortSwitch.Instance;
         Assert.Equal("最新", sort.text.text);
         List<string> Cards()
@@ -450,9 +448,9 @@ public class MiscTests
 
         Click(sort, "Next");
         Assert.Equal("最早", sort.text.text);
-        Assert.Equal(new[] { "Old", "Mid", "New" }, Cards());
+        Assert.Equal(names, Cards());
         Click(sort, "Prev");
-        Assert.Equal(new[] { "New", "Mid", "Old" }, Cards());
+        Assert.Equal(Enumerable.Reverse(names), Cards());
         Click(sort, "Prev");
         Assert.Equal("职业", sort.text.text);
 

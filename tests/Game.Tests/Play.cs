@@ -101,12 +101,18 @@ public static class Play
     {
         NewPlayer();
         ToCity();
+        TakeTheMap();
+        NextDay();
+    }
+
+    /// <summary>The first mission's talk and door, back to the City.</summary>
+    public static void TakeTheMap()
+    {
         Trip("mission_first");
         Click(OptionManager.Instance.options[0]);
         for (var i = 0; i < 3; i++) Click(DialogMgr.Instance.optionAdd.GetComponentsInChildren<DialogOption>()[i == 0 ? 1 : 0]);
         Click(OptionManager.Instance.options[0]);
         Assert.True(Player.RunUntilState("City"));
         Engine.RunFrames(5);
-        NextDay();
     }
 }
