@@ -35,8 +35,7 @@ public class StartTests
         Play.NewPlayer();
         Play.ToCity();
         var names = StoreManager.Instance.heros.Select(h => h.Name).ToList();
-        Locker.Instance.Set("hall", false);
-        Engine.Frame();
+        Play.TakeTheMap();
 
         Play.Restart();
         Play.ToCity();
@@ -91,8 +90,7 @@ public class StartTests
     {
         Play.NewPlayer();
         Play.ToCity();
-        Locker.Instance.Set("hall", false);
-        Engine.Frame();
+        Play.TakeTheMap();
         GameManager.Instance.OverflowProcessing();
         Assert.Equal(GameManager.Instance.saveVer, PlayerPrefs.GetInt("saveVer"));
 
