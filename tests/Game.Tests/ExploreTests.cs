@@ -302,26 +302,23 @@ public class ExploreTests
     }
 
     [Fact]
-    public void Loot_opens_the_chest_with_its_key_moves_the_boulder_with_the_pickaxe_and_discovery_pays_the_rewards()
+    public void Loot_opens_the_chest_moves_the_boulder_and_discovery_pays_the_reward_that_the_City_keeps()
     {
         NewGame();
-        TripTo("mission_first", Key, Pickaxe);
+        Play.Trip("mission_first");
         var explore = StoreManager.Instance.storeExplore;
         Click(Slot(1));
         var box = OptionTipsManager.Instance.openBoxDialog;
         Assert.True(box.btn1.activeSelf);
         Assert.True(ExploreManager.Instance.bag.IsOpen);
-        Drag(InBag("key"), box.bagGird);
-        Assert.Equal("key", box.bagGird.Item.data.config.key);
+        // No gold for the shop's key yet: the chest opened without it holds gems.
         box.btn1.GetComponent<Button>().Click();
         Engine.RunFrames(10);
-        Assert.False(Battle.Exist(c_Item.Get("key")));
-        var loot = OpenBoxManager.Instance.itemPos.GetComponentsInChildren<Item>().Select(i => i.data.config.key).OrderBy(k => k);
-        Assert.Equal(new[] { "gem", "gem", "potion" }, loot);
+        Assert.Equal(new[] { "gem", "gem" }, OpenBoxManager.Instance.itemPos.GetComponentsInChildren<Item>().Select(i => i.data.config.key));
         OpenBoxManager.Instance.transform.Find("Content/PickAll").GetComponent<Button>().Click();
         ExploreManager.Instance.bag.transform.Find("Content/Close").GetComponent<Button>().Click();
         Engine.RunFrames(10);
-        Assert.Equal(new[] { "gem", "gem", "pickaxe", "potion" }, Battle.GetAllItem().Select(i => i.c_Item_key).OrderBy(k => k));
+        Assert.Equal(new[] { "gem", "gem" }, Battle.GetAllItem().Select(i => i.c_Item_key));
         Assert.Equal(0.2f, explore.GetDiscoveryDegree("mission_first"), 3);
         Assert.Equal(0, explore.missionRewardsGet["mission_first"]);
         Assert.Equal("opt_boulder", Slot(1).config.key);
@@ -331,15 +328,18 @@ public class ExploreTests
         Drag(InBag("gem"), locker.bagGird);
         AssertTip("tip_物品不适用");
         Assert.Null(locker.bagGird.Item);
-        Drag(InBag("pickaxe"), locker.bagGird);
-        Assert.Equal("pickaxe", locker.bagGird.Item.data.config.key);
         locker.transform.Find("Ok").GetComponent<Button>().Click();
         Engine.RunFrames(10);
-        Assert.Equal(3, Daily.Instance.ExploreTime);
-        Assert.True(Battle.Exist(c_Item.Get("pickaxe")));
+        Assert.Equal(7, Daily.Instance.ExploreTime);
         Assert.Equal(1, explore.missionRewardsGet["mission_first"]);
-        var reward = BagManager.Instance.GetBag("inventory").GetAllItem().Single();
-        Assert.Equal("potion", reward.c_Item_key);
+        var inventory = BagManager.Instance.GetBag("inventory");
+        Assert.Equal("item_module", inventory.GetAllItem().Single().c_Item_key);
+
+        // Home by the stranger's map: the gems turn to gold, the reward stays.
+        Play.HomeWithTheMap();
+        Engine.RunFrames(5);
+        Assert.Equal(60, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
+        Assert.Equal("item_module", inventory.GetAllItem().Single().c_Item_key);
         AssertClean();
     }
 

@@ -115,4 +115,13 @@ public static class Play
         Assert.True(Player.RunUntilState("City"));
         Engine.RunFrames(5);
     }
+
+    /// <summary>The first mission's talk (pray, then take the map) and its door, back to the City.</summary>
+    public static void HomeWithTheMap()
+    {
+        Click(OptionManager.Instance.options[0]);
+        for (var i = 0; i < 3; i++) Click(DialogMgr.Instance.optionAdd.GetComponentsInChildren<DialogOption>()[i == 0 ? 1 : 0]);
+        Click(OptionManager.Instance.options[0]);
+        Assert.True(Player.RunUntilState("City"));
+    }
 }
