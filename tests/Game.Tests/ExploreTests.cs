@@ -82,7 +82,7 @@ public class ExploreTests
 
         Click(page1.tripBoard.tripButton);
         Assert.True(trip.page2.gameObject.activeInHierarchy);
-        Assert.Equal(12, trip.page2.goodsPos.childCount);
+        Assert.Equal(21, trip.page2.goodsPos.childCount);
         MineManager.Instance.AddCurrentMine(e_Mine.Gold, 100);
         var potion = trip.page2.goodsPos.GetChild(Potion).GetComponent<Goods>();
         Click(potion);
@@ -347,7 +347,7 @@ public class ExploreTests
     public void A_potion_dropped_on_a_hero_heals_him_adds_its_state_and_is_used_up_while_other_items_and_the_dead_refuse()
     {
         NewGame();
-        TripTo("mission_first", Potion, Potion + 4, SmokeBomb); // the first and the second hero's potion
+        TripTo("mission_first", Potion, Potion + 7, SmokeBomb); // the first and the second hero's potion
         var party = StoreManager.Instance.GetTripHero();
         party[0].SetProperty(e_GameProperty.CurrentHp, 40, false);
         party[2].SetProperty(e_GameProperty.CurrentHp, 0, false);

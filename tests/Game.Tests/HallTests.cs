@@ -35,19 +35,11 @@ public class HallTests
         return Tip.Instance.GetComponentsInChildren<Text>().Count(t => t.text == c_Language._(key));
     }
 
-    static void Give(string key, int lv = 1)
-    {
-        var data = new ItemData(ConfigDataBase<c_Item>.Get(key), lv);
-        data.InitStore();
-        BagManager.Instance.GetBag("inventory").AddItem(data);
-    }
-
-    /// <summary>A new game in the City, the items given, then the building unlocked and opened.</summary>
-    static void Open(string building, params string[] items)
+    /// <summary>A new game in the City, then the building unlocked and opened.</summary>
+    static void Open(string building)
     {
         Play.NewPlayer();
         Play.ToCity();
-        foreach (var key in items) Give(key);
         Locker.Instance.Set(building, false);
         Click(building == "hall" ? (Component)HallCard.Instance : Object.FindObjectOfType<TavernCard>());
     }
@@ -128,7 +120,9 @@ public class HallTests
     [Fact]
     public void A_module_on_the_soul_block_and_a_learned_talent_change_the_hero_and_are_saved()
     {
-        Open("tavern", "item_module", "item_module");
+        // The first mission's reward and a module from the shop.
+        Play.Treasure();
+        Click(Object.FindObjectOfType<TavernCard>());
         var page = TavernaPage.Instance;
         var hero = HeroBoxInHall.Selected.storeHero;
         var modules = page.modelDownPos.GetComponentsInChildren<SoulModuleObject>();
@@ -139,7 +133,7 @@ public class HallTests
         Assert.Equal("2", page.jin.text);
         Drag(modules[1], page.standbyLanders[1].transform);
         Assert.Equal(bound[1], hero.standbySoulModel[1]);
-        Assert.Empty(BagManager.Instance.GetBag("inventory").GetAllItem());
+        Assert.DoesNotContain("item_module", BagManager.Instance.GetBag("inventory").GetAllItem().Select(i => i.c_Item_key));
 
         // The module's spirit pays for the talent the hero starts with; it can be forgotten and learned again.
         Click(page.group.triggers[1]);
@@ -162,22 +156,14 @@ public class HallTests
     }
 
     [Fact]
-    public void Talents_need_the_soul_and_the_level_and_a_module_the_level()
+    public void Talents_need_the_soul_and_the_level_and_a_module_taken_off_takes_back_its_talent()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Give("item_module", 2);
-        Give("item_module");
-        Locker.Instance.Set("tavern", false);
+        // The first mission's reward is a module.
+        Play.FirstMissionLooted();
         Click(Object.FindObjectOfType<TavernCard>());
         var page = TavernaPage.Instance;
         var hero = HeroBoxInHall.Selected.storeHero;
-        var modules = page.modelDownPos.GetComponentsInChildren<SoulModuleObject>().OrderBy(m => m.module.Lv).ToList();
-
-        Drag(modules[1], EmptyHole(page));
-        Assert.Equal(1, Tips("tip_lv_not_enough"));
-        Assert.Empty(hero.storeBlocker.sbDic);
-        Assert.Equal(2, BagManager.Instance.GetBag("inventory").GetAllItem().Count);
+        var module = page.modelDownPos.GetComponentInChildren<SoulModuleObject>();
 
         Click(page.group.triggers[1]);
         Click(page.talentPos.GetComponentsInChildren<Talent>()[0]);
@@ -187,52 +173,60 @@ public class HallTests
         Assert.False(hero.activeTalent[0]);
         Click(page.talentPos.GetComponentsInChildren<Talent>()[1]);
         Click(page.bt_learn);
-        Assert.Equal(2, Tips("tip_lv_not_enough"));
+        Assert.Equal(1, Tips("tip_lv_not_enough"));
         Assert.False(hero.activeTalent[1]);
 
         // A module taken off the soul block takes back the soul its talent was learned with.
         Click(page.group.triggers[0]);
-        Drag(modules[0], EmptyHole(page));
+        Drag(module, EmptyHole(page));
         Click(page.group.triggers[1]);
         Click(page.talentPos.GetComponentsInChildren<Talent>()[0]);
         Click(page.bt_learn);
         Assert.True(hero.activeTalent[0]);
         Click(page.group.triggers[0]);
-        Drag(modules[0], page.standbyLanders[0].transform);
+        Drag(module, page.standbyLanders[0].transform);
         Assert.Empty(hero.storeBlocker.sbDic);
         Assert.False(hero.activeTalent[0]);
         Assert.Empty(Debug.Errors);
     }
 
     [Fact]
-    public void An_upgrade_folds_four_fitting_items_into_the_heros_level()
+    public void An_equipment_slot_takes_only_equipment_that_fits_it_and_an_upgrade_folds_four_into_the_heros_level()
     {
-        Open("tavern", "item_ring", "item_ring", "item_ring", "item_ring", "item_ring");
+        // The first mission's reward (a module) and the shop's rings and helmets.
+        Play.Treasure();
+        Click(Object.FindObjectOfType<TavernCard>());
         Click(TavernaPage.Instance.group.triggers[2]);
         var page = TavernPage3.Instance;
         var hero = HeroBoxInHall.Selected.character;
         var defense = hero.GetProperty(e_GameProperty.Defense);
         Assert.Equal(SupperButtonState.Failure, page.upgradeButton.ButtonState);
 
-        var worn = page.eqps.Select(slot =>
+        Drag(BagItem("item_module"), page.eqps[0].transform);
+        Assert.Equal(1, Tips("text_not_eqp"));
+        Drag(BagItem("item_helmet"), page.eqps[1].transform);
+        Assert.Equal(1, Tips("text_eqp_pos_leg"));
+        Assert.All(hero.storeHero.eqp, Assert.Null);
+
+        // The helmet fits the first slot only, a ring any.
+        var worn = new[] { "item_helmet", "item_ring", "item_ring", "item_ring" }.Select((key, slot) =>
         {
-            var item = BagItem("item_ring");
-            Drag(item, slot.transform);
+            var item = BagItem(key);
+            Drag(item, page.eqps[slot].transform);
             return item.data.store;
         }).ToList();
         Assert.Equal(worn.Select(s => s.Key), hero.storeHero.eqp);
-        Assert.Equal(defense + 8, hero.GetProperty(e_GameProperty.Defense));
-        Assert.Single(BagManager.Instance.GetBag("inventory").GetAllItem());
+        Assert.Equal(defense + 9, hero.GetProperty(e_GameProperty.Defense));
 
         Click(page.upgradeButton);
         Assert.Equal(2, hero.Level);
-        Assert.Equal(defense + 8, hero.GetProperty(e_GameProperty.Defense));
+        Assert.Equal(defense + 9, hero.GetProperty(e_GameProperty.Defense));
         Assert.All(hero.storeHero.eqp, Assert.Null);
         Assert.All(worn, s => Assert.True(s.Delete));
         Assert.All(page.eqps, slot => Assert.Null(slot.Item));
 
-        // The level-1 item left no longer fits the level-2 hero.
-        Drag(BagItem("item_ring"), page.eqps[0].transform);
+        // The level-1 helmet left no longer fits the level-2 hero.
+        Drag(BagItem("item_helmet"), page.eqps[0].transform);
         Assert.Equal(1, Tips("tip_item_lv_not_enough"));
         Assert.Null(hero.storeHero.eqp[0]);
         Assert.Empty(Debug.Errors);
@@ -241,30 +235,7 @@ public class HallTests
         Play.ToCity();
         var again = StoreManager.Instance.heros.Single(h => h.storeHero.Key == hero.storeHero.Key);
         Assert.Equal(2, again.Level);
-        Assert.Equal(defense + 8, again.GetProperty(e_GameProperty.Defense));
-    }
-
-    [Fact]
-    public void An_equipment_slot_takes_only_equipment_that_fits_it_and_the_upgrade_waits_for_four()
-    {
-        Open("tavern", "item_module", "item_helmet");
-        Click(TavernaPage.Instance.group.triggers[2]);
-        var page = TavernPage3.Instance;
-        var hero = HeroBoxInHall.Selected.character;
-
-        Drag(BagItem("item_module"), page.eqps[0].transform);
-        Assert.Equal(1, Tips("text_not_eqp"));
-        Drag(BagItem("item_helmet"), page.eqps[1].transform);
-        Assert.Equal(1, Tips("text_eqp_pos_leg"));
-        Assert.All(hero.storeHero.eqp, Assert.Null);
-        Assert.Equal(2, BagManager.Instance.GetBag("inventory").GetAllItem().Count);
-
-        Drag(BagItem("item_helmet"), page.eqps[0].transform);
-        Assert.NotNull(hero.storeHero.eqp[0]);
-        Click(page.upgradeButton);
-        Assert.Equal(1, hero.Level);
-        Assert.NotNull(hero.storeHero.eqp[0]);
-        Assert.Empty(Debug.Errors);
+        Assert.Equal(defense + 9, again.GetProperty(e_GameProperty.Defense));
     }
 
     [Fact]

@@ -80,8 +80,9 @@ public static class Play
         Assert.True(Engine.RunUntil(() => Daily.storeUnitDaily.today == day + 1 && !EnemyAttackProgress.Instance.Moving, 300));
     }
 
-    /// <summary>Through the transmitter with every healthy hero to the mission, past its shop.</summary>
-    public static void Trip(string mission)
+    /// <summary>Through the transmitter with every healthy hero to the mission, past its shop (buying
+    /// the goods at these indexes).</summary>
+    public static void Trip(string mission, params int[] goods)
     {
         Click(UnityEngine.Object.FindObjectOfType<TransmitterDoor>());
         var page1 = global::Trip.Instance.page1;
@@ -89,6 +90,7 @@ public static class Play
         foreach (var box in page1.heroPos.GetComponentsInChildren<HeroBoxLeft>()) Click(box);
         Click(page1.tripBoard.tripButton);
         var page2 = global::Trip.Instance.page2;
+        foreach (var g in goods) Click(page2.goodsPos.GetChild(g));
         if (page2.gameObject.activeInHierarchy) page2.transform.Find("Go").GetComponent<Button>().Click();
         Assert.True(Player.RunUntilState("Explore"));
         Engine.RunFrames(30);
@@ -116,6 +118,27 @@ public static class Play
         Engine.RunFrames(5);
     }
 
+    /// <summary>The first mission as FirstMission plays it, with the chest opened without a key (two
+    /// gems: gold once home) and the boulder moved by hand on the way: the discovery pays the
+    /// mission's reward.</summary>
+    public static void FirstMissionLooted()
+    {
+        NewPlayer();
+        ToCity();
+        Trip("mission_first");
+        Click(OptionManager.Instance.options[1]);
+        OptionTipsManager.Instance.openBoxDialog.btn1.GetComponent<Button>().Click();
+        Engine.RunFrames(10);
+        OpenBoxManager.Instance.transform.Find("Content/PickAll").GetComponent<Button>().Click();
+        ExploreManager.Instance.bag.transform.Find("Content/Close").GetComponent<Button>().Click();
+        Engine.RunFrames(10);
+        Click(OptionManager.Instance.options[1]);
+        OptionTipsManager.Instance.openLockerDialog.transform.Find("Ok").GetComponent<Button>().Click();
+        Engine.RunFrames(10);
+        HomeWithTheMap();
+        NextDay();
+    }
+
     /// <summary>The first mission's talk (pray, then take the map) and its door, back to the City.</summary>
     public static void HomeWithTheMap()
     {
@@ -123,5 +146,23 @@ public static class Play
         for (var i = 0; i < 3; i++) Click(DialogMgr.Instance.optionAdd.GetComponentsInChildren<DialogOption>()[i == 0 ? 1 : 0]);
         Click(OptionManager.Instance.options[0]);
         Assert.True(Player.RunUntilState("City"));
+    }
+
+    /// <summary>After the first mission, the shop of a trip to the wild sells, for the gems' 60 gold,
+    /// a soul module, three rings and two helmets (the goods' seventh, fifth and sixth); the party
+    /// goes straight home and the next day the warehouse moves them from the trophies into the
+    /// inventory.</summary>
+    public static void Treasure()
+    {
+        FirstMissionLooted();
+        Trip("mission_wild", 6, 4, 4, 4, 5, 5);
+        Click(ExploreManager.Instance.backButton);
+        MsgBox.Instance.ok1.GetComponent<Button>().Click();
+        Assert.True(Player.RunUntilState("City"));
+        NextDay();
+        Click(UnityEngine.Object.FindObjectOfType<WarehouseCard>());
+        Click(Warehouse.Instance.transform.Find("PickAll"));
+        BuildingPage.Instance.mask.GetComponent<Button>().Click();
+        Engine.RunFrames(10);
     }
 }
