@@ -375,9 +375,15 @@ public class ExploreTests
     [Fact]
     public void Retreat_before_a_fight_uses_up_the_smoke_bombs_and_the_heroes_come_back_lost_or_late()
     {
-        NewGame();
-        Locker.Instance.Action1();
-        TripTo("mission_first", SmokeBomb, Potion);
+        // The first mission's gems pay for the goods; six options turned down bring the wild's wolf in sight.
+        Play.FirstMissionLooted();
+        Play.Trip("mission_wild", SmokeBomb, Potion);
+        for (var i = 0; i < 6; i++)
+        {
+            Slot(i % 3).cha.GetComponent<Button>().Click();
+            Engine.RunFrames(10);
+        }
+        Assert.Equal("opt_wolf", Slot(2).config.key);
         var party = StoreManager.Instance.GetTripHero();
         Click(ExploreManager.Instance.backButton);
         Assert.Equal("使用烟雾弹撤退？队员仍可能失散或晚归。", MsgText);
@@ -386,17 +392,21 @@ public class ExploreTests
         Assert.Equal(new[] { "potion" }, Battle.GetAllItem().Select(i => i.c_Item_key));
         Assert.True(Player.RunUntilState("City"));
         Assert.All(party, c => Assert.True(c.storeHero.unknow));
-        Assert.All(party, c => Assert.InRange(c.storeHero.exploreBackPassDate, 1, 2));
+        Assert.All(party, c => Assert.Equal(2, c.storeHero.exploreBackPassDate));
+
+        // Still away on the day a normal return comes back; home the day after, unless lost.
+        Play.NextDay();
         Assert.All(party, c => Assert.Equal(HeroState.OnExplore, c.storeHero.state));
+        Play.NextDay();
+        Assert.All(party, c => Assert.Equal(c.storeHero.isDead ? HeroState.OnExplore : HeroState.Free, c.storeHero.state));
+        AssertClean();
     }
 
     [Fact]
     public void Quitting_with_no_fight_in_sight_asks_first_and_a_party_all_dead_is_sent_home()
     {
-        NewGame();
-        Locker.Instance.Action1();
-        StoreManager.Instance.storeExplore.UnlockMission(c_Mission.Get("mission_wild"));
-        TripTo("mission_wild");
+        Play.FirstMission();
+        Play.Trip("mission_wild");
         var party = StoreManager.Instance.GetTripHero();
         Click(ExploreManager.Instance.backButton);
         Assert.Equal("要返回城镇吗？", MsgText);
