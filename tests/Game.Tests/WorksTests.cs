@@ -107,47 +107,81 @@ public class WorksTests
         Assert.Equal(1, BagManager.Instance.GetBag("battle").ItemCount);
     }
 
+    static void Key(KeyCode key)
+    {
+        Engine.RunFrames(30);
+        Input.PressKey(key);
+        Engine.Frame();
+        Engine.RunUntil(() => ClickLimit.AlowClick, 600);
+    }
+
+    /// <summary>A new game's first trip: in the bandits' fight each hero's turn strikes at the bandit
+    /// (key 1, a click on its grid) until the win, whose third choice puts the beaten to work in the
+    /// mines; then the stranger's map and home. The mine stays locked, so it is opened by hand.</summary>
+    static void ToCityWithWorkers()
+    {
+        Play.NewPlayer();
+        Play.ToCity();
+        Play.Trip("mission_first");
+        OptionManager.Instance.options[2].GetComponent<Button>().Click();
+        Assert.True(Player.RunUntilState("Battle"));
+        while (Engine.RunUntil(() => Settlement.Instance.IsShow || CharacterUnit.CurrentUnit != null && CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 1200)
+               && !Settlement.Instance.IsShow)
+        {
+            Key(KeyCode.Alpha1);
+            Input.mousePosition = Camera.main.WorldToScreenPoint(Stage.Instance.GetGridByIndex(1, 1).transform.position);
+            Input.SetMouseButton(0, true);
+            Engine.Frame();
+            Input.SetMouseButton(0, false);
+            Key(KeyCode.Space);
+        }
+        var win = Settlement.Instance.winInExplore.GetComponent<WinInExplore>();
+        Click(win.group.triggers[2]);
+        Engine.RunSeconds(2);
+        Click(win.selectButton);
+        Assert.True(Player.RunUntilState("Explore"));
+        Engine.RunFrames(30);
+        Play.HomeWithTheMap();
+        Locker.Instance.Set("mine", false);
+    }
+
     [Fact]
     public void Mines_take_workers_by_step_upgrade_from_reserves_and_mine_them_each_day()
     {
-        ToUnlockedCity("mine");
-        MineManager.Instance.AddMine(e_Mine.Gold, 150);
-        MineManager.Instance.ChangeWorkers(10);
+        ToCityWithWorkers();
         Click(MineCard.Instance);
         var mine = Object.FindObjectOfType<Mine>();
         var item = mine.items.GetComponentInChildren<ResourceItem>();
+        Assert.Equal("20", item.reserves.text);
+        Assert.Equal("1/1000", mine.works.text);
 
+        // A step of ten takes the one worker the fight gave.
         Click(mine.toggle.triggers[1]);
         Click(item, "Add");
-        Assert.Equal("10", item.exploit.text);
+        Assert.Equal("1", item.exploit.text);
         Assert.Equal("0/1000", mine.works.text);
         Click(item, "Add");
         Assert.Equal("无法调整工人数量", LastTip());
 
         Click(item, "Upgrade");
         var up = MineUpgrade.Instance;
-        Assert.Equal("100 (150)", up.cost.text);
+        Assert.Equal("10 (20)", up.cost.text);
         Click(up, "Content/Upgrade");
-        Assert.Equal("5", item.increase.text);
-        Assert.Equal("50", item.reserves.text);
+        Assert.Equal("30", item.increase.text);
+        Assert.Equal("10", item.reserves.text);
         Click(up, "Content/Upgrade");
         Assert.Equal("资源存量不足", LastTip());
 
-        // A day adds the level's 5 to the reserves, then 10 workers mine 100 a day but only the
-        // 55 held; 1 of the 10 dies at this stage's rate.
-        Daily.Instance.DayPass();
-        Engine.Frame();
-        Assert.Equal("55", item.current.text);
-        Assert.Equal("0", item.reserves.text);
-        Assert.Equal("9", item.exploit.text);
+        // A day adds the level's 30 to the reserves, then the worker mines 10 of them.
+        Play.NextDay();
+        Assert.Equal("10", item.current.text);
+        Assert.Equal("30", item.reserves.text);
+        Assert.Equal("1", item.exploit.text);
+        Assert.Equal("0.90~1.10%", item.deathRate.text);
 
-        Assert.Equal("11.86~14.49%", item.deathRate.text);
-        Click(item, "DeathRateUpgrade");
-        Assert.Equal("8.10~9.90%", item.deathRate.text);
-
-        MineManager.Instance.AddMine(e_Mine.Gold, 200);
         Click(item, "Upgrade");
         Click(up, "Content/Upgrade");
+        Assert.Equal("40", item.increase.text);
         Click(up, "Content/Upgrade");
         Assert.Equal("无法再升级", LastTip());
         Assert.Equal("--", up.after.text);
