@@ -111,11 +111,7 @@ public static class Play
     public static void TakeTheMap()
     {
         Trip("mission_first");
-        Click(OptionManager.Instance.options[0]);
-        for (var i = 0; i < 3; i++) Click(DialogMgr.Instance.optionAdd.GetComponentsInChildren<DialogOption>()[i == 0 ? 1 : 0]);
-        Click(OptionManager.Instance.options[0]);
-        Assert.True(Player.RunUntilState("City"));
-        Engine.RunFrames(5);
+        HomeWithTheMap();
     }
 
     /// <summary>The first mission as FirstMission plays it, with the chest opened without a key (two
@@ -146,6 +142,7 @@ public static class Play
         for (var i = 0; i < 3; i++) Click(DialogMgr.Instance.optionAdd.GetComponentsInChildren<DialogOption>()[i == 0 ? 1 : 0]);
         Click(OptionManager.Instance.options[0]);
         Assert.True(Player.RunUntilState("City"));
+        Engine.RunFrames(5);
     }
 
     /// <summary>After the first mission, the shop of a trip to the wild sells, for the gems' 60 gold,
