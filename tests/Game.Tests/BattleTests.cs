@@ -307,6 +307,42 @@ public class BattleTests
     }
 
     [Fact]
+    public void J26_the_priests_wolf_on_the_marked_grid_draws_the_enemies_hate()
+    {
+        // The first mission's reward module on a recruited priest pays for his summon talent.
+        Play.FirstMissionLooted();
+        Play.Click(HallCard.Instance);
+        Play.Click(Hall.Instance.heroPos.GetComponentsInChildren<HeroBoxInHall>().First(b => b.storeHero.configKey == "priest"));
+        Play.Click(Hall.Instance.recruit);
+        BuildingPage.Instance.mask.GetComponent<Button>().Click();
+        Engine.RunFrames(10);
+        Play.Click(Object.FindObjectOfType<TavernCard>());
+        var page = TavernaPage.Instance;
+        Play.Click(page.heroPos.GetComponentsInChildren<HeroBoxInHall>().First(b => b.storeHero.configKey == "priest"));
+        Play.Drag(page.modelDownPos.GetComponentInChildren<SoulModuleObject>(), Play.EmptyHole(page));
+        Play.Click(page.group.triggers[1]);
+        Play.Click(page.talentPos.GetComponentsInChildren<Talent>()[1]);
+        Play.Click(page.bt_learn);
+        var priest = StoreManager.Instance.heros.Single(h => h.config.Key == "priest");
+        Assert.Equal(new[] { true, true }, priest.storeHero.activeTalent);
+        BuildingPage.Instance.mask.GetComponent<Button>().Click();
+        Play.Trip("mission_raid");
+        Fight(WayOut);
+
+        var goblin = Enemy("goblin_raider");
+        while (CharacterUnit.CurrentUnit != priest.Unit) EndTurn();
+        Press(KeyCode.Alpha3);
+        Click(Grid(1, 0));
+        var wolf = Grid(1, 0).Character;
+        Assert.Equal("dire_wolf", wolf.config.Key);
+        Assert.Equal(CharacterCamp.Player, wolf.CharacterCamp);
+        Assert.False(wolf.Unit.CanControl);
+        // The wolf stands on the event's grid: MSG_Character.Hatred (an int) reaches the goblin's AI.
+        Assert.True(Engine.RunUntil(() => goblin.Unit.ai.HateList.Contains(wolf), 60));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
     public void J26_heroes_escape_at_the_way_out_and_when_all_are_out_the_battle_is_won()
     {
         Raid(WayOut);

@@ -19,16 +19,6 @@ public class ExploreTests
         Engine.RunFrames(10);
     }
 
-    static void Drag(Item item, Component target)
-    {
-        var drag = item.GetComponent<SuperDrag>();
-        var e = new PointerEventData(null) { position = Camera.main.WorldToScreenPoint(target.transform.position) };
-        drag.OnBeginDrag(e);
-        drag.OnDrag(e);
-        drag.OnEndDrag(e);
-        Engine.RunFrames(3);
-    }
-
     static void AssertClean() => Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
     static void AssertTip(string key) => Assert.Equal(c_Language._(key), Tip.Instance.transform.Cast<Transform>().Last().GetComponent<Text>().text);
     static string MsgText => MsgBox.Instance.transform.Find("Container/Text").GetComponent<Text>().text;
@@ -89,7 +79,7 @@ public class ExploreTests
         Assert.Equal(90, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
         Assert.Equal("potion", Battle.GetAllItem().Single().c_Item_key);
         Assert.Equal(1, potion.Count);
-        Drag(trip.page2.battleBag.bagGrids[0].Item, trip.page2.seller);
+        Play.Drag(trip.page2.battleBag.bagGrids[0].Item, trip.page2.seller);
         Assert.Equal(100, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
         Assert.Equal(2, potion.Count);
         Assert.Equal(0, Battle.ItemCount);
@@ -325,7 +315,7 @@ public class ExploreTests
 
         Click(Slot(1));
         var locker = OptionTipsManager.Instance.openLockerDialog;
-        Drag(InBag("gem"), locker.bagGird);
+        Play.Drag(InBag("gem"), locker.bagGird);
         AssertTip("tip_物品不适用");
         Assert.Null(locker.bagGird.Item);
         locker.transform.Find("Ok").GetComponent<Button>().Click();
@@ -356,15 +346,15 @@ public class ExploreTests
         var users = Object.FindObjectsOfType<ItemUser>().OrderBy(u => party.IndexOf(u.cha)).ToArray();
         Assert.Equal(3, users.Length);
 
-        Drag(InBag("potion"), users[0]);
+        Play.Drag(InBag("potion"), users[0]);
         Assert.Equal(70, party[0].GetProperty(e_GameProperty.CurrentHp));
         Assert.Equal(new[] { "state_blessed" }, party[0].storeHero.battleState);
         Assert.Equal(2, party[0].storeHero.battleStateCount[0]);
         Assert.Equal(1, Battle.GetAllItem().Count(i => i.c_Item_key == "potion"));
 
-        Drag(InBag("smoke_bomb"), users[1]);
+        Play.Drag(InBag("smoke_bomb"), users[1]);
         AssertTip("tip_物品不适用");
-        Drag(InBag("potion"), users[2]);
+        Play.Drag(InBag("potion"), users[2]);
         AssertTip("tip_物品不适用");
         Assert.Equal(new[] { "potion", "smoke_bomb" }, Battle.GetAllItem().Select(i => i.c_Item_key).OrderBy(k => k));
         Assert.True(party[2].IsDead);

@@ -20,16 +20,6 @@ public class HallTests
         Engine.RunFrames(3);
     }
 
-    static void Drag(Component what, Transform to)
-    {
-        var drag = what.GetComponent<SuperDrag>();
-        var e = new PointerEventData(null) { position = Camera.main.WorldToScreenPoint(to.position) };
-        drag.OnBeginDrag(e);
-        drag.OnDrag(e);
-        drag.OnEndDrag(e);
-        Engine.RunFrames(3);
-    }
-
     static int Tips(string key)
     {
         return Tip.Instance.GetComponentsInChildren<Text>().Count(t => t.text == c_Language._(key));
@@ -42,12 +32,6 @@ public class HallTests
         Play.ToCity();
         Locker.Instance.Set(building, false);
         Click(building == "hall" ? (Component)HallCard.Instance : Object.FindObjectOfType<TavernCard>());
-    }
-
-    static Transform EmptyHole(TavernaPage page)
-    {
-        var blocker = page.soulBlock.GetComponentInChildren<SoulBlocker>();
-        return blocker.transform.Cast<Transform>().First(t => t.GetComponent<Image>().color == blocker.emptyColor);
     }
 
     static Item BagItem(string key)
@@ -128,10 +112,10 @@ public class HallTests
         var modules = page.modelDownPos.GetComponentsInChildren<SoulModuleObject>();
         var bound = modules.Select(m => m.module.Store.Key).ToList();
 
-        Drag(modules[0], EmptyHole(page));
+        Play.Drag(modules[0], Play.EmptyHole(page));
         Assert.Equal(new[] { bound[0] }, hero.storeBlocker.sbDic.Keys);
         Assert.Equal("2", page.jin.text);
-        Drag(modules[1], page.standbyLanders[1].transform);
+        Play.Drag(modules[1], page.standbyLanders[1].transform);
         Assert.Equal(bound[1], hero.standbySoulModel[1]);
         Assert.DoesNotContain("item_module", BagManager.Instance.GetBag("inventory").GetAllItem().Select(i => i.c_Item_key));
 
@@ -178,13 +162,13 @@ public class HallTests
 
         // A module taken off the soul block takes back the soul its talent was learned with.
         Click(page.group.triggers[0]);
-        Drag(module, EmptyHole(page));
+        Play.Drag(module, Play.EmptyHole(page));
         Click(page.group.triggers[1]);
         Click(page.talentPos.GetComponentsInChildren<Talent>()[0]);
         Click(page.bt_learn);
         Assert.True(hero.activeTalent[0]);
         Click(page.group.triggers[0]);
-        Drag(module, page.standbyLanders[0].transform);
+        Play.Drag(module, page.standbyLanders[0].transform);
         Assert.Empty(hero.storeBlocker.sbDic);
         Assert.False(hero.activeTalent[0]);
         Assert.Empty(Debug.Errors);
@@ -202,9 +186,9 @@ public class HallTests
         var defense = hero.GetProperty(e_GameProperty.Defense);
         Assert.Equal(SupperButtonState.Failure, page.upgradeButton.ButtonState);
 
-        Drag(BagItem("item_module"), page.eqps[0].transform);
+        Play.Drag(BagItem("item_module"), page.eqps[0].transform);
         Assert.Equal(1, Tips("text_not_eqp"));
-        Drag(BagItem("item_helmet"), page.eqps[1].transform);
+        Play.Drag(BagItem("item_helmet"), page.eqps[1].transform);
         Assert.Equal(1, Tips("text_eqp_pos_leg"));
         Assert.All(hero.storeHero.eqp, Assert.Null);
 
@@ -212,7 +196,7 @@ public class HallTests
         var worn = new[] { "item_helmet", "item_ring", "item_ring", "item_ring" }.Select((key, slot) =>
         {
             var item = BagItem(key);
-            Drag(item, page.eqps[slot].transform);
+            Play.Drag(item, page.eqps[slot].transform);
             return item.data.store;
         }).ToList();
         Assert.Equal(worn.Select(s => s.Key), hero.storeHero.eqp);
@@ -226,7 +210,7 @@ public class HallTests
         Assert.All(page.eqps, slot => Assert.Null(slot.Item));
 
         // The level-1 helmet left no longer fits the level-2 hero.
-        Drag(BagItem("item_helmet"), page.eqps[0].transform);
+        Play.Drag(BagItem("item_helmet"), page.eqps[0].transform);
         Assert.Equal(1, Tips("tip_item_lv_not_enough"));
         Assert.Null(hero.storeHero.eqp[0]);
         Assert.Empty(Debug.Errors);

@@ -72,6 +72,24 @@ public static class Play
         Engine.RunFrames(10);
     }
 
+    /// <summary>The player drags the view onto what lies at the target.</summary>
+    public static void Drag(Component what, Component target)
+    {
+        var drag = what.GetComponent<SuperUI.SuperDrag>();
+        var e = new PointerEventData(null) { position = Camera.main.WorldToScreenPoint(target.transform.position) };
+        drag.OnBeginDrag(e);
+        drag.OnDrag(e);
+        drag.OnEndDrag(e);
+        Engine.RunFrames(3);
+    }
+
+    /// <summary>A hole of the tavern's soul block that no module covers.</summary>
+    public static Transform EmptyHole(TavernaPage page)
+    {
+        var blocker = page.soulBlock.GetComponentInChildren<SoulBlocker>();
+        return blocker.transform.Cast<Transform>().First(t => t.GetComponent<Image>().color == blocker.emptyColor);
+    }
+
     /// <summary>The player passes a day by the title's button.</summary>
     public static void NextDay()
     {
