@@ -56,6 +56,8 @@ public class Trip : MonoBehaviour
     public void OnTrip()
     {
         StoreManager.Instance.SetTripHero(Trip.Instance.selectHero);
+        // No mission until ExploreDataInit gives the new one, which ExploreManager waits for.
+        StoreManager.Instance.storeExplore.missionKey = null;
         GameDispatcher.Instance.Switch("Explore", true, () =>
         {
             TripData.Instance.ExploreDataInit(Trip.Instance.selectMission);

@@ -51,7 +51,8 @@ public class ExploreTests
     [Fact]
     public void Trip_takes_the_chosen_heroes_and_mission_through_the_shop_to_Explore()
     {
-        NewGame();
+        // The first mission's gems are 60 gold at home.
+        Play.FirstMissionLooted();
         Click(Object.FindObjectOfType<TransmitterDoor>());
         var trip = Trip.Instance;
         var page1 = trip.page1;
@@ -59,7 +60,7 @@ public class ExploreTests
         var boxes = page1.heroPos.GetComponentsInChildren<HeroBoxLeft>();
         Assert.Equal(3, boxes.Length);
         Click(page1.missionIconPos.GetChild(0));
-        Assert.Equal("初次探索", page1.tripBoard.tripName.text);
+        Assert.Equal("荒野", page1.tripBoard.tripName.text);
         foreach (var box in boxes) Click(box);
         Assert.Equal(3, trip.tripList.Count);
         Assert.All(boxes, b => Assert.True(b.IsOn));
@@ -73,14 +74,13 @@ public class ExploreTests
         Click(page1.tripBoard.tripButton);
         Assert.True(trip.page2.gameObject.activeInHierarchy);
         Assert.Equal(21, trip.page2.goodsPos.childCount);
-        MineManager.Instance.AddCurrentMine(e_Mine.Gold, 100);
         var potion = trip.page2.goodsPos.GetChild(Potion).GetComponent<Goods>();
         Click(potion);
-        Assert.Equal(90, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
+        Assert.Equal(50, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
         Assert.Equal("potion", Battle.GetAllItem().Single().c_Item_key);
         Assert.Equal(1, potion.Count);
         Play.Drag(trip.page2.battleBag.bagGrids[0].Item, trip.page2.seller);
-        Assert.Equal(100, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
+        Assert.Equal(60, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
         Assert.Equal(2, potion.Count);
         Assert.Equal(0, Battle.ItemCount);
         Click(potion);
@@ -91,9 +91,9 @@ public class ExploreTests
         var party = StoreManager.Instance.GetTripHero();
         Assert.Equal(3, party.Count);
         Assert.All(party, c => Assert.Equal(HeroState.OnExplore, c.storeHero.state));
-        Assert.Equal("mission_first", StoreManager.Instance.storeExplore.missionKey);
-        Assert.Equal("初次探索", ExploreManager.Instance.exploreName.text);
-        Assert.Equal(new[] { "opt_talk", "opt_chest", "opt_fight" }, OptionManager.Instance.options.Select(o => o.config.key));
+        Assert.Equal("mission_wild", StoreManager.Instance.storeExplore.missionKey);
+        Assert.Equal("荒野", ExploreManager.Instance.exploreName.text);
+        Assert.Equal(new[] { "opt_mine", "opt_bless", "opt_thorns" }, OptionManager.Instance.options.Select(o => o.config.key));
         Assert.Equal(3, ExploreCharacerManager.Instance.heroBox.Count);
         Assert.Equal("potion", Battle.GetAllItem().Single().c_Item_key);
         AssertClean();
@@ -145,9 +145,8 @@ public class ExploreTests
     [Fact]
     public void Options_of_each_type_act_as_clicked_and_time_route_and_discovery_follow()
     {
-        NewGame();
-        StoreManager.Instance.storeExplore.UnlockMission(c_Mission.Get("mission_wild"));
-        TripTo("mission_wild");
+        Play.FirstMission();
+        Play.Trip("mission_wild");
         var explore = StoreManager.Instance.storeExplore;
         var party = StoreManager.Instance.GetTripHero();
         Assert.Equal(new[] { "opt_mine", "opt_bless", "opt_thorns" }, OptionManager.Instance.options.Select(o => o.config.key));

@@ -8,7 +8,6 @@ using SuperConfig;
 using SuperUI;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -25,13 +24,11 @@ public class HallTests
         return Tip.Instance.GetComponentsInChildren<Text>().Count(t => t.text == c_Language._(key));
     }
 
-    /// <summary>A new game in the City, then the building unlocked and opened.</summary>
-    static void Open(string building)
+    /// <summary>The hall, opened once the first mission's map has unlocked it.</summary>
+    static void OpenHall()
     {
-        Play.NewPlayer();
-        Play.ToCity();
-        Locker.Instance.Set(building, false);
-        Click(building == "hall" ? (Component)HallCard.Instance : Object.FindObjectOfType<TavernCard>());
+        Play.FirstMission();
+        Click(HallCard.Instance);
     }
 
     static Item BagItem(string key)
@@ -42,7 +39,7 @@ public class HallTests
     [Fact]
     public void A_recruit_chosen_in_the_hall_becomes_a_hero_and_leaves_the_list()
     {
-        Open("hall");
+        OpenHall();
         var recruits = StoreManager.Instance.storeGame.notRecruitedKey.ToList();
         var hall = Hall.Instance;
         var boxes = hall.heroPos.GetComponentsInChildren<HeroBoxInHall>();
@@ -75,7 +72,7 @@ public class HallTests
     [Fact]
     public void The_hall_refuses_a_recruit_once_the_heroes_reach_its_limit()
     {
-        Open("hall");
+        OpenHall();
         var max = ConfigDataBase<c_Parameters>.First.max_hero_num[0];
         // Each hall refresh brings two or three recruits; the third refresh is past the limit.
         for (var round = 0; Tips("tip_hero_max") == 0 && round < 3; round++)
@@ -228,12 +225,7 @@ public class HallTests
         Play.NewPlayer();
         Play.ToCity();
         var heroes = StoreManager.Instance.heros.ToList();
-        Locker.Instance.Set("tavern", false);
-        StoreManager.Instance.SetTripHero(heroes);
-        ExploreManager.BackToCity();
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Loading"));
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "City"));
-        Engine.RunFrames(5);
+        Play.TakeTheMap();
         var card = Object.FindObjectOfType<TavernCard>();
         var away = card.infPos.GetComponentInChildren<HeroBackBar>();
         Assert.Equal(c_Language._("text_出征未回归").Replace("%n%", "1"), away.text.text);

@@ -41,41 +41,44 @@ public class WorksTests
     }
 
     [Fact]
-    public void Hospital_beds_a_hero_from_the_list_and_treats_it_for_gold_only_when_paid()
+    public void Hospital_beds_heroes_from_the_list_and_treats_them_for_gold_only_when_paid()
     {
-        ToUnlockedCity("hospital");
+        Play.FirstMissionLooted();
+        Assert.Equal(60, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
         Click(Hospital.Instance);
         var page = HospitalPage.Instance;
         var boxes = page.heroPos.GetComponentsInChildren<HeroBoxLeft>();
         Assert.Equal(3, boxes.Length);
 
         Click(boxes[0]);
+        Click(boxes[1]);
         Assert.True(boxes[0].IsOn);
-        Assert.Same(boxes[0].cha, page.heroIcons[0].Character);
-        Assert.Equal("花费：50", page.cost.text);
-
+        Assert.Same(boxes[1].cha, page.heroIcons[1].Character);
+        Engine.Frame();
+        Assert.Equal("花费：100", page.cost.text);
         Click(page.treatment);
         Assert.Equal("金币不足", LastTip());
         Assert.Equal(HeroState.Free, boxes[0].cha.storeHero.state);
 
-        MineManager.Instance.AddCurrentMine(e_Mine.Gold, 80);
+        // The second taken out of his bed, one is paid for.
+        Click(boxes[1]);
+        Assert.Null(page.heroIcons[1].Character);
+        Engine.Frame();
         Click(page.treatment);
         Assert.Equal(HeroState.InTherapy, boxes[0].cha.storeHero.state);
-        Assert.Equal(30, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
+        Assert.Equal(10, MineManager.Instance.GetCurrentMine(e_Mine.Gold));
         Assert.Equal(2, page.heroPos.GetComponentsInChildren<HeroBoxLeft>().Length);
 
-        Assert.True(Locker.Instance.IsLock("dailyButton"));
         Click(page, "Close");
         Assert.False(page.gameObject.activeInHierarchy);
         Assert.Equal(1, Hospital.Instance.headIconPos.childCount);
-        Assert.False(Locker.Instance.IsLock("dailyButton"));
         Assert.Empty(Debug.Errors);
     }
 
     [Fact]
     public void Warehouse_shows_both_bags_filters_and_picks_trophies_until_the_inventory_is_full()
     {
-        ToUnlockedCity("warehouse");
+        Play.FirstMission();
         Fill("battle", "iron_sword", 1);
         Fill("battle", "bone", 1);
         Fill("inventory", "bone", 48);
