@@ -140,7 +140,9 @@ public class MiscTests
     [Fact]
     public void Enemy_attack_counts_down_to_its_day_and_the_sortie_hands_the_chosen_hero_to_the_battle()
     {
-        ToCityUnlocked();
+        // A ring bought on the way waits in the battle bag.
+        Play.Shopping(4);
+        Settle();
         var progress = EnemyAttackProgress.Instance;
         Assert.False(progress.contain.activeSelf);
         ToDay(10);
@@ -187,7 +189,6 @@ public class MiscTests
         Assert.Empty(Debug.Errors);
 
         // With something in the battle bag the sortie asks first; cancel stays in the City.
-        BagManager.Instance.GetBag("battle").AddItem(new ItemData(c_Item.Get("war_trophy")));
         Click(page.bt_fight);
         Assert.Equal("战斗背包里的物品将被清空，确定出征吗？", MsgBox.Instance.GetComponentInChildren<Text>().text);
         Answer(false);
@@ -463,19 +464,18 @@ public class MiscTests
     [Fact]
     public void An_items_tooltip_shows_on_hover_or_long_press_and_each_way_closes_only_its_own()
     {
-        ToCity();
-        Locker.Instance.Set("warehouse", false);
-        BagManager.Instance.GetBag("inventory").AddItem(new ItemData(c_Item.Get("war_trophy")));
+        // The first mission's reward, a soul module, lies in the warehouse.
+        Play.FirstMissionLooted();
         Click(BuildingLocker.Instance.warehouse.transform);
         var grid = Warehouse.Instance.inventory.bagGrids[0].GetComponent<SuperButton>();
         var inform = SimpleInform.Instance;
-        var panel = inform.GetComponentInChildren<ItemInf>(true);
+        var panel = inform.GetComponentInChildren<SoulModuleInf>(true);
 
         grid.OnPointerEnter(new PointerEventData(null));
-        Engine.RunFrames(3);
+        Engine.RunFrames(5);
         Assert.True(panel.gameObject.activeSelf);
-        Assert.Equal("战利品", panel.itemName.text);
-        Assert.Equal("击退来袭敌人的证明。", panel.desc.text);
+        Assert.Equal("精魂块", panel.itemName.text);
+        Assert.Equal("2", panel.jin.text);
         Assert.False(inform.baffle.activeSelf);
         grid.OnPointerExit(new PointerEventData(null));
         Assert.False(panel.gameObject.activeSelf);
@@ -632,9 +632,8 @@ public class MiscTests
     [Fact]
     public void A_dragged_item_drops_into_the_grid_under_the_pointer_and_elsewhere_goes_back()
     {
-        ToCity();
-        Locker.Instance.Set("warehouse", false);
-        BagManager.Instance.GetBag("inventory").AddItem(new ItemData(c_Item.Get("war_trophy")));
+        // The first mission's reward, a soul module, lies in the warehouse.
+        Play.FirstMissionLooted();
         Click(BuildingLocker.Instance.warehouse.transform);
         var grids = Warehouse.Instance.inventory.bagGrids;
         // The page's grid layout: seven a row, 80 apart.

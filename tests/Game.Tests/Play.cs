@@ -163,18 +163,23 @@ public static class Play
         Engine.RunFrames(5);
     }
 
-    /// <summary>After the first mission, the shop of a trip to the wild sells, for the gems' 60 gold,
-    /// a soul module, three rings and two helmets (the goods' seventh, fifth and sixth); the party
-    /// goes straight home and the next day the warehouse moves them from the trophies into the
-    /// inventory.</summary>
-    public static void Treasure()
+    /// <summary>After the first mission, a trip to the wild buys the goods with the gems' 60 gold
+    /// and goes straight home; the next day the party is back, the goods in the battle bag.</summary>
+    public static void Shopping(params int[] goods)
     {
         FirstMissionLooted();
-        Trip("mission_wild", 6, 4, 4, 4, 5, 5);
+        Trip("mission_wild", goods);
         Click(ExploreManager.Instance.backButton);
         MsgBox.Instance.ok1.GetComponent<Button>().Click();
         Assert.True(Player.RunUntilState("City"));
         NextDay();
+    }
+
+    /// <summary>The shop's soul module, three rings and two helmets (the goods' seventh, fifth and
+    /// sixth), moved by the warehouse from the trophies into the inventory.</summary>
+    public static void Treasure()
+    {
+        Shopping(6, 4, 4, 4, 5, 5);
         Click(UnityEngine.Object.FindObjectOfType<WarehouseCard>());
         Click(Warehouse.Instance.transform.Find("PickAll"));
         BuildingPage.Instance.mask.GetComponent<Button>().Click();
