@@ -222,6 +222,14 @@ public class BattleTests
         Assert.True(Engine.RunUntil(() => Settlement.Instance.IsShow, 600));
         Assert.True(goblin.IsDead);
         Assert.Equal(5, Ap(priest));
+
+        // Back in the raid, the ambush's slot is spent and the other two fights wait.
+        Engine.RunSeconds(2);
+        Settlement.Instance.winInExplore.GetComponent<WinInExplore>().selectButton.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        Assert.True(Player.RunUntilState("Explore"));
+        Engine.RunFrames(30);
+        Assert.Null(OptionManager.Instance.options[Ambush]);
+        Assert.Equal(new[] { "option_raid_camp", "option_raid_exit" }, OptionManager.Instance.options.Skip(1).Select(o => o.config.key));
         Assert.Empty(Debug.Errors);
     }
 
