@@ -37,14 +37,7 @@ public class BattleTests
     static void Raid(int slot, bool priest = false)
     {
         Play.FirstMission();
-        if (priest)
-        {
-            Play.Click(HallCard.Instance);
-            Play.Click(Hall.Instance.heroPos.GetComponentsInChildren<HeroBoxInHall>().First(b => b.storeHero.configKey == "priest"));
-            Play.Click(Hall.Instance.recruit);
-            BuildingPage.Instance.mask.GetComponent<Button>().Click();
-            Engine.RunFrames(10);
-        }
+        if (priest) Play.RecruitPriest();
         Play.Trip("mission_raid");
         Fight(slot);
     }
@@ -319,11 +312,7 @@ public class BattleTests
     {
         // The first mission's reward module on a recruited priest pays for his summon talent.
         Play.FirstMissionLooted();
-        Play.Click(HallCard.Instance);
-        Play.Click(Hall.Instance.heroPos.GetComponentsInChildren<HeroBoxInHall>().First(b => b.storeHero.configKey == "priest"));
-        Play.Click(Hall.Instance.recruit);
-        BuildingPage.Instance.mask.GetComponent<Button>().Click();
-        Engine.RunFrames(10);
+        Play.RecruitPriest();
         Play.Click(Object.FindObjectOfType<TavernCard>());
         var page = TavernaPage.Instance;
         Play.Click(page.heroPos.GetComponentsInChildren<HeroBoxInHall>().First(b => b.storeHero.configKey == "priest"));

@@ -10,15 +10,6 @@ using Xunit;
 
 public class CityTests
 {
-    /// <summary>The player clicks Next Day and waits until the title's animation has passed the day.</summary>
-    static void NextDay()
-    {
-        var day = Daily.storeUnitDaily.today;
-        CityTitle.Instance.nextDay.OnPointerClick(new PointerEventData(null));
-        Assert.True(Engine.RunUntil(() => Daily.storeUnitDaily.today == day + 1, 100));
-        Engine.RunFrames(2);
-    }
-
     static HeroBoxBottom Card(Character hero)
     {
         return HeroBoxBottom.All.Single(b => b.heroName.text == hero.storeHero.heroName);
@@ -61,10 +52,10 @@ public class CityTests
         var store = StoreManager.Instance.storeGame;
         var first = store.notRecruitedKey.ToList();
         Assert.InRange(first.Count, 2, 3);
-        NextDay();
+        Play.NextDay();
         Assert.Equal(first, store.notRecruitedKey);
 
-        NextDay();
+        Play.NextDay();
         Assert.Equal(4, Daily.storeUnitDaily.today);
         Assert.InRange(store.notRecruitedKey.Count, 2, 3);
         Assert.Empty(store.notRecruitedKey.Intersect(first));
@@ -82,7 +73,7 @@ public class CityTests
         var other = StoreManager.Instance.heros[1];
         Assert.Equal(HeroState.OnExplore, other.storeHero.state);
         Assert.Equal("1天后回归", Card(other).stateIndicatorText.text);
-        NextDay();
+        Play.NextDay();
         Assert.Equal(HeroState.Free, other.storeHero.state);
         Assert.False(Card(other).stateIndicator.activeSelf);
 
@@ -93,11 +84,11 @@ public class CityTests
         Assert.Equal("治疗中", Card(patient).stateIndicatorText.text);
 
         // A day gives half the MaxHp (105 since the prayer) in hospital, a tenth elsewhere.
-        NextDay();
+        Play.NextDay();
         Assert.Equal(62, patient.storeHero.currentHp);
         Assert.Equal(20, other.storeHero.currentHp);
         Assert.Equal(HeroState.InTherapy, patient.storeHero.state);
-        NextDay();
+        Play.NextDay();
         Assert.Equal(105, patient.storeHero.currentHp);
         Assert.Equal(HeroState.Free, patient.storeHero.state);
         Assert.False(Card(patient).stateIndicator.activeSelf);

@@ -58,39 +58,17 @@ public class MiscTests
         Settle();
     }
 
-    /// <summary>A new game through its first mission (the next-day button and retreat open), once
-    /// the attack bar has settled.</summary>
-    static void ToCityUnlocked()
-    {
-        Play.FirstMission();
-        Settle();
-    }
-
-    static void NextDay()
-    {
-        var day = Daily.storeUnitDaily.today;
-        Click(CityTitle.Instance.nextDay);
-        Assert.True(Engine.RunUntil(() => Daily.storeUnitDaily.today == day + 1, 100));
-        Settle();
-    }
-
     static void ToDay(int day)
     {
-        while (Daily.storeUnitDaily.today < day) NextDay();
+        while (Daily.storeUnitDaily.today < day) Play.NextDay();
     }
 
     /// <summary>A new game played to the first attack's day (day 20), a priest recruited on the
     /// way if asked.</summary>
     static void ToAttackDay(bool priest = false)
     {
-        ToCityUnlocked();
-        if (priest)
-        {
-            Click(HallCard.Instance);
-            Click(Hall.Instance.heroPos.GetComponentsInChildren<HeroBoxInHall>().First(b => b.storeHero.configKey == "priest"));
-            Click(Hall.Instance.recruit);
-            BuildingPage.Instance.mask.GetComponent<Button>().Click();
-        }
+        Play.FirstMission();
+        if (priest) Play.RecruitPriest();
         ToDay(20);
     }
 
@@ -152,7 +130,7 @@ public class MiscTests
         Assert.Equal("<color=red>1天后敌人来袭</color>", progress.text.text);
         Assert.False(EnemyAttackPage.Instance.container.activeSelf);
 
-        NextDay();
+        Play.NextDay();
         var page = EnemyAttackPage.Instance;
         var attack = StoreManager.Instance.storeAttackData;
         Assert.True(page.container.activeSelf);
@@ -267,15 +245,15 @@ public class MiscTests
     [Fact]
     public void Rewind_from_the_settings_lists_the_earlier_days_and_restores_the_chosen_days_store()
     {
-        ToCityUnlocked();
+        Play.FirstMission();
         var setting = Setting.Instance;
-        NextDay();
+        Play.NextDay();
         Click(HallCard.Instance);
         Click(Hall.Instance.heroPos.GetComponentInChildren<HeroBoxInHall>());
         Click(Hall.Instance.recruit);
         BuildingPage.Instance.mask.GetComponent<Button>().Click();
         Assert.Equal(4, StoreManager.Instance.heros.Count);
-        NextDay();
+        Play.NextDay();
         Assert.Equal(new[] { 1, 2, 3, 4 }, SavedDays());
 
         Click(setting, "Open");
@@ -296,7 +274,7 @@ public class MiscTests
         Assert.Equal(new[] { 1, 2, 3 }, SavedDays());
 
         // Days go on from there, saved again.
-        NextDay();
+        Play.NextDay();
         Assert.Equal(new[] { 1, 2, 3, 4 }, SavedDays());
         Assert.Empty(Debug.Errors);
     }
@@ -348,8 +326,8 @@ public class MiscTests
     [Fact]
     public void Restart_asks_with_a_warning_and_only_a_long_press_goes_back_to_login_with_the_game_cleared()
     {
-        ToCityUnlocked();
-        NextDay();
+        Play.FirstMission();
+        Play.NextDay();
         var setting = Setting.Instance;
         Click(setting, "Open");
         Click(setting, "Board/Restart");

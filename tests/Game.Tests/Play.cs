@@ -98,6 +98,16 @@ public static class Play
         Assert.True(Engine.RunUntil(() => Daily.storeUnitDaily.today == day + 1 && !EnemyAttackProgress.Instance.Moving, 300));
     }
 
+    /// <summary>A priest recruited from the hall, back in the City.</summary>
+    public static void RecruitPriest()
+    {
+        Click(HallCard.Instance);
+        Click(Hall.Instance.heroPos.GetComponentsInChildren<HeroBoxInHall>().First(b => b.storeHero.configKey == "priest"));
+        Click(Hall.Instance.recruit);
+        BuildingPage.Instance.mask.GetComponent<Button>().Click();
+        Engine.RunFrames(10);
+    }
+
     /// <summary>Through the transmitter with every healthy hero to the mission, past its shop (buying
     /// the goods at these indexes).</summary>
     public static void Trip(string mission, params int[] goods)
