@@ -1039,6 +1039,8 @@ public class Character : IRounder, IDisposable
             Unit.Cancel();
         }
         stateContainer?.Dispose();
+        // A hero who leaves the battle fights on later in the trip, with a container that listens.
+        if (storeHero != null) stateContainer = new StateContainer(this);
     }
     #region 统一方法
 

@@ -60,7 +60,7 @@ public class ExploreManager : MonoBehaviour
         bool canQuit = false;
         try
         {
-            canQuit = OptionManager.Instance.options.Exists((op) => op.config.explore_type == e_ExploreType.Fight);
+            canQuit = OptionManager.Instance.options.Exists((op) => op != null && op.config.explore_type == e_ExploreType.Fight);
         }
         catch (Exception e)
         {

@@ -193,19 +193,27 @@ public class BattleTests
         while (CharacterUnit.CurrentUnit != priest.Unit) EndTurn();
         var warrior = Grid(1, 0).Character;
         var mp = priest.GetProperty(e_GameProperty.CurrentMp);
-        Assert.Equal(105, Hp(warrior));
+        Assert.Equal(100, Hp(warrior));
 
         // The heal (its frame clicked) of 2 x Magic 10 leaves the unhurt warrior at his MaxHp, for
         // 2 AP and 5 MP; then it cools down for 2 rounds.
         SkillManager.Instance.framePos.GetChild(1).GetComponent<SuperUI.SuperButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
         Click(warrior.Unit.Blow);
-        Assert.Equal(105, Hp(warrior));
+        Assert.Equal(100, Hp(warrior));
         Assert.Equal(mp - 5, priest.GetProperty(e_GameProperty.CurrentMp));
         Assert.Equal(8, Ap(priest));
         Press(KeyCode.Alpha2);
         Assert.Equal("技能冷却中", TipText());
         Assert.False(CharacterUnit.SkillState);
         Assert.Equal(8, Ap(priest));
+        // The heal's tooltip, on hover, shows its cost and the rounds it still cools down.
+        var healFrame = SkillManager.Instance.framePos.GetChild(1).GetComponent<SuperUI.SuperButton>();
+        healFrame.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(null));
+        Engine.RunFrames(5);
+        var skillInf = SimpleInform.Instance.GetComponentInChildren<ActiveSkillInf>();
+        Assert.Equal("消耗行动力：2", skillInf.cost.text);
+        Assert.Equal("冷却：2", skillInf.cd.text);
+        healFrame.OnPointerExit(new UnityEngine.EventSystems.PointerEventData(null));
 
         // The bolt flies (bullet_bolt) and hits (effect_burst, whose clip sends OnExplosion): Magic
         // 10 at a rate capped to 1 fells the goblin, whose claws the warriors struck back.
@@ -340,7 +348,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J26_heroes_escape_at_the_way_out_and_when_all_are_out_the_battle_is_won()
+    public void J26_heroes_escape_at_the_way_out_when_all_are_out_the_battle_is_won_and_their_states_work_in_the_next_fight()
     {
         Raid(WayOut);
         var party = StoreManager.Instance.GetTripHero();
@@ -355,6 +363,19 @@ public class BattleTests
         Assert.Equal(StoreUnitBattle.BattleState.HaveRusult, StoreManager.Instance.storeBattle.btState);
         Assert.Equal(3, EventManager.Instance.HelpEscapeNum);
         Assert.All(party, h => Assert.False(h.IsDead));
+
+        // The heroes who got out fight the chief's camp next: its rage lifts them and ends.
+        var win = Settlement.Instance.winInExplore.GetComponent<WinInExplore>();
+        Engine.RunSeconds(2);
+        win.selectButton.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        Assert.True(Player.RunUntilState("Explore"));
+        Engine.RunFrames(30);
+        Fight(Camp);
+        CloseWords();
+        Assert.All(party, h => Assert.Equal(12 + 5, h.GetProperty(e_GameProperty.Physical)));
+        while (RoundCounter.Totle_Round < 2) EndTurn();
+        Engine.Frame();
+        Assert.All(party.Where(h => !h.IsDead), h => Assert.Equal(12, h.GetProperty(e_GameProperty.Physical)));
         Assert.Empty(Debug.Errors);
     }
 

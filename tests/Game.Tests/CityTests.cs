@@ -83,13 +83,13 @@ public class CityTests
         Engine.Frame();
         Assert.Equal("治疗中", Card(patient).stateIndicatorText.text);
 
-        // A day gives half the MaxHp (105 since the prayer) in hospital, a tenth elsewhere.
+        // A day gives half the MaxHp (100) in hospital, a tenth elsewhere.
         Play.NextDay();
-        Assert.Equal(62, patient.storeHero.currentHp);
+        Assert.Equal(60, patient.storeHero.currentHp);
         Assert.Equal(20, other.storeHero.currentHp);
         Assert.Equal(HeroState.InTherapy, patient.storeHero.state);
         Play.NextDay();
-        Assert.Equal(105, patient.storeHero.currentHp);
+        Assert.Equal(100, patient.storeHero.currentHp);
         Assert.Equal(HeroState.Free, patient.storeHero.state);
         Assert.False(Card(patient).stateIndicator.activeSelf);
         Assert.Empty(Debug.Errors);

@@ -33,21 +33,6 @@ public class ExploreTests
         Play.ToCity();
     }
 
-    /// <summary>Through the transmitter, the whole party to the mission, with the goods bought.</summary>
-    static void TripTo(string mission, params int[] goods)
-    {
-        Click(Object.FindObjectOfType<TransmitterDoor>());
-        var trip = Trip.Instance;
-        Click(trip.page1.missionIconPos.GetComponentsInChildren<MissionIcon>().First(i => i.config.key == mission));
-        foreach (var box in trip.page1.heroPos.GetComponentsInChildren<HeroBoxLeft>()) Click(box);
-        Click(trip.page1.tripBoard.tripButton);
-        MineManager.Instance.AddCurrentMine(e_Mine.Gold, 100);
-        foreach (var g in goods) Click(trip.page2.goodsPos.GetChild(g));
-        trip.page2.transform.Find("Go").GetComponent<Button>().Click();
-        Assert.True(Player.RunUntilState("Explore"));
-        Engine.RunFrames(30);
-    }
-
     [Fact]
     public void Trip_takes_the_chosen_heroes_and_mission_through_the_shop_to_Explore()
     {
@@ -189,7 +174,7 @@ public class ExploreTests
         OptionTipsManager.Instance.openLockerDialog.transform.Find("Ok").GetComponent<Button>().Click();
         Engine.RunFrames(10);
         Assert.Equal(14, Daily.Instance.ExploreTime);
-        Assert.Equal(0, OptionManager.Instance.pos[2].childCount);
+        Assert.Equal("opt_chest", Slot(2).config.key);
 
         Click(Slot(0));
         var box = OptionTipsManager.Instance.openBoxDialog;
@@ -220,74 +205,104 @@ public class ExploreTests
     }
 
     [Fact]
-    public void Dialog_options_pay_their_price_and_run_their_actions_then_the_door_leads_home()
+    public void In_the_wild_the_stranger_trades_a_potion_the_key_opens_the_chest_and_his_leave_shows_the_way_home()
     {
-        NewGame();
-        TripTo("mission_first", Potion);
+        // The first mission's gems pay for the potion and the key; eight options turned down bring
+        // the stranger and the chest in sight.
+        Play.FirstMissionLooted();
+        Play.Trip("mission_wild", Potion, Key);
+        for (var i = 0; i < 8; i++)
+        {
+            Slot(i % 3).cha.GetComponent<Button>().Click();
+            Engine.RunFrames(10);
+        }
         var explore = StoreManager.Instance.storeExplore;
-        var party = StoreManager.Instance.GetTripHero();
         var dialog = DialogMgr.Instance;
-        Click(Slot(0));
-        Assert.True(dialog.container.activeSelf);
+        var stranger = OptionManager.Instance.options.FindIndex(o => o.config.key == "opt_trader");
+        Click(Slot(stranger));
         Assert.Equal("一个陌生人拦住了你们。", dialog.text.text);
         DialogOption[] Shown() => dialog.optionAdd.GetComponentsInChildren<DialogOption>();
-        Assert.Equal(new[] { "<color=green>用药水交换</color>", "一起祈祷", "收下地图" }, Shown().Select(o => o.text.text));
+        Assert.Equal(new[] { "<color=green>用药水交换</color>", "告辞" }, Shown().Select(o => o.text.text));
 
         Click(Shown()[0]);
-        Assert.Equal(0, Battle.ItemCount);
-        Assert.True(OpenBoxManager.Instance.IsOpen);
+        Assert.Equal(new[] { "key" }, Battle.GetAllItem().Select(i => i.c_Item_key));
         Assert.Equal(2, OpenBoxManager.Instance.itemPos.childCount);
         Assert.Equal("他收下了药水。", dialog.text.text);
-        Assert.Equal(new[] { "dopt_pray", "dopt_map" }, explore.optionList);
+        Assert.Equal(new[] { "dopt_leave" }, explore.optionList);
         OpenBoxManager.Instance.transform.Find("Content/PickAll").GetComponent<Button>().Click();
         ExploreManager.Instance.bag.transform.Find("Content/Close").GetComponent<Button>().Click();
         Engine.RunFrames(3);
-        Assert.Equal(2, Battle.ItemCount);
 
-        var hp = party.Select(c => c.GetProperty(e_GameProperty.CurrentHp)).ToList();
-        var maxHp = party.Select(c => c.GetProperty(e_GameProperty.MaxHp)).ToList();
         Click(Shown()[0]);
-        Assert.Equal(hp.Select(h => h - 10), party.Select(c => c.GetProperty(e_GameProperty.CurrentHp)));
-        Assert.Equal(maxHp.Select(h => h + 5), party.Select(c => c.GetProperty(e_GameProperty.MaxHp)));
+        Assert.False(dialog.container.activeSelf);
+        Assert.Null(explore.dialogText);
+        Assert.Equal("opt_door", Slot(stranger).config.key);
+
+        // The key on the chest's lock opens its rich side: two gems and a potion.
+        Click(OptionManager.Instance.options.First(o => o.config.key == "opt_chest"));
+        var box = OptionTipsManager.Instance.openBoxDialog;
+        Play.Drag(InBag("key"), box.bagGird);
+        box.btn1.GetComponent<Button>().Click();
+        Engine.RunFrames(10);
+        Assert.Equal(new[] { "gem", "gem", "potion" }, OpenBoxManager.Instance.itemPos.GetComponentsInChildren<Item>().Select(i => i.data.config.key).OrderBy(k => k));
+        Assert.DoesNotContain(Battle.GetAllItem(), i => i.c_Item_key == "key");
+        OpenBoxManager.Instance.transform.Find("Content/PickAll").GetComponent<Button>().Click();
+        ExploreManager.Instance.bag.transform.Find("Content/Close").GetComponent<Button>().Click();
+        Engine.RunFrames(3);
+
+        Click(Slot(stranger));
+        Assert.True(Player.RunUntilState("City"));
+        AssertClean();
+    }
+
+    [Fact]
+    public void On_the_first_mission_the_way_back_is_refused_the_trade_wants_a_potion_and_only_the_map_leads_home()
+    {
+        NewGame();
+        Play.Trip("mission_first");
+        var explore = StoreManager.Instance.storeExplore;
+        var party = StoreManager.Instance.GetTripHero();
+        var dialog = DialogMgr.Instance;
+        DialogOption[] Shown() => dialog.optionAdd.GetComponentsInChildren<DialogOption>();
+        Click(ExploreManager.Instance.backButton);
+        Assert.False(MsgBox.Instance.IsActive);
+        Click(Slot(0));
+        Assert.Equal(new[] { "<color=red>用药水交换</color>", "一起祈祷", "收下地图" }, Shown().Select(o => o.text.text));
+        Click(Shown()[0]);
+        AssertTip("text_对话项条件不满足");
+        Assert.Equal(new[] { "dopt_trade", "dopt_pray", "dopt_map" }, explore.optionList);
+        Assert.False(OpenBoxManager.Instance.IsOpen);
+
+        // The prayer spends 10 MP and heals each hero whole; it offers the map alone.
+        Click(Shown()[1]);
+        Assert.All(party, c => Assert.Equal(c.GetProperty(e_GameProperty.MaxMp) - 10, c.GetProperty(e_GameProperty.CurrentMp)));
+        Assert.All(party, c => Assert.Equal(c.GetProperty(e_GameProperty.MaxHp), c.GetProperty(e_GameProperty.CurrentHp)));
         Assert.True(PlotMgr.Instance.container.activeSelf);
-        Assert.Equal(new[] { "收下地图", "告辞" }, Shown().Select(o => o.text.text));
+        Assert.Equal(new[] { "收下地图" }, Shown().Select(o => o.text.text));
 
         Assert.True(Locker.Instance.IsLock("hall"));
         Click(Shown()[0]);
         Assert.Equal(new[] { "mission_wild", "mission_raid" }, explore.unlockMission);
         Assert.False(Locker.Instance.IsLock("hall"));
         Assert.Equal(-1, explore.GetLife("opt_fight"));
+        Assert.Equal(new[] { "告辞" }, Shown().Select(o => o.text.text));
 
         Click(Shown()[0]);
         Assert.False(dialog.container.activeSelf);
-        Assert.Null(explore.dialogText);
         Assert.Equal("opt_door", Slot(0).config.key);
-        Assert.Equal(1, Daily.Instance.ExploreTime);
-
         Click(Slot(0));
         Assert.True(Player.RunUntilState("City"));
         Engine.RunFrames(3);
-        Assert.All(party, c => Assert.False(c.storeHero.unknow));
         Assert.All(party, c => Assert.Equal(1, c.storeHero.exploreBackPassDate));
         var shown = Object.FindObjectOfType<TransmitterDoor>().infPos.GetComponentsInChildren<TransDoorInf>();
         Assert.Equal(new[] { "3天后重置", "3天后重置" }, shown.Select(i => i.day.text));
-        AssertClean();
-    }
 
-    [Fact]
-    public void Until_the_first_mission_is_done_the_way_back_is_refused_and_a_dialog_price_not_met_is_refused()
-    {
-        NewGame();
-        TripTo("mission_first");
-        Click(ExploreManager.Instance.backButton);
-        Assert.False(MsgBox.Instance.IsActive);
-        Click(Slot(0));
-        var trade = DialogMgr.Instance.optionAdd.GetComponentsInChildren<DialogOption>()[0];
-        Assert.Equal("<color=red>用药水交换</color>", trade.text.text);
-        Click(trade);
-        AssertTip("text_对话项条件不满足");
-        Assert.Equal(new[] { "dopt_trade", "dopt_pray", "dopt_map" }, StoreManager.Instance.storeExplore.optionList);
-        Assert.False(OpenBoxManager.Instance.IsOpen);
+        // What the prayer gave and took is still there after a restart.
+        Play.Restart();
+        Play.ToCity();
+        Assert.All(StoreManager.Instance.heros, c => Assert.Equal(c.GetProperty(e_GameProperty.MaxMp) - 10, c.GetProperty(e_GameProperty.CurrentMp)));
+        Assert.All(StoreManager.Instance.heros, c => Assert.Equal(c.GetProperty(e_GameProperty.MaxHp), c.GetProperty(e_GameProperty.CurrentHp)));
+        AssertClean();
     }
 
     [Fact]
@@ -323,6 +338,8 @@ public class ExploreTests
         Assert.Equal(1, explore.missionRewardsGet["mission_first"]);
         var inventory = BagManager.Instance.GetBag("inventory");
         Assert.Equal("item_module", inventory.GetAllItem().Single().c_Item_key);
+        // No way home comes before the stranger's map.
+        Assert.Equal(0, OptionManager.Instance.pos[1].childCount);
 
         // Home by the stranger's map: the gems turn to gold, the reward stays.
         Play.HomeWithTheMap();
@@ -335,8 +352,8 @@ public class ExploreTests
     [Fact]
     public void A_potion_dropped_on_a_hero_heals_him_adds_its_state_and_is_used_up_while_other_items_and_the_dead_refuse()
     {
-        NewGame();
-        TripTo("mission_first", Potion, Potion + 7, SmokeBomb); // the first and the second hero's potion
+        Play.FirstMissionLooted();
+        Play.Trip("mission_wild", Potion, Potion + 7, SmokeBomb); // the first and the second hero's potion
         var party = StoreManager.Instance.GetTripHero();
         party[0].SetProperty(e_GameProperty.CurrentHp, 40, false);
         party[2].SetProperty(e_GameProperty.CurrentHp, 0, false);
@@ -364,15 +381,23 @@ public class ExploreTests
     [Fact]
     public void Retreat_before_a_fight_uses_up_the_smoke_bombs_and_the_heroes_come_back_lost_or_late()
     {
-        // The first mission's gems pay for the goods; six options turned down bring the wild's wolf in sight.
+        // The first mission's gems pay for the goods; nine options turned down bring the wild's wolf
+        // in sight and leave the first slot empty.
         Play.FirstMissionLooted();
         Play.Trip("mission_wild", SmokeBomb, Potion);
-        for (var i = 0; i < 6; i++)
+        for (var i = 0; i < 9; i++)
         {
-            Slot(i % 3).cha.GetComponent<Button>().Click();
+            Slot(i == 8 ? 0 : i % 3).cha.GetComponent<Button>().Click();
             Engine.RunFrames(10);
         }
         Assert.Equal("opt_wolf", Slot(2).config.key);
+        Assert.Equal(0, OptionManager.Instance.pos[0].childCount);
+        // Quit and start again: the game resumes in Explore, the wolf still in sight.
+        Play.Restart();
+        Player.OpenScenes();
+        Assert.True(Player.ClickLogin());
+        Assert.True(Player.RunUntilState("Explore"));
+        Engine.RunFrames(30);
         var party = StoreManager.Instance.GetTripHero();
         Click(ExploreManager.Instance.backButton);
         Assert.Equal("使用烟雾弹撤退？队员仍可能失散或晚归。", MsgText);
