@@ -81,6 +81,15 @@ public class BattleTests
         Assert.True(Engine.RunUntil(() => CharacterUnit.CurrentUnit.CanControl && ClickLimit.AlowClick, 1200));
     }
 
+    /// <summary>The result's choice taken, back to the options.</summary>
+    static void BackToExplore()
+    {
+        Engine.RunSeconds(2);
+        Settlement.Instance.winInExplore.GetComponent<WinInExplore>().selectButton.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        Assert.True(Player.RunUntilState("Explore"));
+        Engine.RunFrames(30);
+    }
+
     static string TipText() { return Tip.Instance.GetComponentsInChildren<Text>().Last().text; }
 
     static float Hp(Character c) { return c.GetProperty(e_GameProperty.CurrentHp); }
@@ -197,7 +206,8 @@ public class BattleTests
 
         // The heal (its frame clicked) of 2 x Magic 10 leaves the unhurt warrior at his MaxHp, for
         // 2 AP and 5 MP; then it cools down for 2 rounds.
-        SkillManager.Instance.framePos.GetChild(1).GetComponent<SuperUI.SuperButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        var healFrame = SkillManager.Instance.framePos.GetChild(1).GetComponent<SuperUI.SuperButton>();
+        healFrame.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
         Click(warrior.Unit.Blow);
         Assert.Equal(100, Hp(warrior));
         Assert.Equal(mp - 5, priest.GetProperty(e_GameProperty.CurrentMp));
@@ -207,7 +217,6 @@ public class BattleTests
         Assert.False(CharacterUnit.SkillState);
         Assert.Equal(8, Ap(priest));
         // The heal's tooltip, on hover, shows its cost and the rounds it still cools down.
-        var healFrame = SkillManager.Instance.framePos.GetChild(1).GetComponent<SuperUI.SuperButton>();
         healFrame.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(null));
         Engine.RunFrames(5);
         var skillInf = SimpleInform.Instance.GetComponentInChildren<ActiveSkillInf>();
@@ -225,10 +234,7 @@ public class BattleTests
         Assert.Equal(5, Ap(priest));
 
         // Back in the raid, the ambush's slot is spent and the other two fights wait.
-        Engine.RunSeconds(2);
-        Settlement.Instance.winInExplore.GetComponent<WinInExplore>().selectButton.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-        Assert.True(Player.RunUntilState("Explore"));
-        Engine.RunFrames(30);
+        BackToExplore();
         Assert.Null(OptionManager.Instance.options[Ambush]);
         Assert.Equal(new[] { "option_raid_camp", "option_raid_exit" }, OptionManager.Instance.options.Skip(1).Select(o => o.config.key));
         Assert.Empty(Debug.Errors);
@@ -365,11 +371,7 @@ public class BattleTests
         Assert.All(party, h => Assert.False(h.IsDead));
 
         // The heroes who got out fight the chief's camp next: its rage lifts them and ends.
-        var win = Settlement.Instance.winInExplore.GetComponent<WinInExplore>();
-        Engine.RunSeconds(2);
-        win.selectButton.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-        Assert.True(Player.RunUntilState("Explore"));
-        Engine.RunFrames(30);
+        BackToExplore();
         Fight(Camp);
         CloseWords();
         Assert.All(party, h => Assert.Equal(12 + 5, h.GetProperty(e_GameProperty.Physical)));

@@ -23,6 +23,14 @@ public class ExploreTests
     static void AssertTip(string key) => Assert.Equal(c_Language._(key), Tip.Instance.transform.Cast<Transform>().Last().GetComponent<Text>().text);
     static string MsgText => MsgBox.Instance.transform.Find("Container/Text").GetComponent<Text>().text;
     static Option Slot(int i) => OptionManager.Instance.options[i];
+    static DialogOption[] Shown() => DialogMgr.Instance.optionAdd.GetComponentsInChildren<DialogOption>();
+
+    /// <summary>The player turns down the option in the slot by its hero button.</summary>
+    static void TurnDown(int slot)
+    {
+        Slot(slot).cha.GetComponent<Button>().Click();
+        Engine.RunFrames(10);
+    }
     static BagData Battle => BagManager.Instance.GetBag("battle");
     static Item InBag(string item) => ExploreManager.Instance.bag.bagGrids.Select(g => g.Item).First(i => i != null && i.data.config.key == item);
 
@@ -164,8 +172,7 @@ public class ExploreTests
 
         Click(Slot(1));
         Assert.Equal("opt_pit", Slot(1).config.key);
-        Slot(1).cha.GetComponent<Button>().Click();
-        Engine.RunFrames(10);
+        TurnDown(1);
         Assert.Equal("opt_wolf", Slot(1).config.key);
         Assert.Equal(8, Daily.Instance.ExploreTime);
 
@@ -211,17 +218,12 @@ public class ExploreTests
         // the stranger and the chest in sight.
         Play.FirstMissionLooted();
         Play.Trip("mission_wild", Potion, Key);
-        for (var i = 0; i < 8; i++)
-        {
-            Slot(i % 3).cha.GetComponent<Button>().Click();
-            Engine.RunFrames(10);
-        }
+        for (var i = 0; i < 8; i++) TurnDown(i % 3);
         var explore = StoreManager.Instance.storeExplore;
         var dialog = DialogMgr.Instance;
         var stranger = OptionManager.Instance.options.FindIndex(o => o.config.key == "opt_trader");
         Click(Slot(stranger));
         Assert.Equal("一个陌生人拦住了你们。", dialog.text.text);
-        DialogOption[] Shown() => dialog.optionAdd.GetComponentsInChildren<DialogOption>();
         Assert.Equal(new[] { "<color=green>用药水交换</color>", "告辞" }, Shown().Select(o => o.text.text));
 
         Click(Shown()[0]);
@@ -263,7 +265,6 @@ public class ExploreTests
         var explore = StoreManager.Instance.storeExplore;
         var party = StoreManager.Instance.GetTripHero();
         var dialog = DialogMgr.Instance;
-        DialogOption[] Shown() => dialog.optionAdd.GetComponentsInChildren<DialogOption>();
         Click(ExploreManager.Instance.backButton);
         Assert.False(MsgBox.Instance.IsActive);
         Click(Slot(0));
@@ -385,11 +386,7 @@ public class ExploreTests
         // in sight and leave the first slot empty.
         Play.FirstMissionLooted();
         Play.Trip("mission_wild", SmokeBomb, Potion);
-        for (var i = 0; i < 9; i++)
-        {
-            Slot(i == 8 ? 0 : i % 3).cha.GetComponent<Button>().Click();
-            Engine.RunFrames(10);
-        }
+        for (var i = 0; i < 9; i++) TurnDown(i == 8 ? 0 : i % 3);
         Assert.Equal("opt_wolf", Slot(2).config.key);
         Assert.Equal(0, OptionManager.Instance.pos[0].childCount);
         // Quit and start again: the game resumes in Explore, the wolf still in sight.
