@@ -346,7 +346,7 @@ public class ActiveSkill{
         }
         // The wait ends when the target's counter coroutine finishes or after 0.5 s, whichever
         // comes first.
-        if(priorityBack && tar.Character.NomalSkill.CheckSkillLegitimacy(tar, true)){
+        if(priorityBack && tar.Character.NomalSkill.CheckSkillLegitimacy(user.Unit.Blow, true)){
             bool wait = true;
             SuperTimer.CoroutineStart(tar.Character.Counter(user), this, () => {
                 wait = false;
@@ -362,6 +362,7 @@ public class ActiveSkill{
             if(user.IsDead || user.stateContainer.Sleep()){
                 ClickLimit.UnLock(this, false);
                 yield return OrderManager.Instance.Forecast();
+                yield break;
             }
         }
         // Counterattacks pay nothing; normal use pays through the non-forecast pipes.
@@ -394,6 +395,7 @@ public class ActiveSkill{
                 }
                 ActiveSkill sk = new ActiveSkill(nsk, user);
                 yield return sk.ExecutePart(tar, beatBack);
+                sk.Dispose();
             }
         }
         // There is no second counter when the target already struck first, and the one-frame wait

@@ -31,6 +31,9 @@ public class ActiveSkillInf : MonoBehaviour
 		{
 			cost.text = LegendWarProConfigCenter.c_Language._("text_hp_cost_inf").Replace("%n%", skill.HpCost.ToString());
 		}
+		else {
+			cost.text = "";
+		}
 		cd.text = string.Format("{0}{1}", LegendWarProConfigCenter.c_Language._("text_cd_inf"), skill.CurrentCd);
 		carry.text = string.Format("{0}{1}", 
 			SuperConfig.ConfigDataBase<LegendWarProConfigCenter.c_Language>.Get("text_carry_inf"),

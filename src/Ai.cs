@@ -718,7 +718,8 @@ public class Ai : IDisposable
 			}
 
 			// Too close for the skill's minimum range: rings from Carry[0] outward are tried until
-			// one is reachable. The counter raises an exception if over 100 tries fail.
+			// one is reachable. The counter ends the turn and raises an exception if over 100 tries
+			// fail.
 			if (StageGrid.Distance(character.Unit.Blow, tar) < skill.Carry[0])
 			{
 				StageGrid additionalTar = null;
@@ -727,7 +728,12 @@ public class Ai : IDisposable
 				while (additionalTar == null)
 				{
 					additionalTar = GetAdditionalDistance(tar, skill.Carry[0] + addit++);
-					if (count++ > 100) throw new Exception("位置寻找错误");
+					if (count++ > 100)
+					{
+						Executing = false;
+						character.End();
+						throw new Exception("位置寻找错误");
+					}
 				}
 				yield return character.Unit.Move(additionalTar, skill, tar);
 				//靠近后重新检测选目标

@@ -216,6 +216,7 @@ public class Bag : MonoBehaviour
 		    dirtyList.Add(grid.Item.data.store);
 	    }
 	    List<StoreItem> bagList = bagData.GetItem(page, false);
+	    List<StoreItem> slots = bagData.GetItem(page, true);
 	    List<StoreItem> toBeDelete = new List<StoreItem>();
 	    toBeDelete.AddRange(bagList);
 	    List<StoreItem> toBeAdd = new List<StoreItem>();
@@ -223,13 +224,17 @@ public class Bag : MonoBehaviour
 	    for (int i = 0; i < dirtyList.Count; i++)
 	    {
 		    StoreItem item = dirtyList[i];
+		    int gridIndex = bagGrids.FindIndex(g => g.Item != null && g.Item.data.store == item);
 		    if (toBeDelete.Contains(item))
-			    toBeDelete.Remove(item);
-		    else
 		    {
-			    toBeAdd.Add(item);
-			    toBeAddIndex.Add(i);
+			    toBeDelete.Remove(item);
+			    // An item moved to another grid of the page leaves its old slot for the new one.
+			    if (slots.IndexOf(item) == gridIndex)
+				    continue;
+			    bagData.RemoveItem(item, false);
 		    }
+		    toBeAdd.Add(item);
+		    toBeAddIndex.Add(gridIndex);
 	    }
 	    toBeDelete.ForEach(r =>
 	    {
@@ -499,12 +504,9 @@ public class BagManager
 		int sum = 0;
 		foreach (var a in bags)
 		{
-			if (a.Value.Exist(item))
-			{
-				sum++;
-				if (sum >= count)
-					return true;
-			}
+			sum += a.Value.GetAllItem(false).Count(t => t.c_Item_key == item.key);
+			if (sum >= count)
+				return true;
 		}
 		return false;
 	}
@@ -595,6 +597,13 @@ public class BagData
 			return false;
 		if (max > Length - 1)
 			max = Length - 1;
+		// The chosen grid's slot first, else the page's first empty slot.
+		if (min + index <= max && list[min + index] == null)
+		{
+			list[min + index] = item.Key;
+			a.Change = true;
+			return true;
+		}
 		for (int s = min; s <= max; s++)
 		{
 			if (list[s] == null)
@@ -726,7 +735,7 @@ public class BagData
         StoreManager.Instance.storeBag.bags[BagName].Sort((l, r) =>
         {
             if (l == null)
-                return 1;
+                return r == null ? 0 : 1;
             if (r == null)
                 return -1;
             int lv = SuperConfig.ConfigDataBase<c_Item>.Get

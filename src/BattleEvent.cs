@@ -260,6 +260,10 @@ public class BattleEvent: IDisposable
         }
 
         yield return SuperTimer.WaitUntil(_ => Stage.Instance.IsDone);
+        // Another check that waited alongside this one may have used up the event meanwhile.
+        if (Outdated) {
+            yield break;
+        }
         switch (config.trigger_type) {
             case e_TriggerType.ByHelpNum:
                 // Counts only living, controllable player units; for example, arg_num[0] 1 fires
@@ -428,7 +432,8 @@ public class BattleEvent: IDisposable
         yield return SuperTimer.WaitUntil(_ => !unit.moving || unit.Cha.IsDead);
         //角色移动结束后死掉了，不做处理
         //角色离开触发点了，不做处理
-        if (unit == null || unit.Cha.IsDead || !config.PositionCheck(unit.Position)) {
+        // An event whose turn window closed during the move does not fire either.
+        if (unit == null || unit.Cha.IsDead || Outdated || !config.PositionCheck(unit.Position)) {
             // The flag is cleared on both exits so later moves are accepted again.
             waiting = false;
             yield break;

@@ -132,15 +132,16 @@ public class Character : IRounder, IDisposable
     private bool _isDisposed = false;
 
     /// <summary>
-    /// Releases the state container and every skill once. This is skipped for a dead character
-    /// because OnDead already runs Clear, which releases the same objects. The body does not branch
-    /// on disposing, so the finalizer does the same work.
+    /// Releases the state container and every skill once. For a character that died in play,
+    /// OnDead already ran Clear, which emptied the skill lists, and the container ignores a second
+    /// Dispose. The body does not branch on disposing, so the finalizer does the same work.
     /// </summary>
     protected virtual void Dispose(bool disposing)
     {
-        if (!_isDisposed && !IsDead)
+        if (!_isDisposed)
         {
             stateContainer?.Dispose();
+            NomalSkill?.Dispose();
             foreach (var item in ActiveSkills)
             {
                 item.Dispose();
@@ -1009,6 +1010,7 @@ public class Character : IRounder, IDisposable
         }
 
         stateContainer?.Dispose();
+        NomalSkill?.Dispose();
         foreach (var item in ActiveSkills)
         {
             item.Dispose();
@@ -1180,8 +1182,8 @@ public class Character : IRounder, IDisposable
             modulePassiveSkills.Remove(item);
         }
         // Runs after equipment is loaded because it reads BaseProperty. Keys passing IsPercent are
-        // added; other keys are overwritten with BaseProperty times the value, replacing the sums
-        // above: Base 200 and 0.1 gives 20.
+        // added as they are; other keys add BaseProperty times the value: Base 200 and 0.1 gives
+        // 20.
         foreach (var item in this.SoulModules)
         {
             foreach (var pro in item.extraProperty)
@@ -1192,7 +1194,7 @@ public class Character : IRounder, IDisposable
                 }
                 else
                 {
-                    moduleProperty[pro.Key] = BaseProperty[pro.Key] * pro.Value;
+                    moduleProperty[pro.Key] += BaseProperty[pro.Key] * pro.Value;
                 }
             }
         }

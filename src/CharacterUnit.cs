@@ -321,6 +321,8 @@ public class CharacterUnit : MonoBehaviour, Onto
             next.Visible = true;
             if (!next.Smooth)
             {
+                moveInf = MoveInf.Block;
+                moving = false;
                 yield break;
             }
         }
@@ -468,7 +470,7 @@ public class CharacterUnit : MonoBehaviour, Onto
         int moveGirdNum = (int)((Cha.GetProperty(e_GameProperty.CurrentAp) - Cha.NomalSkill.ApCost)
                             / Cha.GetProperty(e_GameProperty.MoveCost));
         movingMasker.Pervasion(
-            (int)(Cha.GetProperty(e_GameProperty.CurrentAp) / Cha.GetProperty(e_GameProperty.MoveCost)),
+            moveGirdNum,
             Cha.NomalSkill,
             out List<StageGrid> moveGridList,
             out List<StageGrid> carryGridList);

@@ -43,6 +43,7 @@ public class DialogOption : MonoBehaviour
         {
             //自动关闭
             DialogMgr.Instance.Close();
+            return;
         }
         if (!costEnough)
         {

@@ -29,6 +29,7 @@ public class DialogueManager : MonoBehaviour
                 ClickLimit.AddLock(this);
                 bg.gameObject.SetActive(true);
                 currentHeight = initHeight;
+                sizeControl.sizeDelta = sizeControl.sizeDelta.SetY(initHeight);
                 Clear();
                 Ai.Pause = true;
             }

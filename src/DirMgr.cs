@@ -27,6 +27,7 @@ public class DirMgr : MonoBehaviour
     {
         waitFrame = 1;
         SuperTool.Clear(pos);
+        icons.Clear();
         MessengerBulider builder = new MessengerBulider(this);
         builder.AddListener<int, int>("MSG_FindPath", (index, len) =>
         {

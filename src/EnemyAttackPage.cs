@@ -73,6 +73,8 @@ public class EnemyAttackPage : MonoBehaviour
         this.config = config;
         Open();
 
+        // The listener of an earlier Init goes first, so one listener answers.
+        MessengerBulider.DisposeWith(this, MessengerMode.DONT_REQUIRE_LISTENER);
         MessengerBulider builder = new MessengerBulider(this);
         builder.AddListener<TripHeroIcon>("MSG_HeroBoxCancel", (T) =>
         {

@@ -33,7 +33,8 @@ public class Eqp
             Dictionary<e_GameProperty, float> extraDic = new Dictionary<e_GameProperty, float>();
             for (int i = 0; i < store.eqp_ExtraProIndex.Count; i++)
 			{
-				extraDic.Add(config.extra_propertys[i], config.extra_values[i]);
+				int k = store.eqp_ExtraProIndex[i];
+				extraDic.Add(config.extra_propertys[k], config.extra_values[k]);
 			}
 			extraPro.DicFloat = extraDic;
             Rank = 4;

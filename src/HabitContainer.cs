@@ -133,9 +133,9 @@ public class HabitContainer : IEnumerable<c_Habit>, System.IDisposable
             return false;
         if (!habitWithLevel.ContainsKey(config))
         {
-            habitWithLevel.Add(config, count);
-            if (habitWithLevel[config] > config.habits.Count)
+            if (count > config.habits.Count)
                 throw new System.ArgumentException();   //习惯已满
+            habitWithLevel.Add(config, count);
             UpdateHabits();
             owner.storeHero.habitWithLevel.Add(config.key, count);
             owner.storeHero.habitWithDate.Add(config.key, Daily.Instance.Today);

@@ -93,8 +93,8 @@ public class HeadIcon : MonoBehaviour
     /// </summary>
     public void OnLongPress()
     {
-        // Long presses do nothing while the unit is hidden.
-        if (!cha.Unit.Blow.Visible)
+        // Long presses do nothing while the unit is hidden or off the grids.
+        if (cha.Unit.Blow == null || !cha.Unit.Blow.Visible)
             return;
 
         cha.Unit.Blow.On_LongPress(null);

@@ -102,6 +102,9 @@ public class HeroBoxBottom : MonoBehaviour, ISupperLayoutComparer
         bool i_ = false;
         for (int i = 0; i < st.skills.Count; i++)
         {
+            // A talent already learned is no longer to be learned.
+            if (h.activeTalent[i])
+                continue;
             List<int> value = st.cost[i];
             if (remainSkillPoints[0] >= value[0] &&
                         remainSkillPoints[1] >= value[1] &&

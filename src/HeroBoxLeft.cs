@@ -56,11 +56,12 @@ public class HeroBoxLeft : MonoBehaviour, ISupperLayoutComparer
         hpBar.GetComponentInChildren<Text>().text =
             $"{LegendWarProConfigCenter.c_Language.Get("CurrentHp")}: {(int)cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.CurrentHp, true)}/{(int)cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.MaxHp, true)}";
 
-        mpBar.GetComponentInChildren<Text>().text =
+        mpBar.GetComponentInChildren<Text>(true).text =
             $"{LegendWarProConfigCenter.c_Language.Get("CurrentMp")}: {(int)cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.CurrentMp, true)}/{(int)cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.MaxMp, true)}";
 
         hpBar.SetPercent(cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.CurrentHp, true) / cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.MaxHp, true));
-        mpBar.SetPercent(cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.CurrentMp, true) / cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.MaxMp, true));
+        float maxMp = cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.MaxMp, true);
+        mpBar.SetPercent(maxMp <= 0 ? 0 : cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.CurrentMp, true) / maxMp);
     }
 
     public void OnClick()

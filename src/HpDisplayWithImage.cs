@@ -28,6 +28,8 @@ public class HpDisplayWithImage : MonoBehaviour
         {
             return;
         }
+        // The last preview and its blink end before this one starts.
+        Stop();
         if (curPercent > percnet)
         {
             //尝试强制大小

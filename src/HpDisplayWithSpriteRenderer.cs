@@ -105,6 +105,8 @@ public class HpDisplayWithSpriteRenderer : MonoBehaviour
         float anchorOffset = hpBar.size.x / maxLen;
         if (System.Math.Abs(percnet - anchorOffset) < 0.001)
             return;
+        // The last preview and its blink end before this one starts.
+        Stop();
         // A drop sizes the reduce bar to the new fraction and blinks the current bar; a rise sizes
         // the plus bar to the new fraction, capped at 1, and blinks the plus bar.
         if (anchorOffset > percnet)

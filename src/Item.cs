@@ -252,7 +252,9 @@ public class StoreItem : StoreUnit<StoreItem>
         LegendWarProConfigCenter.c_Item config = SuperConfig.ConfigDataBase<LegendWarProConfigCenter.c_Item>.Get(c_Item_key);
         StoreItem result = StoreManager.Instance.Get<StoreItem>();
         result.c_Item_key = config.key;
+        result.lv = lv;
         result.quality = quality;
+        result.shapeIndex = shapeIndex;
         if (sb_BasePropertys != null)
         {
             result.sb_BasePropertys = new Dictionary<string, int>(sb_BasePropertys);

@@ -368,7 +368,7 @@ public class MineManager
             for (int i = 0; i < m.need_mines.Count; i++)
             {
                 LegendWarProConfigCenter.e_Mine res = (m.need_mines[i]);
-                float rate_temp = (float)StoreUnitMine.mineCurrent[res.ToString()] / m.need_num[i];
+                float rate_temp = (float)StoreUnitMine.mineCurrent[res.ToString()] / (m.need_num[i] * production);
                 if (rate_temp < rate)
                 {
                     rate = rate_temp;
@@ -378,7 +378,7 @@ public class MineManager
             for (int i = 0; i < m.need_mines.Count; i++)
             {
                 LegendWarProConfigCenter.e_Mine res = (m.need_mines[i]);
-                StoreUnitMine.mineCurrent[res.ToString()] -= m.need_num[i] * rate;
+                StoreUnitMine.mineCurrent[res.ToString()] -= m.need_num[i] * production * rate;
             }
         }
         //需求产生效果
@@ -449,7 +449,7 @@ public class MineManager
         var temp = StoreUnitMine.mineCurrent[mine.ToString()];
         StoreUnitMine.mineCurrent[mine.ToString()] += num;
         int limit = GetMaxLimit(mine);
-        int real = 0;
+        int real = num;
         if (StoreUnitMine.mineCurrent[mine.ToString()] > limit)
         {
             real = (int)(limit - temp);

@@ -119,6 +119,8 @@ public class MsgBox : MonoBehaviour
 	IEnumerator Wait(bool isOk)
 	{
 		yield return SuperTimer.WaitFrame(2);
+		// Hidden before the callback, so a prompt the callback opens stays shown.
+		contaniner.SetActive(false);
 		if(isOk)
 		{
 			if (ok != null) {
@@ -131,7 +133,6 @@ public class MsgBox : MonoBehaviour
 				cancel();
 			}
 		}
-		contaniner.SetActive(false);
 	}
 
 	public void Cancel()

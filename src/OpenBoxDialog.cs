@@ -47,8 +47,9 @@ public class OpenBoxDialog : MonoBehaviour
             bagGird.Item = null;
         }
 
-        gameObject.SetActive(false);
+        // Cleared first, so OnDisable does not close again while the dialog is deactivated.
         isOpen = false;
+        gameObject.SetActive(false);
     }
 
     public void OnOpenClick()
@@ -65,8 +66,8 @@ public class OpenBoxDialog : MonoBehaviour
             bagGird.Item = null;
         }
 
-        gameObject.SetActive(false);
         isOpen = false;
+        gameObject.SetActive(false);
     }
 
     public void OnCancleClick()

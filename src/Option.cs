@@ -271,7 +271,8 @@ public class Option : AnimaUi
 
                 break;
             case e_ExploreType.Mine:
-                var count = Random.Range(config.arg_int[0], config.arg_int[1]);
+                // Random.Range on ints leaves out its upper bound; one more lets the maximum be drawn.
+                var count = Random.Range(config.arg_int[0], config.arg_int[1] + 1);
                 MineManager.Instance.AddMine(config.arg_mine, count);
                 MsgBox.Instance.Notice("text_获得矿藏", null,
                     s => s.Replace("%mineType%", c_Language._(config.arg_mine.ToString())).Replace("%mineNum%", count.ToString()));

@@ -41,6 +41,13 @@ public class OptionDataMgr
                     store.exploreOptions.Add(option.key);
                     store.exploreProgressAdd.Add(1);
                 }
+                else
+                {
+                    // The slot stays, empty, so every later write by slot index finds its own.
+                    result.Add(null);
+                    store.exploreOptions.Add(null);
+                    store.exploreProgressAdd.Add(0);
+                }
             }
 
             store.Change = true;

@@ -284,7 +284,7 @@ public class RPN {
     }
 
     private float GetNum(string d) {
-        return float.Parse(d);
+        return float.Parse(d, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     private float GetPro(string d) {
@@ -301,9 +301,9 @@ public class RPN {
             sign = 1;
         }
         if (dicValue.ContainsKey(d)) {
-            return dicValue[d]();
+            return dicValue[d]() * sign;
         }
-        Regex r = new Regex(@"^\w+_");
+        Regex r = new Regex(@"^\w+?_");
         if (r.IsMatch(d)) {
             string c = r.Match(d).Value;
             string s = c.Substring(0, c.Length - 1);
@@ -320,7 +320,7 @@ public class RPN {
     }
 
     private void SetPro(string d, float value) {
-        Regex r = new Regex(@"^\w+_");
+        Regex r = new Regex(@"^\w+?_");
         if (r.IsMatch(d)) {
             string c = r.Match(d).Value;
             string s = c.Replace("_", "");

@@ -73,8 +73,10 @@ public class Stage : MonoBehaviour
     private void OnDestroy()
     {
         MessengerBulider.DisposeWith(this);
-        // Tears down the battle events that SetStage loaded.
-        EventManager.Instance.Destruct();
+        // Tears down the battle events that SetStage loaded; a second Stage that destroyed itself
+        // in Awake loaded none and leaves them to the first.
+        if (_instance == this)
+            EventManager.Instance.Destruct();
     }
 
     #region 初始化
@@ -300,7 +302,8 @@ public class Stage : MonoBehaviour
         StageGrid center = GetGridByIndex((int)pos.x, (int)pos.y);
         int disLevel = 0;
         List<CharacterUnit> waits = new List<CharacterUnit>();
-        while (ontos.Count > 0)
+        // Rings past the far side of the map hold no grid, so units left over then stay unplaced.
+        while (ontos.Count > 0 && disLevel <= 2 * (grids.GetLength(0) + grids.GetLength(1)))
         {
             // Each ring's grids are handed out in random order before moving one step further out.
             List<StageGrid> res = center.GetBornPoint(center, disLevel);
@@ -369,7 +372,8 @@ public class Stage : MonoBehaviour
     private void SetOnto(StageGrid center, Queue<Onto> ontos)
     {
         int disLevel = 0;
-        while (ontos.Count > 0)
+        // Rings past the far side of the map hold no grid, so units left over then stay unplaced.
+        while (ontos.Count > 0 && disLevel <= 2 * (grids.GetLength(0) + grids.GetLength(1)))
         {
             List<StageGrid> res = center.GetBornPoint(center, disLevel++);
             while (res.Count > 0 && ontos.Count > 0)

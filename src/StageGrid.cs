@@ -507,7 +507,7 @@ public class StageGrid : MonoBehaviour, ISuperTouchRecever
         effectDic[sog] = gridEffectGo;
 
         gridEffectGo.transform.SetParentReset(gridEffectPos);
-        var renderers = gridEffectPos.GetComponentsInChildren<SpriteRenderer>();
+        var renderers = gridEffectGo.GetComponentsInChildren<SpriteRenderer>();
         var alphas = new float[renderers.Length];
         for (var i = 0; i < alphas.Length; i++) alphas[i] = renderers[i].color.a;
 
@@ -529,7 +529,7 @@ public class StageGrid : MonoBehaviour, ISuperTouchRecever
             yield break;
         var gridEffectGo = effectDic[sog];
 
-        var renderers = gridEffectPos.GetComponentsInChildren<SpriteRenderer>();
+        var renderers = gridEffectGo.GetComponentsInChildren<SpriteRenderer>();
         var alphas = new float[renderers.Length];
         for (var i = 0; i < alphas.Length; i++) alphas[i] = renderers[i].color.a;
 
@@ -572,6 +572,7 @@ public class StageGrid : MonoBehaviour, ISuperTouchRecever
         if (targetSelect.HasFlag(e_TargetSelect.ExceptSelf) && center == tar) return false;
 
         if ((targetSelect & (e_TargetSelect.OnlyCharacter | e_TargetSelect.NoBlock |
+                             e_TargetSelect.LightGrid | e_TargetSelect.DarkGrid |
                              e_TargetSelect.NoCharacter |
                              e_TargetSelect.ExceptSelf |
                              e_TargetSelect.ExceptSoulless |

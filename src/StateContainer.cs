@@ -349,7 +349,7 @@ public class StateContainer : IEnumerable<State>, IDisposable
             return returnList;
         }
 
-        var diffList = new List<State>(StateList);
+        var diffList = new List<State>(StateList.Where(s => canDiff.Contains(s.config)));
 
         // Permanent states are taken out of the candidate pool before any draw.
         for (int i = 0; i < diffList.Count; i++)

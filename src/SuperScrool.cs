@@ -1,9 +1,9 @@
 /*
  * Lets a one-axis ScrollRect sit inside another ScrollRect that scrolls on the other axis. The
  * parent comes from the inspector or, on the first drag, from a search up the hierarchy. SetParent
- * then reads this scroller's axis, turns the parent to the crossing axis and disables it. At the
- * start of each drag the larger movement decides which of the two stays enabled, and every begin,
- * drag and end event is passed on to the parent.
+ * then reads this scroller's axis and turns the parent to the crossing axis. At the start of each
+ * drag the larger movement decides which of the two stays enabled, every begin, drag and end event
+ * is passed on to the parent, and both are enabled again when the drag ends.
  */
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -57,8 +57,9 @@ public class SuperScrool : MonoBehaviour, IDragHandler, IEventSystemHandler, IBe
         parentScrollRect.horizontal = !horiOrVertical;
         parentScrollRect.vertical = horiOrVertical;
 
-        // Starts disabled so only the child responds until a drag favours the parent.
-        parentScrollRect.enabled = false;
+        // Stays enabled, so a drag on the parent's own content scrolls it; a drag on this child
+        // decides between the two when it begins.
+        parentScrollRect.enabled = true;
     }
 
     public void OnBeginDrag(PointerEventData eventData)
@@ -123,6 +124,9 @@ public class SuperScrool : MonoBehaviour, IDragHandler, IEventSystemHandler, IBe
         if (parentScrollRect != null)
         {
             parentScrollRect.OnEndDrag(eventData);
+            parentScrollRect.enabled = true;
         }
+        // Enabled before the next drag begins, so this ScrollRect's own begin-drag takes it.
+        thisScrollRect.enabled = true;
     }
 }

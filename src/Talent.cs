@@ -215,12 +215,13 @@ public class Talent : MonoBehaviour
     }
 
     /// <summary>
-    /// A required level above the hero's level means no marker. Otherwise all three amounts must
+    /// A node without a hero (set up through the player-unit Init) or a required level above the
+    /// hero's level means no marker. Otherwise all three amounts must
     /// cover the cost: left {5,3,0} against cost {2,3,1} fails on the third, so there is no shine.
     /// </summary>
     private void CheckPlusShine(int[] left)
     {
-        if (this.reqireLv > this.blow.Level)
+        if (this.blow == null || this.reqireLv > this.blow.Level)
         {
             this.SetPlusShine(false);
             return;

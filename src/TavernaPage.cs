@@ -396,8 +396,10 @@ public class TavernaPage : MonoBehaviour
                 {
                     throw new ArgumentException("发生一个理论上不可能的错误...");
                 }
+                // An already learned talent's cost is paid out of leftSoul already.
+                int[] due = Talent.Select.Active ? new int[cost.Length] : cost;
                 costEnough = true;
-                if (cost[0] > leftSoul[0])
+                if (due[0] > leftSoul[0])
                 {
                     costEnough = false;
                     if (Talent.Select.Active)
@@ -413,7 +415,7 @@ public class TavernaPage : MonoBehaviour
                 {
                     talentCost[0].color = Color.white;
                 }
-                if (cost[1] > leftSoul[1])
+                if (due[1] > leftSoul[1])
                 {
                     costEnough = false;
                     if (Talent.Select.Active)
@@ -429,7 +431,7 @@ public class TavernaPage : MonoBehaviour
                 {
                     talentCost[1].color = Color.white;
                 }
-                if (cost[2] > leftSoul[2])
+                if (due[2] > leftSoul[2])
                 {
                     costEnough = false;
                     if (Talent.Select.Active)

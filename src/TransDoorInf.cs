@@ -11,7 +11,7 @@ public class TransDoorInf : MonoBehaviour
     {
         var map = StoreManager.Instance.storeExplore;
         var miss = LegendWarProConfigCenter.c_Mission.Get(key);
-        icon.sprite = SuperResource.GetInstance(miss.icon).GetComponent<Image>().sprite;
+        icon.sprite = SuperResource.GetObject<GameObject>(miss.icon).GetComponent<Image>().sprite;
         day.text = LegendWarProConfigCenter.c_Language._("text_reset_day").Replace("%m%", map.discoveryReset[key].ToString());
 
         rewards.Init(miss);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using LitJson;
 
@@ -28,15 +29,17 @@ namespace SuperConfig
                 #region 找出原属性类型
 
                 Type baseType = pi.PropertyType;
+                int dep = 0;
                 while (baseType.GenericTypeArguments != null && baseType.GenericTypeArguments.Length != 0)
                 {
                     baseType = baseType.GenericTypeArguments[0];
+                    dep++;
                 }
 
                 #endregion
 
                 //递归转换
-                pi.SetValue(db, ConvertList(baseType, data, pi), null);
+                pi.SetValue(db, ConvertList(baseType, data, pi, dep), null);
             }
         }
 
@@ -71,7 +74,7 @@ namespace SuperConfig
                     case "single":
                         return data == null || string.IsNullOrEmpty(data.ToString())
                             ? 0
-                            : float.Parse(data.ToString());
+                            : float.Parse(Number(data), CultureInfo.InvariantCulture);
                     case "int32":
                         return data == null || string.IsNullOrEmpty(data.ToString()) ? 0 : int.Parse(data.ToString());
                     case "uint64":
@@ -81,7 +84,7 @@ namespace SuperConfig
                     case "boolean":
                         return data != null && !string.IsNullOrEmpty(data.ToString()) && ConvertBool(data.ToString());
                     case "double":
-                        return data == null || string.IsNullOrEmpty(data.ToString()) ? 0 : double.Parse(data.ToString());
+                        return data == null || string.IsNullOrEmpty(data.ToString()) ? 0 : double.Parse(Number(data), CultureInfo.InvariantCulture);
                     case "int64":
                         return data == null || string.IsNullOrEmpty(data.ToString()) ? 0 : long.Parse(data.ToString());
                     case "int16":
@@ -103,7 +106,7 @@ namespace SuperConfig
                     case "decimal":
                         return data == null || string.IsNullOrEmpty(data.ToString())
                             ? decimal.Zero
-                            : decimal.Parse(data.ToString());
+                            : decimal.Parse(Number(data), CultureInfo.InvariantCulture);
                     default:
                         //处理枚举
                         if (baseType.IsEnum)
@@ -150,17 +153,27 @@ namespace SuperConfig
         }
 
         /// <summary>
+        /// A number cell's text in the invariant form: a JSON number as the table writes it, a text
+        /// cell as it is.
+        /// </summary>
+        private static string Number(JsonData data)
+        {
+            return data.IsString ? data.ToString() : data.ToJson();
+        }
+
+        /// <summary>
         /// 转换List或者多维List
         /// </summary>
+        /// <param name="dep">the list depth the property's type gives at this level</param>
         /// <returns></returns>
-        private static dynamic ConvertList(Type baseType, JsonData datas, PropertyInfo pi)
+        private static dynamic ConvertList(Type baseType, JsonData datas, PropertyInfo pi, int dep)
         {
             if (datas == null)
             {
                 return null;
             }
-            int dep = GetDep(datas);
-            if (dep <= 0)
+            // A cell that is no list at all gives null.
+            if (GetDep(datas) <= 0)
             {
                 return null;
             }
@@ -176,7 +189,7 @@ namespace SuperConfig
             {
                 foreach (JsonData data in datas)
                 {
-                    temp.Add(ConvertList(baseType, data, pi));
+                    temp.Add(ConvertList(baseType, data, pi, dep - 1));
                 }
             }
             return temp;

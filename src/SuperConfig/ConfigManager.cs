@@ -143,6 +143,7 @@ namespace SuperConfig
                         // Tables are parsed in completion order, and ResProgress reaches 1 with
                         // the last one.
                         ResProgress = (float)(++counter) / data["path"].Count;
+                        if (rr.asset == null) throw new ConfigException("指定了路径，却不存在配置文件：\r\n" + jp);
                         ParseFormJson(JsonMapper.ToObject(UnGZip(((TextAsset)rr.asset).bytes)), (Path.GetFileName(jp.ToString())).ToString());
                     };
                     if (++index - counter > Step)
@@ -196,12 +197,12 @@ namespace SuperConfig
             foreach (JsonData data in jd)
             {
                 #region id和key的设置
-                // Rows without an id take counter++, and rows with an id raise counter to at least
-                // that id. Example: rows {}, {}, {id:7} get ids 0, 1 and 7.
+                // Rows without an id take counter++, and rows with an id raise counter past that
+                // id. Example: rows {}, {}, {id:7}, {} get ids 0, 1, 7 and 8.
                 if (!data.ContainsKey("id"))
                     data["id"] = counter++;
                 else
-                    counter = Math.Max((int)data["id"], counter);
+                    counter = Math.Max((int)data["id"] + 1, counter);
                 if (!data.ContainsKey("key"))
                     data["key"] = data["id"].ToString();
                 #endregion

@@ -138,6 +138,8 @@ namespace SuperUI
 
         public void OnEndDrag(PointerEventData eventData)
         {
+            // A drag refused when it began drops nowhere.
+            if (!dragControl) return;
             var result = new List<SuperDragReceiver>();
             //判断拖动角度不一样。。导致获取坐标的时候有点区别
             Vector2 canvasPos;

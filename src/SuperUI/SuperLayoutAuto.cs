@@ -168,8 +168,8 @@ namespace SuperUI
         void Sort(List<RectTransform> objs)
         {
             // Bubble passes swap j and j+1 whenever the comparer on j returns true. A child
-            // without ISupperLayoutComparer ends the pass, freeCount moves later passes past it,
-            // and _switch forces another pass.
+            // without ISupperLayoutComparer ends the pass, which does not count, freeCount moves
+            // later passes past it, and _switch forces another pass.
             bool _switch = true;
             int freeCount = 0;
             for (int i = 0; i < objs.Count && _switch; i++)
@@ -182,6 +182,7 @@ namespace SuperUI
                     {
                         _switch = true;
                         freeCount++;
+                        i--;
                         break;
                     }
                     if (cur.SortCompear(objs[j + 1].gameObject))
