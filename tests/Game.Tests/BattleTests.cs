@@ -259,6 +259,14 @@ public class BattleTests
     }
 
     [Fact]
+    public void A_formula_keeps_the_sign_written_before_a_bound_value()
+    {
+        var rpn = new RPN(new[] { "2", "-round", "*" });
+        rpn.BandValue("round", () => 3);
+        Assert.Equal(-6, rpn.ExecuteForecast());
+    }
+
+    [Fact]
     public void J25_the_bandits_turn_closes_on_the_heroes_and_strikes_while_they_strike_back()
     {
         Bandits();

@@ -38,6 +38,8 @@ public class CityTests
         Assert.Equal("第2天", title.todayText.text);
         Assert.False(title.ani.GetBool("ani"));
         Assert.Equal(3, HeroBoxBottom.All.Count);
+        // The transmitter's mission list, made again for the day, leaves no icon behind.
+        Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.parent == null && t.name.StartsWith("explore_icon"));
         Assert.Empty(Debug.Errors);
 
         Play.Restart();

@@ -54,11 +54,15 @@ public class ConfigRuleTests
     }
 
     [Fact]
-    public void Cells_become_enums_flags_nested_lists_and_references_to_other_rows()
+    public void Cells_become_enums_flags_nested_lists_and_references_to_other_rows_under_any_culture()
     {
         WithTables(() =>
         {
-            ConfigManager.LoadInUnity("Config\\ConfigPath");
+            // A culture with a decimal comma reads the tables as any other.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { ConfigManager.LoadInUnity("Config\\ConfigPath"); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
             Assert.Equal("甲", ConfigDataBase<c_Plot>.Get("p").texts[0].ToString());
             Assert.Null(ConfigDataBase<c_Plot>.Get("p").pics);
             Assert.Equal(e_TargetSelect.Help | e_TargetSelect.Enemy, ConfigDataBase<c_Ai>.First.care);
@@ -66,14 +70,18 @@ public class ConfigRuleTests
             var mine = ConfigDataBase<c_Mine>.First;
             Assert.Equal(e_Mine.Crystal_1, mine.mine);
             Assert.Equal(new[] { e_Mine.Gold, e_Mine.Iron_1 }, mine.need_mines);
+            Assert.Equal(new[] { 1.5f, 0.5f }, mine.need_num);
             Assert.Equal(1, ConfigDataBase<c_SoulBlock>.Get("b").datas[1][1]);
             Assert.Equal(7, ConfigDataBase<c_SoulBlock>.Get("b").id);
+            // The row after an explicit id takes the next one; an empty list keeps its two levels.
+            Assert.Equal(8, ConfigDataBase<c_SoulBlock>.Get("c").id);
+            Assert.Empty(ConfigDataBase<c_SoulBlock>.Get("c").datas);
         },
         "c_Language", "[{\"key\":\"t1\",\"chinese\":\"甲\",\"english\":\"A\"}]",
         "c_Plot", "[{\"key\":\"p\",\"texts\":[\"t1\"],\"pics\":null}]",
         "c_Ai", "[{\"care\":\"Help, Enemy\",\"damage_hate_mul\":1,\"therapy_hate_mul\":1,\"enemy_dis_mul\":1,\"enemy_hp_mul\":1,\"help_dis_mul\":1,\"help_hp_mul\":1,\"additional_distance\":1,\"alert_range\":\"\",\"call_range\":1,\"wake_round\":0}]",
-        "c_Mine", "[{\"mine\":3,\"daily_capacity\":1,\"need_mines\":[\"Gold\",2],\"need_num\":[1,1],\"upgrade_cost\":[],\"daliy_Increase\":[],\"death_rate\":[],\"synergia\":1,\"stage\":[]}]",
-        "c_SoulBlock", "[{\"id\":7,\"key\":\"b\",\"empty_num\":0,\"datas\":[[1,0],[0,1]]}]");
+        "c_Mine", "[{\"mine\":3,\"daily_capacity\":1,\"need_mines\":[\"Gold\",2],\"need_num\":[1.5,\"0.5\"],\"upgrade_cost\":[],\"daliy_Increase\":[],\"death_rate\":[],\"synergia\":1,\"stage\":[]}]",
+        "c_SoulBlock", "[{\"id\":7,\"key\":\"b\",\"empty_num\":0,\"datas\":[[1,0],[0,1]]},{\"key\":\"c\",\"empty_num\":0,\"datas\":[]}]");
     }
 
     [Fact]

@@ -339,6 +339,9 @@ public class ExploreTests
         Assert.Equal(1, explore.missionRewardsGet["mission_first"]);
         var inventory = BagManager.Instance.GetBag("inventory");
         Assert.Equal("item_module", inventory.GetAllItem().Single().c_Item_key);
+        // The reward is a copy of the mission's own, with its level and shape.
+        var reward = StoreManager.Instance.Get<StoreItem>(explore.missionRewards["mission_first"][0]);
+        Assert.Equal((reward.lv, reward.shapeIndex), (inventory.GetAllItem().Single().lv, inventory.GetAllItem().Single().shapeIndex));
         // No way home comes before the stranger's map.
         Assert.Equal(0, OptionManager.Instance.pos[1].childCount);
 

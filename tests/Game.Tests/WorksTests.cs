@@ -95,9 +95,15 @@ public class WorksTests
         Assert.NotEqual(Color.white, Icon("iron_sword").iconPos.GetComponentInChildren<Image>().color);
         Assert.Equal(Color.white, Icon("bone").iconPos.GetComponentInChildren<Image>().color);
 
+        // A bone dropped on the last grid (the grids overlap here, so the drop names it) leaves the
+        // first for the sword picked next; the bag keeps both where they are shown.
+        w.inventory.bagGrids[0].Item.OnDropTo(new System.Collections.Generic.List<SuperDragReceiver> { w.inventory.bagGrids[48].GetComponent<SuperDragReceiver>() });
+        Engine.Frame();
         Click(w, "PickAll");
         Assert.Equal("背包已满", LastTip());
         Engine.RunFrames(2);
+        Assert.Equal("iron_sword", w.inventory.bagGrids[0].Item.data.config.key);
+        Assert.Equal(w.inventory.bagGrids.Select(g => g.Item?.data.store.Key), StoreManager.Instance.storeBag.bags["inventory"]);
         Assert.Equal(1, BagManager.Instance.GetBag("battle").ItemCount);
         Assert.Equal(49, BagManager.Instance.GetBag("inventory").ItemCount);
         Click(w, "Close");
@@ -188,6 +194,48 @@ public class WorksTests
         Click(up, "Content/Upgrade");
         Assert.Equal("无法再升级", LastTip());
         Assert.Equal("--", up.after.text);
+        Assert.Empty(Debug.Errors);
+
+        // The death rate's formula reads its decimals the same under a culture with a decimal comma.
+        var rate = MineManager.Instance.GetDeathRate(e_Mine.Gold);
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try { Assert.Equal(rate, MineManager.Instance.GetDeathRate(e_Mine.Gold)); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
+    [Fact]
+    public void A_mine_with_inputs_uses_up_the_gold_its_forecast_shows()
+    {
+        ToCityWithWorkers();
+        // A day of the one worker in the gold mine gives gold, then he leaves it.
+        Click(MineCard.Instance);
+        Click(Object.FindObjectOfType<Mine>().items.GetComponentInChildren<ResourceItem>(), "Add");
+        Play.NextDay();
+        Click(Object.FindObjectOfType<Mine>().items.GetComponentInChildren<ResourceItem>(), "Remove");
+        BuildingPage.Instance.mask.GetComponent<Button>().Click();
+
+        // The wild's ore vein gives iron reserves; home again, the worker goes to the iron.
+        Play.Trip("mission_wild");
+        OptionManager.Instance.options.First(o => o.config.key == "opt_mine").GetComponent<Button>().Click();
+        Engine.RunFrames(10);
+        MsgBox.Instance.ok2.GetComponent<Button>().Click();
+        Engine.RunFrames(10);
+        Click(ExploreManager.Instance.backButton);
+        MsgBox.Instance.ok1.GetComponent<Button>().Click();
+        Assert.True(Player.RunUntilState("City"));
+        Engine.RunFrames(5);
+        Click(MineCard.Instance);
+        var items = Object.FindObjectOfType<Mine>().items.GetComponentsInChildren<ResourceItem>();
+        Click(items.Single(i => i.mineName.text == c_Language._("Iron_1")), "Add");
+        Engine.Frame();
+        var gold = items.Single(i => i.mineName.text == c_Language._("Gold"));
+        Assert.Equal("<color=red>-1</color> (0)", gold.production.text);
+
+        // Two iron from one worker take the one gold the forecast shows.
+        var before = MineManager.Instance.StoreUnitMine.mineCurrent["Gold"];
+        Play.NextDay();
+        Assert.Equal(before - 1, MineManager.Instance.StoreUnitMine.mineCurrent["Gold"]);
         Assert.Empty(Debug.Errors);
     }
 
