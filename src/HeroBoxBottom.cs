@@ -123,9 +123,10 @@ public class HeroBoxBottom : MonoBehaviour, ISupperLayoutComparer
     public void MpHpRefresh()
     {
         hpBar.GetComponentInChildren<Text>().text = string.Format("{0}: {1}/{2}", ConfigDataBase<c_Language>.Get("CurrentHp"), ((int)cha.GetProperty(e_GameProperty.CurrentHp, true)).ToString(), ((int)cha.GetProperty(e_GameProperty.MaxHp, true)).ToString());
-        mpBar.GetComponentInChildren<Text>().text = string.Format("{0}: {1}/{2}", ConfigDataBase<c_Language>.Get("CurrentMp"), ((int)cha.GetProperty(e_GameProperty.CurrentMp, true)).ToString(), ((int)cha.GetProperty(e_GameProperty.MaxMp, true)).ToString());
+        mpBar.GetComponentInChildren<Text>(true).text = string.Format("{0}: {1}/{2}", ConfigDataBase<c_Language>.Get("CurrentMp"), ((int)cha.GetProperty(e_GameProperty.CurrentMp, true)).ToString(), ((int)cha.GetProperty(e_GameProperty.MaxMp, true)).ToString());
         hpBar.SetPercent(cha.GetProperty(e_GameProperty.CurrentHp, true) / cha.GetProperty(e_GameProperty.MaxHp, true));
-        mpBar.SetPercent(cha.GetProperty(e_GameProperty.CurrentMp, true) / cha.GetProperty(e_GameProperty.MaxMp, true));
+        float maxMp = cha.GetProperty(e_GameProperty.MaxMp, true);
+        mpBar.SetPercent(maxMp <= 0 ? 0 : cha.GetProperty(e_GameProperty.CurrentMp, true) / maxMp);
     }
 
     /// <summary>
