@@ -283,6 +283,11 @@ public class Stage : MonoBehaviour
             throw new System.NullReferenceException("敌人出生点错误");
         SetOnto(born, ontos);
     }
+    /// <summary>
+    /// The last born-point ring that can still reach a grid: two rings per step of distance, and no
+    /// distance on the map is longer than its width plus its height.
+    /// </summary>
+    int LastRing => 2 * (grids.GetLength(0) + grids.GetLength(1));
     public IEnumerator ReinforceAndWait(Queue<Onto> queue, Vector2 pos)
     {
         yield return Summon(queue, pos);
@@ -303,7 +308,7 @@ public class Stage : MonoBehaviour
         int disLevel = 0;
         List<CharacterUnit> waits = new List<CharacterUnit>();
         // Rings past the far side of the map hold no grid, so units left over then stay unplaced.
-        while (ontos.Count > 0 && disLevel <= 2 * (grids.GetLength(0) + grids.GetLength(1)))
+        while (ontos.Count > 0 && disLevel <= LastRing)
         {
             // Each ring's grids are handed out in random order before moving one step further out.
             List<StageGrid> res = center.GetBornPoint(center, disLevel);
@@ -373,7 +378,7 @@ public class Stage : MonoBehaviour
     {
         int disLevel = 0;
         // Rings past the far side of the map hold no grid, so units left over then stay unplaced.
-        while (ontos.Count > 0 && disLevel <= 2 * (grids.GetLength(0) + grids.GetLength(1)))
+        while (ontos.Count > 0 && disLevel <= LastRing)
         {
             List<StageGrid> res = center.GetBornPoint(center, disLevel++);
             while (res.Count > 0 && ontos.Count > 0)

@@ -59,10 +59,7 @@ public class ConfigRuleTests
         WithTables(() =>
         {
             // A culture with a decimal comma reads the tables as any other.
-            var culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try { ConfigManager.LoadInUnity("Config\\ConfigPath"); }
-            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            Play.UnderDecimalComma(() => ConfigManager.LoadInUnity("Config\\ConfigPath"));
             Assert.Equal("甲", ConfigDataBase<c_Plot>.Get("p").texts[0].ToString());
             Assert.Null(ConfigDataBase<c_Plot>.Get("p").pics);
             Assert.Equal(e_TargetSelect.Help | e_TargetSelect.Enemy, ConfigDataBase<c_Ai>.First.care);

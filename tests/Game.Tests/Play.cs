@@ -90,6 +90,15 @@ public static class Play
         return blocker.transform.Cast<Transform>().First(t => t.GetComponent<Image>().color == blocker.emptyColor);
     }
 
+    /// <summary>Runs the step on a machine whose culture writes decimals with a comma.</summary>
+    public static void UnderDecimalComma(Action step)
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try { step(); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
     /// <summary>The player passes a day by the title's button.</summary>
     public static void NextDay()
     {

@@ -198,10 +198,7 @@ public class WorksTests
 
         // The death rate's formula reads its decimals the same under a culture with a decimal comma.
         var rate = MineManager.Instance.GetDeathRate(e_Mine.Gold);
-        var culture = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-        try { Assert.Equal(rate, MineManager.Instance.GetDeathRate(e_Mine.Gold)); }
-        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Play.UnderDecimalComma(() => Assert.Equal(rate, MineManager.Instance.GetDeathRate(e_Mine.Gold)));
     }
 
     [Fact]
