@@ -1,4 +1,4 @@
-// J21-J27: the battles a player reaches from a new game (the first mission's bandits; the raid
+// The battles a player reaches from a new game (the first mission's bandits; the raid
 // mission the stranger's map opens), fought by clicks and keys: setup, turns, moves and skills,
 // states, the enemy's turn, battle events, settings and results.
 using System.Linq;
@@ -97,7 +97,7 @@ public class BattleTests
     static Character Enemy(string key) { return CharacterUnit.units.Select(u => u.Cha).First(c => c.config.Key == key); }
 
     [Fact]
-    public void J21_the_bandits_option_places_the_party_and_the_bandit_and_gives_the_heroes_their_turn()
+    public void The_bandits_option_places_the_party_and_the_bandit_and_gives_the_heroes_their_turn()
     {
         Bandits();
         var party = StoreManager.Instance.GetTripHero();
@@ -114,7 +114,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J22_the_end_turn_button_or_space_ends_a_turn_and_a_round_passes_once_every_unit_has_acted()
+    public void The_end_turn_button_or_space_ends_a_turn_and_a_round_passes_once_every_unit_has_acted()
     {
         Bandits();
         var party = StoreManager.Instance.GetTripHero();
@@ -156,7 +156,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J23_a_hero_walks_around_the_bandit_paying_ap_strikes_with_the_number_key_and_is_refused_when_short()
+    public void A_hero_walks_around_the_bandit_paying_ap_strikes_with_the_number_key_and_is_refused_when_short()
     {
         Bandits();
         var hero = StoreManager.Instance.GetTripHero()[1];
@@ -193,7 +193,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J24_a_heal_is_capped_then_cools_down_and_a_bolt_lands_when_its_hit_plays()
+    public void A_heal_is_capped_then_cools_down_and_a_bolt_lands_when_its_hit_plays()
     {
         Raid(Ambush, priest: true);
         var party = StoreManager.Instance.GetTripHero();
@@ -241,7 +241,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J24_the_chiefs_rage_ends_after_its_rounds_while_his_halo_stays_on_those_near_him()
+    public void The_chiefs_rage_ends_after_its_rounds_while_his_halo_stays_on_those_near_him()
     {
         Raid(Camp);
         CloseWords();
@@ -267,7 +267,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J25_the_bandits_turn_closes_on_the_heroes_and_strikes_while_they_strike_back()
+    public void The_bandits_turn_closes_on_the_heroes_and_strikes_while_they_strike_back()
     {
         Bandits();
         var party = StoreManager.Instance.GetTripHero();
@@ -282,7 +282,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J26_closing_the_chiefs_words_enrages_the_heroes_and_reinforcements_come_on_their_round()
+    public void Closing_the_chiefs_words_enrages_the_heroes_and_reinforcements_come_on_their_round()
     {
         Raid(Camp);
         CloseWords();
@@ -298,7 +298,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J28_the_chiefs_words_show_line_by_line_on_the_key_and_hold_the_battle_until_they_end()
+    public void The_chiefs_words_show_line_by_line_on_the_key_and_hold_the_battle_until_they_end()
     {
         Raid(Camp);
         var dialogue = DialogueManager.Instance;
@@ -330,7 +330,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J26_the_priests_wolf_on_the_marked_grid_draws_the_enemies_hate()
+    public void The_priests_wolf_on_the_marked_grid_draws_the_enemies_hate()
     {
         // The first mission's reward module on a recruited priest pays for his summon talent.
         Play.FirstMissionLooted();
@@ -362,7 +362,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J26_heroes_escape_at_the_way_out_when_all_are_out_the_battle_is_won_and_their_states_work_in_the_next_fight()
+    public void Heroes_escape_at_the_way_out_when_all_are_out_the_battle_is_won_and_their_states_work_in_the_next_fight()
     {
         Raid(WayOut);
         var party = StoreManager.Instance.GetTripHero();
@@ -390,7 +390,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J27_killing_the_bandit_wins_records_the_kill_and_resting_heals_on_the_way_back()
+    public void Killing_the_bandit_wins_records_the_kill_and_resting_heals_on_the_way_back()
     {
         Bandits();
         var party = StoreManager.Instance.GetTripHero();
@@ -433,7 +433,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J27_the_settings_show_the_conditions_toggle_the_sound_and_retreat_to_the_city()
+    public void The_settings_show_the_conditions_toggle_the_sound_and_retreat_to_the_city()
     {
         Raid(Ambush);
         var setting = BattleSetting.Instance;
@@ -456,7 +456,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void J27_dusk_loses_the_ambush_shows_the_defeat_and_closes_back_to_explore()
+    public void Dusk_loses_the_ambush_shows_the_defeat_and_closes_back_to_explore()
     {
         Raid(Ambush);
         // Dusk falls as round 1 begins.

@@ -1,4 +1,4 @@
-// J5, J28: the City's day cycle by the next-day click (the day shown, the first heroes in the
+// The City's day cycle by the next-day click (the day shown, the first heroes in the
 // hero bar, hall recruits, healing, explorers coming back) and the story: the first plot played
 // through by clicks (the battle's dialogue is in BattleTests).
 using System.Linq;

@@ -1,4 +1,4 @@
-// J3: the config tables load as ConfigManager reads them (gzip of UTF-16LE JSON, listed in the
+// The config tables load as ConfigManager reads them (gzip of UTF-16LE JSON, listed in the
 // ConfigPath index), at once or over frames, and fill ConfigDataBase lookups.
 using LegendWarProConfigCenter;
 using SuperConfig;

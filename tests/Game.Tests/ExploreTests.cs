@@ -1,4 +1,4 @@
-// J13, J16-J20: the trip from the transmitter through the shop to the Explore scene, the explore
+// The trip from the transmitter through the shop to the Explore scene, the explore
 // options of each type, dialogs, loot, potions and the retreat, played through their handlers.
 using System.Linq;
 using LegendWarProConfigCenter;

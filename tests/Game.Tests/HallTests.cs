@@ -1,4 +1,4 @@
-// J6, J7: the hall (choosing and recruiting a hero, the hall's hero limit) and the tavern (soul
+// The hall (choosing and recruiting a hero, the hall's hero limit) and the tavern (soul
 // modules dragged onto the soul block and a standby slot, learning and forgetting talents,
 // equipment folded into the hero's level, firing a hero, the list of heroes away), played from
 // the City's building cards.

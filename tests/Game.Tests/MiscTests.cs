@@ -1,4 +1,4 @@
-// J12, J14, J15, J29, J30, J31: the enemy attack (countdown, sortie, win, game over), rewinding to
+// The enemy attack (countdown, sortie, win, game over), rewinding to
 // a saved day, the settings, help, building locks, hero sort and the common boxes, the statistics
 // row and the notice, touch, drag and key input, and the music and guide voices.
 using System;

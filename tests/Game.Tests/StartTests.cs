@@ -1,4 +1,4 @@
-// J1, J2, J4: the start from Login to the City, resuming a saved game, going back to Login, and
+// The start from Login to the City, resuming a saved game, going back to Login, and
 // the save store across a restart.
 using System.Linq;
 using cn.bmob.api;

@@ -1,4 +1,4 @@
-// J8, J9, J10, J11: the hospital, the warehouse, the mines and alchemy, played from the City
+// The hospital, the warehouse, the mines and alchemy, played from the City
 // once their buildings are unlocked, with the refusals the code checks.
 using System.Linq;
 using LegendWarProConfigCenter;
