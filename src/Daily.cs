@@ -122,7 +122,7 @@ public class Daily
     {
         foreach (var item in StoreManager.Instance.GetAliveHero())
         {
-            if (item.storeHero.state == 1)
+            if (item.storeHero.state == HeroState.InTherapy)
             {
                 // Current HP and MP are set to max × hospital_recovery[0] rather than increased by
                 // it; with a factor of 1, a 200 max sets 200.
@@ -133,7 +133,7 @@ public class Daily
                 if (Math.Abs(item.GetProperty(e_GameProperty.CurrentHp, true) - item.GetProperty(e_GameProperty.MaxHp, true)) < 1 &&
                     Math.Abs(item.GetProperty(e_GameProperty.CurrentMp, true) - item.GetProperty(e_GameProperty.MaxMp, true)) < 1)
                 {
-                    item.storeHero.state = 0;
+                    item.storeHero.state = HeroState.Free;
                     item.storeHero.Change = true;
                 }
             }
@@ -151,7 +151,7 @@ public class Daily
     /// <summary>英雄探索返回</summary>
     private void HeroReturn()
     {
-        var heroes = StoreManager.Instance.GetAliveHero().FindAll(c => c.storeHero.state == 2);
+        var heroes = StoreManager.Instance.GetAliveHero().FindAll(c => c.storeHero.state == HeroState.OnExplore);
 
         foreach (var item in heroes)
         {
@@ -159,7 +159,7 @@ public class Daily
             // 5 ≥ 3.
             if (Today - item.storeHero.exploreDay >= item.storeHero.exploreBackPassDate)
             {
-                item.storeHero.state = 0;
+                item.storeHero.state = HeroState.Free;
                 item.storeHero.Change = true;
             }
         }

@@ -76,12 +76,12 @@ public class EnemyAttackPage : MonoBehaviour
         // The listener of an earlier Init goes first, so one listener answers.
         MessengerBulider.DisposeWith(this, MessengerMode.DONT_REQUIRE_LISTENER);
         MessengerBulider builder = new MessengerBulider(this);
-        builder.AddListener<TripHeroIcon>("MSG_HeroBoxCancel", (T) =>
+        builder.AddListener<TripHeroIcon>("MSG_HeroBoxCancel", (icon) =>
         {
             for (int i = 0; i < heroPos.childCount; i++)
             {
                 HeroBoxLeft boxLeft = heroPos.GetChild(i).GetComponent<HeroBoxLeft>();
-                if (boxLeft.cha == T.Character)
+                if (boxLeft.cha == icon.Character)
                 {
                     boxLeft.IsOn = false;
                     break;
@@ -116,7 +116,7 @@ public class EnemyAttackPage : MonoBehaviour
         //移除所有英雄左
         SuperTool.Clear(heroPos);
         //找到正常的英雄，除了死去的和受伤的
-        var aliveHero = StoreManager.Instance.heros.FindAll(h => !h.IsDead && h.storeHero.state != 2);
+        var aliveHero = StoreManager.Instance.heros.FindAll(h => !h.IsDead && h.storeHero.state != HeroState.OnExplore);
         foreach (Character character in aliveHero)
         {
             GameObject obj = SuperResource.GetInstance("英雄框(出征)");

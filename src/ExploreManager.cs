@@ -33,7 +33,7 @@ public class ExploreManager : MonoBehaviour
             return;
         }
 
-        _instance = (ExploreManager) GetComponent<ExploreManager>();
+        _instance = GetComponent<ExploreManager>();
         SuperTimer.CoroutineStart(Init());
     }
 
@@ -48,7 +48,7 @@ public class ExploreManager : MonoBehaviour
         currentMission = StoreManager.Instance.storeExplore.missionKey.Get<c_Mission>();
         exploreName.text = currentMission.name.ToString();
         backButton.ButtonState =
-            (SuperUI.SupperButtonState) (Locker.Instance.IsLock("fallBack") ? 1 : 0);
+            Locker.Instance.IsLock("fallBack") ? SuperUI.SupperButtonState.Failure : SuperUI.SupperButtonState.Normal;
         
         SoundMgr.Instance.TryPlay("event:/UI引导/4");
     }

@@ -48,7 +48,7 @@ public class GameStateBattle : GameState
         OrderManager.Instance.Init();
         yield return SuperTimer.WaitFrame(1);
         yield return CreateStage();
-        StoreManager.Instance.storeBattle.btState = 1;
+        StoreManager.Instance.storeBattle.btState = StoreUnitBattle.BattleState.InBattle;
         StoreManager.Instance.storeBattle.Clear();
         // Started but not waited on, so Enter finishes while it runs.
         SuperTimer.CoroutineStart(OrderManager.Instance.End());

@@ -80,8 +80,8 @@ public class HabitContainer : IEnumerable<c_Habit>, System.IDisposable
         MessengerBulider bulider = new MessengerBulider(this);
         bulider.AddListener<int>(MSG_Daily.DayPass, d =>
         {
-            // No decay happens while the hero's state is 2.
-            if (owner.storeHero.state == 2)
+            // No decay happens while the hero's state is OnExplore.
+            if (owner.storeHero.state == HeroState.OnExplore)
                 return;
             // Removals are collected first because RemoveHabit edits habitWithLevel, which is
             // being enumerated here.

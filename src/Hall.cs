@@ -212,7 +212,7 @@ public class Hall : MonoBehaviour
             {
                 if (StoreManager.Instance.GetAliveHero().Count >= SuperConfig.ConfigDataBase<c_Parameters>.First.max_hero_num[hallLv])
                 {
-                    Tip.Instance.Tips("tip_hero_max", (Func<string, string>)null);
+                    Tip.Instance.Tips("tip_hero_max", null);
                     return false;
                 }
 

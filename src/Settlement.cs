@@ -77,14 +77,14 @@ public class Settlement : MonoBehaviour
                 DataStatistics.Instance.recorder.Change = true;
                 DataStatistics.Instance.Commit(true);
             }
-            stroeBattle.btState = 2;
+            stroeBattle.btState = StoreUnitBattle.BattleState.HaveRusult;
             DataStatistics.Instance.recorder.winCount++;
         }
         else{
             if (exp)
             {
                 lose.SetActive(true);
-                stroeBattle.btState = 3;
+                stroeBattle.btState = StoreUnitBattle.BattleState.Lose;
                 DataStatistics.Instance.recorder.loseCount++;
                 var op = SuperConfig.ConfigDataBase<c_ExploreOption>.Get(StoreManager.Instance.storeExplore.exploreOptions[Option.LastClickIndex]);
                 if (op.key == "option_第一章BOSS")
@@ -99,7 +99,7 @@ public class Settlement : MonoBehaviour
             else if (StoreManager.Instance.storeAttackData.isAttack)
             {
                 gameOver.SetActive(true);
-                stroeBattle.btState = 3;
+                stroeBattle.btState = StoreUnitBattle.BattleState.Lose;
                 DataStatistics.Instance.recorder.loseCount++;
             }
         }

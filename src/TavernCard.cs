@@ -32,25 +32,25 @@ public class TavernCard : MonoBehaviour
 	private void RefreshInf(int a)
 	{
 		SuperTool.Clear(infPos);
-		var numDatas = new Dictionary<int, List<Character>>();
+		var heroesByLeftDay = new Dictionary<int, List<Character>>();
 		foreach (var character in StoreManager.Instance.GetAliveHero())
 		{
-			if (character.storeHero.state == 2)
+			if (character.storeHero.state == HeroState.OnExplore)
 			{
 				var leftBackDay = character.storeHero.exploreBackPassDate -
 					(Daily.Instance.Today - character.storeHero.exploreDay);
-				if (!numDatas.ContainsKey(leftBackDay))
+				if (!heroesByLeftDay.ContainsKey(leftBackDay))
 				{
-					numDatas.Add(leftBackDay, new List<Character>());
+					heroesByLeftDay.Add(leftBackDay, new List<Character>());
 				}
-				numDatas[leftBackDay].Add(character);
+				heroesByLeftDay[leftBackDay].Add(character);
 			}
 		}
-		foreach (var numData in numDatas)
+		foreach (var dayGroup in heroesByLeftDay)
 		{
-			var copy = (GameObject) Instantiate(ins);
+			var copy = Instantiate(ins);
 			copy.SetActive(true);
-			copy.GetComponent<HeroBackBar>().Init(numData.Key, numData.Value);
+			copy.GetComponent<HeroBackBar>().Init(dayGroup.Key, dayGroup.Value);
 			SuperTool.SetParentReset(copy.transform, infPos, 0f, true);
 		}
 	}

@@ -128,7 +128,7 @@ public class TavernaPage : MonoBehaviour
                     blocker.SoulBlockEndDrag = smo => { smo.transform.SetParent(modelUpPos); };
                     //ENDINSTAN
                     blocker.Store = boxInHall.storeHero.storeBlocker;
-                    bt_fireHero.ButtonState = boxInHall.storeHero.state == 2
+                    bt_fireHero.ButtonState = boxInHall.storeHero.state == HeroState.OnExplore
                         ? SupperButtonState.Normal
                         : SupperButtonState.Failure;
                 }
@@ -265,7 +265,7 @@ public class TavernaPage : MonoBehaviour
             yield break;
         }
 
-        bt_fireHero.ButtonState = character.storeHero.state == 2
+        bt_fireHero.ButtonState = character.storeHero.state == HeroState.OnExplore
             ? SupperButtonState.Normal
             : SupperButtonState.Failure;
 
@@ -330,9 +330,9 @@ public class TavernaPage : MonoBehaviour
     {
         if (character == null)
         {
-            foreach (ProgressBar a in progressBar)
+            foreach (ProgressBar bar in progressBar)
             {
-                a.SetPercent(0);
+                bar.SetPercent(0);
             }
             foreach (Text t in souls)
             {

@@ -12,12 +12,12 @@ public class UseSkillFrame : MonoBehaviour {
     public GameObject costFrame;
     private ActiveSkill skill;
 
-    public void Init(ActiveSkill skill, int sk)
+    public void Init(ActiveSkill skill, int shortcut)
     {
         this.skill = skill;
         SuperTool.Clear(iconPos);
         SuperTool.SetParentLocal(SuperResource.GetInstance(skill.config.icon).transform, iconPos);
-        shortcutKey.text = sk.ToString();
+        shortcutKey.text = shortcut.ToString();
         foreach (var item in costType)
         {
             item.SetActive(false);
@@ -49,7 +49,7 @@ public class UseSkillFrame : MonoBehaviour {
         } else if (skill.CurrentCd <= 0) {
             cdImage.fillAmount = 0;
         } else {
-            cdImage.fillAmount = (float)skill.CurrentCd / (float)skill.CoolDown;
+            cdImage.fillAmount = (float)skill.CurrentCd / skill.CoolDown;
         }
         redMask.SetActive(!skill.CheckCostLegitimacy(false));
     }
