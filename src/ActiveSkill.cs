@@ -32,8 +32,7 @@ public class ActiveSkill{
     /// </summary>
     public int[] Carry{
         get{
-            int[] c = config.carry.ToArray();
-            return user.stateContainer.CarryPipe(c);
+            return user.stateContainer.CarryPipe(config.carry.ToArray());
         }
     }
 
@@ -658,10 +657,10 @@ public class ActiveSkill{
                     // Each summoned unit joins the user's camp at the user's level, is placed on
                     // the hit grid, and has its AI woken at once.
                     for(int j = 0; j < config.arg_unit[i].Count; j++){
-                        c_EnemyUnit cu = config.arg_unit[i][j];
-                        CharacterUnit cu2 = new Character(cu, user.CharacterCamp, (int)user.GetProperty(e_GameProperty.Level), true).CreateUnit(false);
-                        Stage.Instance.SetOnto(sg, cu2);
-                        cu2.ai.Awake = true;
+                        c_EnemyUnit unitConfig = config.arg_unit[i][j];
+                        CharacterUnit summoned = new Character(unitConfig, user.CharacterCamp, (int)user.GetProperty(e_GameProperty.Level), true).CreateUnit(false);
+                        Stage.Instance.SetOnto(sg, summoned);
+                        summoned.ai.Awake = true;
                     }
                     break;
                 case e_SkillEffect.Property:
@@ -710,9 +709,9 @@ public class ActiveSkill{
                         // by earlier effects in this use.
                         RPN rpn = new RPN(config.arg_rpn[i][0].ToArray());
                         rpn.BandPrefix("skill", property);
-                        Treat dmg = new Treat(rpn.Execute(user, tar), user, tar);
-                        dmg.bindSkill = this;
-                        tar.Treat(dmg);
+                        Treat treat = new Treat(rpn.Execute(user, tar), user, tar);
+                        treat.bindSkill = this;
+                        tar.Treat(treat);
                     }
                     break;
                 case e_SkillEffect.Suck:

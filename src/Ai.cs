@@ -151,9 +151,9 @@ public class Ai : IDisposable
 		get
 		{
 			List<Character> list = new List<Character>();
-			foreach (var _tw in targetList)
+			foreach (var rank in targetList)
 			{
-				list.Add(_tw.x);
+				list.Add(rank.x);
 			}
 			return list;
 		}
@@ -394,27 +394,27 @@ public class Ai : IDisposable
 			if (ducLeft > ducRight) return 1;
 			return 0;
 		});	//由近及远排列的
-		var qs = list[0];	//最近的元素
+		var nearest = list[0];	//最近的元素
 
 		list.Sort((l, r) =>
 		{
-			var lb = l.x;
-			var rb = r.x;
-			var lMul = GetMul(character, lb) * lb.stateContainer.HateMul();
-			var rMul = GetMul(character, rb) * rb.stateContainer.HateMul();
+			var lCha = l.x;
+			var rCha = r.x;
+			var lMul = GetMul(character, lCha) * lCha.stateContainer.HateMul();
+			var rMul = GetMul(character, rCha) * rCha.stateContainer.HateMul();
 			if (l.y * lMul > r.y * rMul) return -1;
 			if (l.y * lMul < r.y * rMul) return 1;
 			return 0;
 		});
 		//列表第一名概率大
-		if (qs.x != list[0].x)          //最近的不是第一名
+		if (nearest.x != list[0].x)          //最近的不是第一名
 		{
 			var first = list[0];
 			if (first.y * GetMul(character, first.x) * first.x.stateContainer.HateMul() <
-			    qs.y * GetMul(character, qs.x) * qs.x.stateContainer.HateMul() * _rankChange)
+			    nearest.y * GetMul(character, nearest.x) * nearest.x.stateContainer.HateMul() * _rankChange)
 			{
-				list.Remove(qs);
-				list.Insert(0, qs);
+				list.Remove(nearest);
+				list.Insert(0, nearest);
 			}
 		}
 	}
@@ -665,24 +665,24 @@ public class Ai : IDisposable
 	{
 		if (addit <= 0) return tar;
 		List<StageGrid> grids = tar.GetDistance(addit, addit);
-		var target = -1;
-		int dur = int.MaxValue;
+		var bestIndex = -1;
+		int bestRank = int.MaxValue;
 		StageGrid.FindPathType = 0;	//设置为A*
 		// Turned on only for these path queries and off again right after.
 		character.Unit.Blow.ForceGetPath = true;
 		for (int i = 0; i < grids.Count; i++)
 		{
-			int temp = AStarManager.GetRank(character.Unit.Blow.node, grids[i].node);
-			if (temp < 0) continue;
-			if (temp < dur)
+			int rank = AStarManager.GetRank(character.Unit.Blow.node, grids[i].node);
+			if (rank < 0) continue;
+			if (rank < bestRank)
 			{
-				dur = temp;
-				target = i;
+				bestRank = rank;
+				bestIndex = i;
 			}
 		}
 		character.Unit.Blow.ForceGetPath = false;
-		if (target < 0) return null;
-		return grids[target];
+		if (bestIndex < 0) return null;
+		return grids[bestIndex];
 	}
 
 	public System.Collections.IEnumerator Execute()
@@ -747,8 +747,8 @@ public class Ai : IDisposable
 		}
 
 		// Waits out the rest of 0.5 s only if less than that has passed since the turn started.
-		var tsp = DateTime.Now - time;
-		var sec = ( 0.5f - tsp.TotalSeconds );
+		var elapsed = DateTime.Now - time;
+		var sec = ( 0.5f - elapsed.TotalSeconds );
 		if (sec > 0)
 			yield return SuperTimer.WaitTime((float)sec);
 

@@ -449,9 +449,8 @@ public class BattleEvent: IDisposable
         // Each inner list holds one centre as x then y; the radii arrive as floats and are
         // truncated toward zero, so 1.9 becomes 1.
         var centers_list = new List<XY<int, int>>();
-        foreach (var le in centers) {
-            var p = new XY<int, int>(le[0], le[1]);
-            centers_list.Add(p);
+        foreach (var center in centers) {
+            centers_list.Add(new XY<int, int>(center[0], center[1]));
         }
         var range_list = new List<int>();
         range.ForEach(f => range_list.Add((int)f));

@@ -68,8 +68,7 @@ public class CameraFollow : MonoBehaviour
         // Moves a share of the remaining distance each frame; at DeltaTime 0.016 the factor is
         // 0.032, which covers 3.2% of the gap. Lerp clamps the factor to 1.
         Vector2 position = Vector2.Lerp(origin, target, Speed * SuperTimer.DeltaTime);
-        Vector3 pos = new Vector3(position.x, position.y, -10);
-        transform.position = pos;
+        transform.position = new Vector3(position.x, position.y, -10);
 
         //视野超出边界控制
         Stage.Instance.CamPositionFix();

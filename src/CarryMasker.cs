@@ -155,9 +155,9 @@ public class CarryMasker : MonoBehaviour
             }
         }
 
-        foreach (SpriteRenderer a in maskList)
+        foreach (SpriteRenderer render in maskList)
         {
-            a.color = a.color.SetW(maskDeltaAlpha * alphaFate * alphaDis);
+            render.color = render.color.SetW(maskDeltaAlpha * alphaFate * alphaDis);
         }
         spreadRender.color = spreadRender.color.SetW(spreadAlpha * alphaFate * alphaDis);
     }
@@ -219,24 +219,23 @@ public class CarryMasker : MonoBehaviour
 
         radius = range;
 
-        List<StageGrid> a = new List<StageGrid>();
+        List<StageGrid> grids = new List<StageGrid>();
 
         moveGrids = new List<StageGrid>();
 
         StageGrid.FindPathType = 3;
-        foreach (AStarNode x in AStarManager.GetPathMap(start.node, range))
+        foreach (AStarNode node in AStarManager.GetPathMap(start.node, range))
         {
-            StageGrid g = x.GetComponent<StageGrid>();
-            a.Add(g);
+            StageGrid g = node.GetComponent<StageGrid>();
+            grids.Add(g);
             if (!g.Visible || g.IsEmpty)
             {
-                Vector2 pos = g.transform.position;
-                maskList.Add(CreatMask(pos, true, "green"));
+                maskList.Add(CreatMask(g.transform.position, true, "green"));
 
                 moveGrids.Add(g);
             }
         }
-        return a;
+        return grids;
     }
 
     /// <summary>
@@ -246,7 +245,7 @@ public class CarryMasker : MonoBehaviour
     {
 
         int maxRange = 0;
-        ActiveSkill target = null;
+        ActiveSkill bestSkill = null;
         int moveRange = 0;
 
         foreach (ActiveSkill skill in cha.ActiveSkills)
@@ -258,32 +257,32 @@ public class CarryMasker : MonoBehaviour
                 {
                     if (!skill.config.target_select.HasFlag(LegendWarProConfigCenter.e_TargetSelect.NoCharacter))
                     {
-                        int moveRange2 = (int)((Property.worldPropertys[LegendWarProConfigCenter.e_GameProperty.MaxAp] - skill.ApCost) / cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.MoveCost));
-                        if (moveRange2 < 0)
+                        int skillMoveRange = (int)((Property.worldPropertys[LegendWarProConfigCenter.e_GameProperty.MaxAp] - skill.ApCost) / cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.MoveCost));
+                        if (skillMoveRange < 0)
                         {
-                            moveRange2 = 0;
+                            skillMoveRange = 0;
                         }
 
-                        int poss = skill.Carry[1];
-                        if (poss + moveRange2 >= maxRange)
+                        int maxCarry = skill.Carry[1];
+                        if (maxCarry + skillMoveRange >= maxRange)
                         {
-                            target = skill;
-                            maxRange = poss + moveRange2;
-                            moveRange = moveRange2;
+                            bestSkill = skill;
+                            maxRange = maxCarry + skillMoveRange;
+                            moveRange = skillMoveRange;
                         }
                     }
                 }
             }
         }
 
-        if (target == null)
+        if (bestSkill == null)
         {
             int range = (int)(Property.worldPropertys[LegendWarProConfigCenter.e_GameProperty.MaxAp] / cha.GetProperty(LegendWarProConfigCenter.e_GameProperty.MoveCost));
-            Pervasion(range, cha.Unit.Blow, out List<StageGrid> b);
+            Pervasion(range, cha.Unit.Blow, out List<StageGrid> moveGrids);
         }
         else
         {
-            Pervasion(moveRange, target, out List<StageGrid> m, out List<StageGrid> c);
+            Pervasion(moveRange, bestSkill, out List<StageGrid> moveGrids, out List<StageGrid> carryGrids);
         }
     }
 
@@ -307,24 +306,23 @@ public class CarryMasker : MonoBehaviour
 
         StageGrid.FindPathType = 3;
         List<AStarNode> nodeList = AStarManager.GetPathMap(skill.user.Unit.Blow.node, range);
-        foreach (AStarNode x in nodeList)
+        foreach (AStarNode node in nodeList)
         {
-            StageGrid g = x.GetComponent<StageGrid>();
+            StageGrid g = node.GetComponent<StageGrid>();
             if(g != skill.user.Unit.Blow)
             {
                 if (!g.Visible || g.IsEmpty)
                 {
-                    Vector2 pos = g.transform.position;
-                    maskList.Add(CreatMask(pos, true, "green"));
+                    maskList.Add(CreatMask(g.transform.position, true, "green"));
                     moveGrids.Add(g);
                 }
             }
         }
 
         string color = "red";
-        foreach (AStarNode x in nodeList)
+        foreach (AStarNode node in nodeList)
         {
-            foreach (StageGrid g in x.GetComponent<StageGrid>().GetDistance(skill.Carry))
+            foreach (StageGrid g in node.GetComponent<StageGrid>().GetDistance(skill.Carry))
             {
                 if(!carryGrids.Contains(g) && !moveGrids.Contains(g))
                     carryGrids.Add(g);
@@ -373,9 +371,7 @@ public class CarryMasker : MonoBehaviour
         Vector2 pos = transform.position;
         Vector2 referPos = referObj.position;
         float dis = Vector2.Distance(pos, referPos) - disArg.x;
-        float alpha = Mathf.Lerp(1f, 0, dis / (disArg.y - disArg.x));
-
-        return alpha;
+        return Mathf.Lerp(1f, 0, dis / (disArg.y - disArg.x));
     }
 
     /// <summary>
@@ -383,9 +379,7 @@ public class CarryMasker : MonoBehaviour
     /// </summary>
     private void CreatAndAdd(int w, int h)
     {
-        Vector2 pos = GetPos(w, h);
-
-        maskList.Add(CreatMask(pos));
+        maskList.Add(CreatMask(GetPos(w, h)));
     }
 
     private Vector2 GetPos(int offsetX, int offsetY)
@@ -431,12 +425,12 @@ public class CarryMasker : MonoBehaviour
     private void ClearMask()
     {
 
-        foreach (SpriteRenderer a in maskList)
+        foreach (SpriteRenderer render in maskList)
         {
-            if (a == null)
+            if (render == null)
                 break;
 
-            Destroy(a.gameObject);
+            Destroy(render.gameObject);
         }
 
         maskList.Clear();

@@ -290,8 +290,7 @@ public class Character : IRounder, IDisposable
                 return sm;
             foreach (var item in storeHero.storeBlocker.sbDic.Keys.ToList())
             {
-                var storeModule = new SoulModule(StoreManager.Instance.Get<StoreItem>(item));
-                sm.Add(storeModule);
+                sm.Add(new SoulModule(StoreManager.Instance.Get<StoreItem>(item)));
             }
             return sm;
         }
@@ -357,8 +356,7 @@ public class Character : IRounder, IDisposable
             var key = hero.standbySoulModel[i];
             if (!string.IsNullOrEmpty(key))
             {
-                var sm = new SoulModule(StoreManager.Instance.Get<StoreItem>(key));
-                standby[i] = sm;
+                standby[i] = new SoulModule(StoreManager.Instance.Get<StoreItem>(key));
             }
         }
     }

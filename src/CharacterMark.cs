@@ -110,17 +110,17 @@ public class CharacterMark : MonoBehaviour
                 }
                 timer += SuperTimer.DeltaTime;
                 bool removing = timer >= showTime;
-                bool changing1 = false;
-                bool changing2 = false;
+                bool spriteChanged = false;
+                bool markGoChanged = false;
                 if (icon.sprite != null)
                 {
-                    changing1 = !marks.Keys.ToList().Exists(o => o == icon.sprite);
+                    spriteChanged = !marks.Keys.ToList().Exists(o => o == icon.sprite);
                 }
                 if (markGo != null)
                 {
-                    changing2 = !marks.Keys.ToList().Exists(o => o == markGo);
+                    markGoChanged = !marks.Keys.ToList().Exists(o => o == markGo);
                 }
-                if (removing || changing1 || changing2)
+                if (removing || spriteChanged || markGoChanged)
                 {
                     timer = 0;
                     animator.SetBool("magnify", false);

@@ -32,7 +32,7 @@ public static class ClickLimit
     /// An owner that holds no lock is ignored. The callers pass true only at the normal end of a
     /// skill; the release is the same either way.
     /// </summary>
-    public static void UnLock(object owner, bool b = false)
+    public static void UnLock(object owner, bool normalEnd = false)
     {
         owners.Remove(owner);
     }

@@ -45,10 +45,10 @@ public class PassiveSkill : IDisposable
                 {
                     // When the user moves, the target set is diffed against impactDic: new targets
                     // are added, and tracked characters no longer in range are removed.
-                    var iList = this.FindTarget();
+                    var inRange = this.FindTarget();
                     List<Character> toRemove = new List<Character>();
                     List<Character> toAdd = new List<Character>();
-                    foreach (var item in iList)
+                    foreach (var item in inRange)
                     {
                         if (!impactDic.ContainsKey(item))
                         {
@@ -59,18 +59,18 @@ public class PassiveSkill : IDisposable
                     // deletes from impactDic.
                     foreach (var item in this.impactDic.Keys.ToList())
                     {
-                        if (!iList.Contains(item))
+                        if (!inRange.Contains(item))
                         {
                             toRemove.Add(item);
                         }
                     }
-                    foreach (var iCha in toAdd)
+                    foreach (var cha in toAdd)
                     {
-                        TryAdd(iCha);
+                        TryAdd(cha);
                     }
-                    foreach (var iCha in toRemove)
+                    foreach (var cha in toRemove)
                     {
-                        TryRemove(iCha);
+                        TryRemove(cha);
                     }
                 }
                 else

@@ -62,45 +62,45 @@ public class RPN {
     }
     #endregion
 
-    public void BandPrefix(string str, Character cha) {
+    public void BandPrefix(string prefix, Character cha) {
         if (cha == null) {
             return;
         }
-        if (dicCharacter.ContainsKey(str)) {
-            dicCharacter[str] = cha;
+        if (dicCharacter.ContainsKey(prefix)) {
+            dicCharacter[prefix] = cha;
         }
         else {
-            dicCharacter.Add(str, cha);
+            dicCharacter.Add(prefix, cha);
         }
     }
 
     /// <summary>
     /// 属性绑定头前缀
     /// </summary>
-    public void BandPrefix(string str, Property pro) {
+    public void BandPrefix(string prefix, Property pro) {
         if (pro == null) {
             return;
         }
-        if (dicProperty.ContainsKey(str)) {
-            dicProperty[str] = pro;
+        if (dicProperty.ContainsKey(prefix)) {
+            dicProperty[prefix] = pro;
         }
         else {
-            dicProperty.Add(str, pro);
+            dicProperty.Add(prefix, pro);
         }
     }
 
     /// <summary>
     /// 绑定常量
     /// </summary>
-    public void BandValue(string str, Func<float> func) {
+    public void BandValue(string name, Func<float> func) {
         if (func == null) {
             return;
         }
-        if (dicValue.ContainsKey(str)) {
-            dicValue[str] = func;
+        if (dicValue.ContainsKey(name)) {
+            dicValue[name] = func;
         }
         else {
-            dicValue.Add(str, func);
+            dicValue.Add(name, func);
         }
     }
 
@@ -245,95 +245,95 @@ public class RPN {
     /// <summary>
     /// 判断类型
     /// </summary>
-    /// <param name="d"></param>
+    /// <param name="token"></param>
     /// <returns>0-运算符
     ///1-1元运算符
     ///2- 数字
     ///3- 赋值号
     ///4- 属性</returns>
-    private int Judg(string d) {
-        if (d == "+" || d == "-" || d == "*" || d == "/" || d == "×" || d == "÷" || d == "^" || d == "%") {
+    private int Judg(string token) {
+        if (token == "+" || token == "-" || token == "*" || token == "/" || token == "×" || token == "÷" || token == "^" || token == "%") {
             return 0;
         }
-        if (d == "@+" || d == "@-") {
+        if (token == "@+" || token == "@-") {
             return 1;
         }
-        if (Regex.IsMatch(d, @"^(-?\d+)(\.\d+)?$")) {
+        if (Regex.IsMatch(token, @"^(-?\d+)(\.\d+)?$")) {
             return 2;
         }
-        if (d == "=") {
+        if (token == "=") {
             return 3;
         }
         return 4;
     }
 
-    private int JudgComp(string d) {
-        if (d == "+" || d == "-" || d == "*" || d == "/" || d == "×" || d == "÷" || d == "^" || d == "%") {
+    private int JudgComp(string token) {
+        if (token == "+" || token == "-" || token == "*" || token == "/" || token == "×" || token == "÷" || token == "^" || token == "%") {
             return 0;
         }
-        if (d == "@+" || d == "@-") {
+        if (token == "@+" || token == "@-") {
             return 1;
         }
-        if (Regex.IsMatch(d, @"^(-?\d+)(\.\d+)?$")) {
+        if (Regex.IsMatch(token, @"^(-?\d+)(\.\d+)?$")) {
             return 2;
         }
-        if (d == "=" || d == "!=" || d == ">=" || d == "<=" || d == ">" || d == "<") {
+        if (token == "=" || token == "!=" || token == ">=" || token == "<=" || token == ">" || token == "<") {
             return 3;
         }
         return 4;
     }
 
-    private float GetNum(string d) {
-        return float.Parse(d, System.Globalization.CultureInfo.InvariantCulture);
+    private float GetNum(string token) {
+        return float.Parse(token, System.Globalization.CultureInfo.InvariantCulture);
     }
 
-    private float GetPro(string d) {
+    private float GetPro(string token) {
         int sign;
-        if (d[0] == '-') {
+        if (token[0] == '-') {
             sign = -1;
-            d = d.Substring(1);
+            token = token.Substring(1);
         }
-        else if (d[0] == '+') {
+        else if (token[0] == '+') {
             sign = 1;
-            d = d.Substring(1);
+            token = token.Substring(1);
         }
         else {
             sign = 1;
         }
-        if (dicValue.ContainsKey(d)) {
-            return dicValue[d]() * sign;
+        if (dicValue.ContainsKey(token)) {
+            return dicValue[token]() * sign;
         }
         Regex r = new Regex(@"^\w+?_");
-        if (r.IsMatch(d)) {
-            string c = r.Match(d).Value;
-            string s = c.Substring(0, c.Length - 1);
-            string p = d.Substring(c.Length);
-            if (dicCharacter.ContainsKey(s) && dicCharacter[s] != null) {
-                return dicCharacter[s].GetProperty(p, !hasEql) * sign;
+        if (r.IsMatch(token)) {
+            string head = r.Match(token).Value;
+            string prefix = head.Substring(0, head.Length - 1);
+            string proName = token.Substring(head.Length);
+            if (dicCharacter.ContainsKey(prefix) && dicCharacter[prefix] != null) {
+                return dicCharacter[prefix].GetProperty(proName, !hasEql) * sign;
             }
-            if (dicProperty.ContainsKey(s) && dicProperty[s] != null) {
-                return dicProperty[s][p] * sign;
+            if (dicProperty.ContainsKey(prefix) && dicProperty[prefix] != null) {
+                return dicProperty[prefix][proName] * sign;
             }
             return 0;
         }
-        return Property.worldPropertys[d] * sign;
+        return Property.worldPropertys[token] * sign;
     }
 
-    private void SetPro(string d, float value) {
+    private void SetPro(string token, float value) {
         Regex r = new Regex(@"^\w+?_");
-        if (r.IsMatch(d)) {
-            string c = r.Match(d).Value;
-            string s = c.Replace("_", "");
-            string p = d.Replace(c, "");
-            if (dicCharacter.ContainsKey(s) && dicCharacter[s] != null) {
-                dicCharacter[s].SetProperty(p, value, false);
+        if (r.IsMatch(token)) {
+            string head = r.Match(token).Value;
+            string prefix = head.Replace("_", "");
+            string proName = token.Replace(head, "");
+            if (dicCharacter.ContainsKey(prefix) && dicCharacter[prefix] != null) {
+                dicCharacter[prefix].SetProperty(proName, value, false);
             }
-            else if (dicProperty.ContainsKey(s) && dicProperty[s] != null) {
-                dicProperty[s][p] = value;
+            else if (dicProperty.ContainsKey(prefix) && dicProperty[prefix] != null) {
+                dicProperty[prefix][proName] = value;
             }
         }
         else {
-            Property.worldPropertys[d] = value;
+            Property.worldPropertys[token] = value;
         }
     }
     

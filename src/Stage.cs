@@ -149,8 +149,8 @@ public class Stage : MonoBehaviour
         //删除旧的
         SuperTool.Clear(gridPos);
         // The two values are the horizontal and vertical step between neighbouring grids.
-        var initPosition = SuperConfig.ConfigDataBase<c_Parameters>.First.map_grid_size;
-        float gridSemiW = initPosition[0], gridSemiH = initPosition[1];
+        var gridSize = SuperConfig.ConfigDataBase<c_Parameters>.First.map_grid_size;
+        float gridSemiW = gridSize[0], gridSemiH = gridSize[1];
         // Rows come from config.grids and columns from its first row, so every row must be as long
         // as the first; an empty grid list throws here.
         grids = new StageGrid[config.grids.Count, config.grids[0].Count];
@@ -395,10 +395,10 @@ public class Stage : MonoBehaviour
     /// </summary>
     public void SetOnto(StageGrid center, Onto onto)
     {
-        int time = 0;
-        while (time<10)
+        int disLevel = 0;
+        while (disLevel<10)
         {
-            List<StageGrid> res = center.GetBornPoint(center, time++);
+            List<StageGrid> res = center.GetBornPoint(center, disLevel++);
             if (res.Count > 0)
             {
                 StageGrid sg = res.RandomPopElement();

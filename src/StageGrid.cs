@@ -370,16 +370,16 @@ public class StageGrid : MonoBehaviour, ISuperTouchRecever
 
     public List<StageGrid> GetDistance(int[] range)
     {
-        var binary = GetRange(range[1]);
-        var distance = new List<StageGrid>();
-        foreach (var a in binary)
+        var candidates = GetRange(range[1]);
+        var inRange = new List<StageGrid>();
+        foreach (var grid in candidates)
         {
-            var d = Distance(this, a);
+            var d = Distance(this, grid);
             if (d >= range[0] && d <= range[1])
-                distance.Add(a);
+                inRange.Add(grid);
         }
 
-        return distance;
+        return inRange;
     }
 
     public List<StageGrid> GetRange(int range)

@@ -196,11 +196,11 @@ public class State : IDisposable
                     // unchanged.
                     if (config.arg_rpn[i] != null)
                     {
-                        var value = new RPN(config.arg_rpn[i].ToArray());
-                        RpnBand(value);
+                        var rpn = new RPN(config.arg_rpn[i].ToArray());
+                        RpnBand(rpn);
                         // For example, if arg_rpn 0 forecasts to 0.25, every "arg_rpn_0" in the
                         // text becomes "0.2500".
-                        des = des.Replace(string.Format("arg_rpn_{0}", i), value.ExecuteForecast(caster, owner).ToString("F4"));
+                        des = des.Replace(string.Format("arg_rpn_{0}", i), rpn.ExecuteForecast(caster, owner).ToString("F4"));
                     }
                 }
             }
@@ -220,13 +220,13 @@ public class State : IDisposable
                 // Strips the angle brackets. The body is comma-separated RPN tokens, optionally
                 // followed by "|P" for percent display.
                 str = str.Substring(1, str.Length - 2);
-                var strtemp = str.Split('|');
-                var value = new RPN(strtemp[0].Split(','));
-                RpnBand(value);
-                var d = value.ExecuteForecast(caster, owner);
+                var parts = str.Split('|');
+                var rpn = new RPN(parts[0].Split(','));
+                RpnBand(rpn);
+                var d = rpn.ExecuteForecast(caster, owner);
                 // With "|P" the result is scaled to a whole percent, so 0.25 becomes "25%".
                 // Otherwise it is rounded, so 12.6 becomes "13".
-                if (strtemp.Length > 1 && strtemp[1].Equals("P"))
+                if (parts.Length > 1 && parts[1].Equals("P"))
                 {
                     return (d * 100).ToString("F0") + "%";
                 }
@@ -559,8 +559,7 @@ public class State : IDisposable
                 RpnBand(rpn1);
                 // Healing over time: the result is cut to an int before healing. A formula that
                 // yields 12.9 heals 12.
-                var tr = new Treat((int)rpn1.Execute(caster, owner),caster,owner);
-                owner.Treat(tr);
+                owner.Treat(new Treat((int)rpn1.Execute(caster, owner),caster,owner));
                 TryPlayActiveEffect();
                 break;
             case e_StateEffect.MpChange:
@@ -598,9 +597,9 @@ public class State : IDisposable
                     RpnBand(rpn, dmg);
                     // Dodge rolls against a chance formula. A formula result of 0.3 dodges when
                     // the roll is below 0.3, about 30% of hits.
-                    var r = UnityEngine.Random.Range(0.0f, 1.0f) < rpn.ExecuteForecast(caster, owner);
-                    dmg.dodge = r;
-                    return r;
+                    var dodged = UnityEngine.Random.Range(0.0f, 1.0f) < rpn.ExecuteForecast(caster, owner);
+                    dmg.dodge = dodged;
+                    return dodged;
                 }
                 break;
             case e_StateEffect.DodgeAddByDamage:
@@ -613,13 +612,13 @@ public class State : IDisposable
                     // DodgeAddByDamage rolls against the chance built up by UnderAttackDamagePipe.
                     // A successful dodge resets it to zero, so the next hits must build it up
                     // again.
-                    var r = UnityEngine.Random.Range(0.0f, 1.0f) < dodgeCumulative;
-                    dmg.dodge = r;
-                    if (r)
+                    var dodged = UnityEngine.Random.Range(0.0f, 1.0f) < dodgeCumulative;
+                    dmg.dodge = dodged;
+                    if (dodged)
                     {
                         dodgeCumulative = 0;
                     }
-                    return r;
+                    return dodged;
                 }
                 break;
         }
@@ -726,14 +725,14 @@ public class State : IDisposable
                     {
                         var rpn = new RPN(config.arg_rpn[0].ToArray());
                         RpnBand(rpn, dmg);
-                        var pu = rpn.Execute(caster, owner);
+                        var multiplier = rpn.Execute(caster, owner);
                         // A multiplier of 1 or more adds nothing to d, so only reductions are
                         // recorded from the multiplicative step.
-                        if (pu < 1)
+                        if (multiplier < 1)
                         {
-                            d = (1 - pu) * dmg.damage;
+                            d = (1 - multiplier) * dmg.damage;
                         }
-                        dmg.damage *= pu;
+                        dmg.damage *= multiplier;
                         
                     }
                     if (config.arg_rpn.Count > 1 && config.arg_rpn[1] != null)
@@ -829,8 +828,8 @@ public class State : IDisposable
                 // of 0.5, three hits give 0.2, 0.4, then 0.5.
                 var rpn1 = new RPN(config.arg_rpn[0].ToArray());
                 RpnBand(rpn1, dmg);
-                var a = rpn1.ExecuteForecast(caster, owner);
-                dodgeCumulative += a;
+                var gain = rpn1.ExecuteForecast(caster, owner);
+                dodgeCumulative += gain;
                 if (dodgeCumulative > config.arg_num[0])
                 {
                     dodgeCumulative = config.arg_num[0];
@@ -875,14 +874,14 @@ public class State : IDisposable
                     // of the damage as a sub-state.
                     var grids = owner.Unit.Blow.GetDistance(1, (int)config.arg_num[0]);
                     var targets = new List<Character>();
-                    foreach (var v in grids)
+                    foreach (var sg in grids)
                     {
-                        if (v.Character != null && CheckUnitFilter(dmg))
+                        if (sg.Character != null && CheckUnitFilter(dmg))
                         {
-                            if (config.arg_target.HasFlag(e_TargetSelect.Help) && owner.CharacterCamp == v.Character.CharacterCamp ||
-                                config.arg_target.HasFlag(e_TargetSelect.Enemy) && owner.CharacterCamp != v.Character.CharacterCamp)
+                            if (config.arg_target.HasFlag(e_TargetSelect.Help) && owner.CharacterCamp == sg.Character.CharacterCamp ||
+                                config.arg_target.HasFlag(e_TargetSelect.Enemy) && owner.CharacterCamp != sg.Character.CharacterCamp)
                             {
-                                targets.Add(v.Character);
+                                targets.Add(sg.Character);
                             }
                         }
                     }
@@ -1081,8 +1080,7 @@ public class State : IDisposable
                 {
                     // Lifesteal: the owner heals arg_num 0 of the damage as it is at this point in
                     // the pipe. For example, 0.2 of 150 damage heals 30.
-                    var t = new Treat(dmg.damage * config.arg_num[0],caster,owner);
-                    owner.Treat(t);
+                    owner.Treat(new Treat(dmg.damage * config.arg_num[0],caster,owner));
                     TryPlayActiveEffect();
                 }
 
@@ -1111,8 +1109,7 @@ public class State : IDisposable
                 // does not check damage flags or the unit filter.
                 if (dmg.beatBack && (dmg.CheckFlag(config.arg_damage_flag) && CheckUnitFilter(dmg)))
                 {
-                    var t = new Treat(dmg.damage * config.arg_num[0], caster, owner);
-                    owner.Treat(t);
+                    owner.Treat(new Treat(dmg.damage * config.arg_num[0], caster, owner));
                     TryPlayActiveEffect();
                 }
 
@@ -1302,32 +1299,32 @@ public class State : IDisposable
             ts.carry = new int[] { 1, (int)config.arg_num[1] };
             ts.targetSelect = e_TargetSelect.Help;
             var grids = ts.GetGrids();
-            var num = int.MaxValue;
+            var nearest = int.MaxValue;
             StageGrid grid = null;
-            foreach (var v in grids)
+            foreach (var sg in grids)
             {
-                var d = StageGrid.Distance(owner.Unit.Blow, v);
-                if (d < num)
+                var d = StageGrid.Distance(owner.Unit.Blow, sg);
+                if (d < nearest)
                 {
-                    num = d;
-                    grid = v;
+                    nearest = d;
+                    grid = sg;
                 }
             }
             if(grid != null)
             {
                 chars.Add(grid.Character);
-                var ht = config.arg_num[0];
+                var share = config.arg_num[0];
                 // arg_num 0 is the fraction moved and must lie between 0 and 1. Anything else
                 // throws, naming the config key.
-                if (ht <0 || ht > 1)
+                if (share <0 || share > 1)
                 {
                     throw new ArgumentException("仇恨转移参数有问题@ " + config.key);
                 }
                 // For example, 100 hate with 0.3 gives the nearest ally 30 and leaves the owner
                 // 70. Both parts are truncated separately, so they can add up to less than the
                 // original.
-                hates.Add((int)(hate * ht));
-                hate = (int)(hate * (1-ht));
+                hates.Add((int)(hate * share));
+                hate = (int)(hate * (1-share));
             }
         }
 
@@ -1378,8 +1375,7 @@ public class State : IDisposable
                 if (treat.target != owner) // 必须是别人治我， 如果我治我自己，不算
                 {
                     TryPlayActiveEffect();
-                    var t = new Treat(treat.value * config.arg_num[0], owner, owner);
-                    owner.Treat(t);
+                    owner.Treat(new Treat(treat.value * config.arg_num[0], owner, owner));
                 }
                 break;
             case e_StateEffect.TreatWithState:
@@ -1449,14 +1445,14 @@ public class State : IDisposable
                 return false;
             }
 
-            var r = UnityEngine.Random.Range(0.0f, 1.0f) < config.arg_num[0];
+            var success = UnityEngine.Random.Range(0.0f, 1.0f) < config.arg_num[0];
 
-            if (r)
+            if (success)
             {
                 TryPlayActiveEffect();
             }
 
-            return r;
+            return success;
         }
 
         return false;
@@ -1477,12 +1473,12 @@ public class State : IDisposable
                 return false;
             }
 
-            var r = UnityEngine.Random.Range(0.0f, 1.0f) < config.arg_num[0];
-            if(r)
+            var success = UnityEngine.Random.Range(0.0f, 1.0f) < config.arg_num[0];
+            if(success)
             {
                 TryPlayActiveEffect();
             }
-            return r;
+            return success;
         }
 
         return false;
@@ -1525,12 +1521,12 @@ public class State : IDisposable
             }
 
 
-            var r = UnityEngine.Random.Range(0.0f, 1.0f) < config.arg_num[0];
-            if (r)
+            var success = UnityEngine.Random.Range(0.0f, 1.0f) < config.arg_num[0];
+            if (success)
             {
                 TryPlayActiveEffect();
             }
-            return r;
+            return success;
         }
 
         return false;
@@ -1576,14 +1572,14 @@ public class State : IDisposable
                 return false;
             }
 
-            var r = UnityEngine.Random.Range(0.0f, 1.0f) < config.arg_num[0];
-            if (r)
+            var success = UnityEngine.Random.Range(0.0f, 1.0f) < config.arg_num[0];
+            if (success)
             {
                 TryPlayActiveEffect();
                 skill = config.arg_active_skill[0];
             }
 
-            return r;
+            return success;
         }
         return false;
     }
@@ -1651,12 +1647,12 @@ public class State : IDisposable
                 return false;
             }
             // A chance query against arg_num 0. The visual effect plays only when it succeeds.
-            var r = UnityEngine.Random.Range(0.0f, 1.0f) < config.arg_num[0];
-            if (r)
+            var success = UnityEngine.Random.Range(0.0f, 1.0f) < config.arg_num[0];
+            if (success)
             {
                 TryPlayActiveEffect();
             }
-            return r;
+            return success;
         }
         return false;
     }
@@ -1995,9 +1991,9 @@ public class State : IDisposable
 
         foreach (var cr in config.condition_rpn)
         {
-            var value = new RPN(cr.ToArray());
-            RpnBand(value);
-            if (!value.Compare(caster, owner))
+            var rpn = new RPN(cr.ToArray());
+            RpnBand(rpn);
+            if (!rpn.Compare(caster, owner))
             {
                 return false;
             }
@@ -2019,9 +2015,9 @@ public class State : IDisposable
 
         foreach (var cr in config.condition_rpn)
         {
-            var value = new RPN(cr.ToArray());
-            RpnBand(value, dmg);
-            if (!value.Compare(caster, owner))
+            var rpn = new RPN(cr.ToArray());
+            RpnBand(rpn, dmg);
+            if (!rpn.Compare(caster, owner))
             {
                 return false;
             }
@@ -2056,16 +2052,16 @@ public class State : IDisposable
         {
             // enemyNum_1 counts living characters of other camps on the owner's grid and at
             // distance 1.
-            var toggleList = this.owner.Unit.Blow.GetDistance(new int[] { 0, 1 });
-            var cs = new List<Character>();
-            foreach (var v in toggleList)
+            var grids = this.owner.Unit.Blow.GetDistance(new int[] { 0, 1 });
+            var enemies = new List<Character>();
+            foreach (var sg in grids)
             {
-                if (v.Character != null && !v.Character.IsDead && v.Character.CharacterCamp != this.owner.CharacterCamp)
+                if (sg.Character != null && !sg.Character.IsDead && sg.Character.CharacterCamp != this.owner.CharacterCamp)
                 {
-                    cs.Add(v.Character);
+                    enemies.Add(sg.Character);
                 }
             }
-            return cs.Count;
+            return enemies.Count;
         });
     }
 

@@ -537,9 +537,9 @@ public class StateContainer : IEnumerable<State>, IDisposable
         skill = null;
         foreach (var state in StateList)
         {
-            if (state.Combo(out var tar))
+            if (state.Combo(out var comboSkill))
             {
-                skill = tar;
+                skill = comboSkill;
                 return true;
             }
         }

@@ -345,10 +345,10 @@ namespace LegendWarProConfigCenter
         {
             foreach (var u in CharacterUnit.units)
             {
-                var cu = u.Cha.config.GetEnemy();
-                if (cu != null)
+                var eu = u.Cha.config.GetEnemy();
+                if (eu != null)
                 {
-                    var i = arg_enemy2.FindIndex(f => f == cu);
+                    var i = arg_enemy2.FindIndex(f => f == eu);
                     if (i >= 0)
                         u.AiReset(arg_ai2[i]);
                 }
@@ -361,9 +361,9 @@ namespace LegendWarProConfigCenter
 
             foreach (var u in CharacterUnit.units)
             {
-                var cu = u.Cha.config.GetEnemy();
-                if (cu != null)
-                    if (arg_enemy2.Contains(cu))
+                var eu = u.Cha.config.GetEnemy();
+                if (eu != null)
+                    if (arg_enemy2.Contains(eu))
                         list.Add(u);
             }
 
@@ -385,8 +385,7 @@ namespace LegendWarProConfigCenter
                         GameObject effect = SuperResource.GetInstance(arg_string2[0]);
                         effect.transform.SetParentReset(u.transform);
                         SuperTimer.CoroutineStart(CheckEffect(effect));
-                        State state2 = new State(state, null);
-                        u.Cha.stateContainer.AddState(state2);
+                        u.Cha.stateContainer.AddState(new State(state, null));
                     }
                 }
             }
@@ -403,8 +402,7 @@ namespace LegendWarProConfigCenter
                         GameObject effect = SuperResource.GetInstance(arg_string2[0]);
                         effect.transform.SetParentReset(u.transform);
                         SuperTimer.CoroutineStart(CheckEffect(effect));
-                        State state2 = new State(state, null);
-                        u.Cha.stateContainer.AddState(state2);
+                        u.Cha.stateContainer.AddState(new State(state, null));
                     }
                 }
             }
@@ -418,16 +416,15 @@ namespace LegendWarProConfigCenter
                 {
                     if (arg_player2 != null)
                     {
-                        var cu = u.Cha.config.GetPlayer();
-                        if (arg_player2.Contains(cu))
+                        var pu = u.Cha.config.GetPlayer();
+                        if (arg_player2.Contains(pu))
                         {
                             foreach (var state in arg_state2)
                             {
                                 GameObject effect = SuperResource.GetInstance(arg_string2[0]);
                                 effect.transform.SetParentReset(u.transform);
                                 SuperTimer.CoroutineStart(CheckEffect(effect));
-                                State state2 = new State(state, null);
-                                u.Cha.stateContainer.AddState(state2);
+                                u.Cha.stateContainer.AddState(new State(state, null));
                             }
                         }
                     }
@@ -437,17 +434,16 @@ namespace LegendWarProConfigCenter
                 {
                     if (arg_enemy2 != null)
                     {
-                        var cu = u.Cha.config.GetEnemy();
+                        var eu = u.Cha.config.GetEnemy();
 
-                        if (arg_enemy2.Contains(cu))
+                        if (arg_enemy2.Contains(eu))
                         {
                             foreach (var state in arg_state2)
                             {
                                 GameObject effect = SuperResource.GetInstance(arg_string2[0]);
                                 effect.transform.SetParentReset(u.transform);
                                 SuperTimer.CoroutineStart(CheckEffect(effect));
-                                State state2 = new State(state, null);
-                                u.Cha.stateContainer.AddState(state2);
+                                u.Cha.stateContainer.AddState(new State(state, null));
                             }
                         }
                     }
@@ -467,10 +463,10 @@ namespace LegendWarProConfigCenter
         {
             foreach (var u in CharacterUnit.units)
             {
-                var cu = u.Cha.config.GetEnemy();
-                if (cu != null)
+                var eu = u.Cha.config.GetEnemy();
+                if (eu != null)
                     if (u.Cha.CharacterCamp != CharacterCamp.Enemy)
-                        if (arg_enemy2.Contains(cu))
+                        if (arg_enemy2.Contains(eu))
                             MessengerBulider.Post<Character, int>(MSG_Character.Hatred, u.Cha, (int)arg_num2[0], MessengerMode.DONT_REQUIRE_LISTENER);
             }
         }
