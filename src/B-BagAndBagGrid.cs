@@ -163,10 +163,10 @@ public class Bag : MonoBehaviour
 		    ItemData data = new ItemData(list[index]);
 		    Item item = SuperResource.GetInstance("bag_item").GetComponent<Item>();
 		    item.Init(data);
-		    int ct = 1;
+		    int colorIndex = 1;
 		    if(filter != null && !filter(data))
-				ct = 0;
-		    item.ColorIndex = ct;
+				colorIndex = 0;
+		    item.ColorIndex = colorIndex;
 		    bagGrids[index].Item = item;
 	    }
 	    lastHash = GetListHash();
@@ -337,9 +337,9 @@ public class BagGird : MonoBehaviour
 			}
 			else
 			{
-				Item tp = gd.Item;
+				Item oldItem = gd.Item;
 				gd.Item = it;
-				Item = tp;
+				Item = oldItem;
 				MessengerBulider.Post(MSG_Item.SetItem, it, gd);
 			}
 		});
@@ -490,9 +490,9 @@ public class BagManager
 
 	public bool Remove(StoreItem item, bool delete)
 	{
-		foreach (var a in bags)
+		foreach (var pair in bags)
 		{
-			if (a.Value.RemoveItem(item, delete))
+			if (pair.Value.RemoveItem(item, delete))
 				return true;
 		}
 		return false;
@@ -502,9 +502,9 @@ public class BagManager
 	public bool Exist(c_Item item, int count = 1)
 	{
 		int sum = 0;
-		foreach (var a in bags)
+		foreach (var pair in bags)
 		{
-			sum += a.Value.GetAllItem(false).Count(t => t.c_Item_key == item.key);
+			sum += pair.Value.GetAllItem(false).Count(t => t.c_Item_key == item.key);
 			if (sum >= count)
 				return true;
 		}
@@ -513,9 +513,9 @@ public class BagManager
 
 	public void Clear()
 	{
-		foreach (var a in bags)
+		foreach (var pair in bags)
 		{
-			a.Value.Clear(true);
+			pair.Value.Clear(true);
 		}
 	}
 }
@@ -545,23 +545,23 @@ public class BagData
 
 	public BagData(string bagName, int length, int capacity)
 	{
-		var a = StoreManager.Instance.storeBag;
+		var storeBag = StoreManager.Instance.storeBag;
 
 		BagName = bagName;
 		Length = length;
 		Capacity = capacity;
-		if (!a.bags.ContainsKey(bagName))
+		if (!storeBag.bags.ContainsKey(bagName))
 		{
-			a.bags.Add(bagName, new List<string>());
+			storeBag.bags.Add(bagName, new List<string>());
 		}
-		var b = a.bags[bagName];
-		if (b.Count < length)
+		var list = storeBag.bags[bagName];
+		if (list.Count < length)
 		{
-			for (int i = b.Count; i < length; i++)
+			for (int i = list.Count; i < length; i++)
 			{
-				b.Add(null);
+				list.Add(null);
 			}
-			a.Change = true;
+			storeBag.Change = true;
 		}
 	}
 
@@ -573,22 +573,22 @@ public class BagData
 
 	public bool AddItem(StoreItem item)
 	{
-		var a = StoreManager.Instance.storeBag;
-		var list = a.bags[BagName];
+		var storeBag = StoreManager.Instance.storeBag;
+		var list = storeBag.bags[BagName];
 		if (list.Exists(k => k == item.Key))
 			return false;
 		int index = list.FindIndex(k => k == null);
 		if (index < 0)
 			return false;
 		list[index] = item.Key;
-		a.Change = true;
+		storeBag.Change = true;
 		return true;
 	}
 
 	public bool AddItem(StoreItem item, int page, int index)
 	{
-		var a = StoreManager.Instance.storeBag;
-		var list = a.bags[BagName];
+		var storeBag = StoreManager.Instance.storeBag;
+		var list = storeBag.bags[BagName];
 		if (list.Exists(k => k == item.Key))
 			return false;
 		int min = page * Capacity;
@@ -601,7 +601,7 @@ public class BagData
 		if (min + index <= max && list[min + index] == null)
 		{
 			list[min + index] = item.Key;
-			a.Change = true;
+			storeBag.Change = true;
 			return true;
 		}
 		for (int s = min; s <= max; s++)
@@ -609,7 +609,7 @@ public class BagData
 			if (list[s] == null)
 			{
 				list[s] = item.Key;
-				a.Change = true;
+				storeBag.Change = true;
 				return true;
 			}
 		}
@@ -642,15 +642,15 @@ public class BagData
 
 	public void Clear(bool delete)
 	{
-		var a = StoreManager.Instance.storeBag;
-		var list = a.bags[BagName];
+		var storeBag = StoreManager.Instance.storeBag;
+		var list = storeBag.bags[BagName];
 		for (int i = 0; i < list.Count; i++)
 		{
 			if (delete && list[i] != null)
 				StoreManager.Instance.Delete(list[i]);
 			list[i] = null;
 		}
-		a.Change = true;
+		storeBag.Change = true;
 	}
 
 	public List<StoreItem> GetItem(int page, bool hasEmpty)
@@ -785,17 +785,17 @@ public class BagData
     /// </summary>
     public void RemoveItem(c_Item item, int count =1, bool delete = true)
     {
-        int sc = 0;
+        int removed = 0;
         foreach (var t in GetAllItem(false))
         {
             if (t.c_Item_key == item.key)
             {
-                if (count <= sc)
+                if (count <= removed)
                 {
                     break;
                 }
                 RemoveItem(t, delete);
-                sc++;
+                removed++;
             }
         }
     }
@@ -805,15 +805,15 @@ public class BagData
     /// </summary>
     public bool RemoveItem(StoreItem item, bool delete = true)
     {
-        var a = StoreManager.Instance.storeBag;
-        var list = a.bags[BagName];
+        var storeBag = StoreManager.Instance.storeBag;
+        var list = storeBag.bags[BagName];
 		int index = list.FindIndex(k => k == item.Key);
 		if (index < 0)
 			return false;
 		if(delete)
 			item.Delete = true;
 		list[index] = null;
-		a.Change = true;
+		storeBag.Change = true;
 		return true;
     }
 }

@@ -48,7 +48,7 @@ public class Backtracking
     /// </summary>
     public void Save()
     {
-        var st = StoreManager.Instance.SaveStr;
+        var saveStr = StoreManager.Instance.SaveStr;
         var index = unit.day.FindIndex(d => d == Daily.Instance.Today);
         if (index < 0)
         {
@@ -56,19 +56,19 @@ public class Backtracking
             if (index < 0)
             {
                 unit.day.Add(Daily.Instance.Today);
-                unit.backtrackingData.Add(st);
+                unit.backtrackingData.Add(saveStr);
             }
             else
             {
                 unit.day.Insert(index, Daily.Instance.Today);
-                unit.backtrackingData.Insert(index, st);
+                unit.backtrackingData.Insert(index, saveStr);
                 DeleteAfter(index + 1);
             }
         }
         else
         {
             unit.day[index] = Daily.Instance.Today;
-            unit.backtrackingData[index] = st;
+            unit.backtrackingData[index] = saveStr;
             DeleteAfter(index + 1);
         }
         // A save adds at most one entry, so removing the single oldest entry brings the count back

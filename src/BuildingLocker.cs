@@ -50,15 +50,15 @@ public class BuildingLocker : MonoBehaviour
 
     public void Check()
     {
-        var l = Locker.Instance;
+        var locker = Locker.Instance;
         // dailyButton is not toggled here; CityTitle reads that lock itself every frame.
-        transmitter.SetActive(!l.IsLock("transmitter"));
-        hall.SetActive(!l.IsLock("hall"));
-        tavern.SetActive(!l.IsLock("tavern"));
-        mine.SetActive(!l.IsLock("mine"));
-        alchemy.SetActive(!l.IsLock("alchemy"));
-        warehouse.SetActive(!l.IsLock("warehouse"));
-        hospital.SetActive(!l.IsLock("hospital"));
+        transmitter.SetActive(!locker.IsLock("transmitter"));
+        hall.SetActive(!locker.IsLock("hall"));
+        tavern.SetActive(!locker.IsLock("tavern"));
+        mine.SetActive(!locker.IsLock("mine"));
+        alchemy.SetActive(!locker.IsLock("alchemy"));
+        warehouse.SetActive(!locker.IsLock("warehouse"));
+        hospital.SetActive(!locker.IsLock("hospital"));
     }
 
 }

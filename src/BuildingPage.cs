@@ -66,12 +66,12 @@ public class BuildingPage : MonoBehaviour
         HeroBoxBottom.All.ForEach(h => h.RefreshSkillMark());
     }
 
-    public void Open(string n)
+    public void Open(string pageName)
     {
         mask.SetActive(true);
         // An unknown name shows only the mask. Note that the mine page key is "mines", while
         // Locker uses "mine".
-        switch (n)
+        switch (pageName)
         {
             case "hall":
                 hall.SetActive(true);

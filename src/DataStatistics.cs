@@ -460,8 +460,7 @@ public class GameDataContainer
 
     static string UnZip(byte[] byteArray)
     {
-        var resultByteArray = UnGZip(byteArray);
-        return System.Text.Encoding.Unicode.GetString(resultByteArray);
+        return System.Text.Encoding.Unicode.GetString(UnGZip(byteArray));
     }
 
     /// <summary>

@@ -56,24 +56,24 @@ public class DialogueManager : MonoBehaviour
         {
             float scale = Mathf.Abs(diaBg.localScale.x);
             diaBg.localScale = diaBg.localScale.SetX(value ? scale : -scale);
-            var tar1 = p1.GetComponentsInChildren<Image>();
-            var tar2 = p2.GetComponentsInChildren<Image>();
+            var p1Images = p1.GetComponentsInChildren<Image>();
+            var p2Images = p2.GetComponentsInChildren<Image>();
             if (value){
-                foreach (var item in tar1)
+                foreach (var item in p1Images)
                 {
                     item.color = Color.white;
                 }
-                foreach (var item in tar2)
+                foreach (var item in p2Images)
                 {
                     item.color = Color.gray;
                 }
             }
             else{
-                foreach (var item in tar1)
+                foreach (var item in p1Images)
                 {
                     item.color = Color.gray;
                 }
-                foreach (var item in tar2)
+                foreach (var item in p2Images)
                 {
                     item.color = Color.white;
                 }
@@ -196,11 +196,11 @@ public class DialogueManager : MonoBehaviour
     void Update()
     {
         //对话区域大小同步
-        float currentHeight = contentRectTransform.sizeDelta.y;
-        if (currentHeight > this.currentHeight)
+        float contentHeight = contentRectTransform.sizeDelta.y;
+        if (contentHeight > this.currentHeight)
         {
-            this.currentHeight = currentHeight;
-            sizeControl.sizeDelta = sizeControl.sizeDelta.SetY(currentHeight);
+            this.currentHeight = contentHeight;
+            sizeControl.sizeDelta = sizeControl.sizeDelta.SetY(contentHeight);
             sizeControl.anchoredPosition = Vector2.zero;
         }
 

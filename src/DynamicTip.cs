@@ -123,23 +123,23 @@ public class DynamicTip : MonoBehaviour
     public static int GetQuadrant(Camera cam, Transform trans)
     {
         Vector3 screenPosition = cam.WorldToScreenPoint(trans.position); // 将世界坐标转换为屏幕坐标
-        float screenWidth = cam.pixelWidth / 2f;
-        float screenHeight = cam.pixelHeight / 2f;
+        float halfWidth = cam.pixelWidth / 2f;
+        float halfHeight = cam.pixelHeight / 2f;
 
 
-        if (screenPosition.x >= screenWidth && screenPosition.y >= screenHeight)
+        if (screenPosition.x >= halfWidth && screenPosition.y >= halfHeight)
         {
             return 1;
         }
-        else if (screenPosition.x < screenWidth && screenPosition.y >= screenHeight)
+        else if (screenPosition.x < halfWidth && screenPosition.y >= halfHeight)
         {
             return 2;
         }
-        else if (screenPosition.x < screenWidth && screenPosition.y < screenHeight)
+        else if (screenPosition.x < halfWidth && screenPosition.y < halfHeight)
         {
             return 3;
         }
-        else if (screenPosition.x >= screenWidth && screenPosition.y < screenHeight)
+        else if (screenPosition.x >= halfWidth && screenPosition.y < halfHeight)
         {
             return 4;
         }
@@ -152,17 +152,17 @@ public class DynamicTip : MonoBehaviour
     public static int GetQuadrant(Camera cam, RectTransform trans)
     {
         Vector3 screenPosition = trans.position;
-        float screenWidth = cam.pixelWidth / 2f;
-        float screenHeight = cam.pixelHeight / 2f;
+        float halfWidth = cam.pixelWidth / 2f;
+        float halfHeight = cam.pixelHeight / 2f;
 
 
-        if (screenPosition.x >= screenWidth && screenPosition.y >= screenHeight) {
+        if (screenPosition.x >= halfWidth && screenPosition.y >= halfHeight) {
             return 1;
-        } else if (screenPosition.x < screenWidth && screenPosition.y >= screenHeight) {
+        } else if (screenPosition.x < halfWidth && screenPosition.y >= halfHeight) {
             return 2;
-        } else if (screenPosition.x < screenWidth && screenPosition.y < screenHeight) {
+        } else if (screenPosition.x < halfWidth && screenPosition.y < halfHeight) {
             return 3;
-        } else if (screenPosition.x >= screenWidth && screenPosition.y < screenHeight) {
+        } else if (screenPosition.x >= halfWidth && screenPosition.y < halfHeight) {
             return 4;
         } else {
             throw new System.ArgumentException();

@@ -295,7 +295,7 @@ public class EnemyAttackProgress : MonoBehaviour, IDisposable
     {
         float width = progressLine.GetComponent<RectTransform>().sizeDelta.x - 35;
         float intervalWidth = width / interval;
-        float tInterval = width - remaining * intervalWidth + 35;
+        float targetX = width - remaining * intervalWidth + 35;
 
         RectTransform icon = enemyIcon.GetComponent<RectTransform>();
         RectTransform container = textContainer.GetComponent<RectTransform>();
@@ -309,13 +309,13 @@ public class EnemyAttackProgress : MonoBehaviour, IDisposable
 
         float speed = 600;
 
-        while (x < tInterval)
+        while (x < targetX)
         {
 
             x += speed * SuperTimer.DeltaTime;
-            if (x > tInterval)
+            if (x > targetX)
             {
-                x = tInterval;
+                x = targetX;
             }
 
             icon.anchoredPosition = icon.anchoredPosition.SetX(x);

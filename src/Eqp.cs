@@ -20,13 +20,13 @@ public class Eqp
     {
         config = SuperConfig.ConfigDataBase<c_Item>.Get(store.c_Item_key).arg_eqp;
         float progress = 0;
-        Dictionary<e_GameProperty, float> newDic = new Dictionary<e_GameProperty, float>();
+        Dictionary<e_GameProperty, float> baseDic = new Dictionary<e_GameProperty, float>();
 		for (int i = 0; i < store.eqp_BaseProRadValues.Count; i++)
 		{
-			newDic.Add(config.propertys[i], CountValue(config.values[i].ToArray(), (float)store.eqp_BaseProRadValues[i]));
+			baseDic.Add(config.propertys[i], CountValue(config.values[i].ToArray(), (float)store.eqp_BaseProRadValues[i]));
             progress += (float)store.eqp_BaseProRadValues[i];
 		}
-		basePro.DicFloat = newDic;
+		basePro.DicFloat = baseDic;
         progress /= store.eqp_BaseProRadValues.Count;
         if (store.eqp_ExtraProIndex != null)
         {

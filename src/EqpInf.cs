@@ -68,15 +68,15 @@ public class EqpInf : MonoBehaviour
 			}
 		}
 		var count = 0;
-		var pro = item.data.config.arg_eqp;
+		var eqpConfig = item.data.config.arg_eqp;
 
 		foreach (var p in item.data.eqp.basePro)
 		{
 			var instance = SuperResource.GetInstance("额外属性");
 			var script = instance.GetComponent<ExtraPro>();
 			script.SetColor(1);
-			var min = (int)pro.values[count][0];
-			var max = (int)pro.values[count][1];
+			var min = (int)eqpConfig.values[count][0];
+			var max = (int)eqpConfig.values[count][1];
 			script.proText.text = string.Format("{0}  {1} ({2} ~ {3})"
 				,ConfigDataBase<LegendWarProConfigCenter.c_Language>.Get(p.Key.ToString()),ProTrans(p.Value),min,max ) ;
 			SuperTool.SetParentReset(instance.transform, proPos);
@@ -108,9 +108,9 @@ public class EqpInf : MonoBehaviour
 
 	public static string GetLimit(LegendWarProConfigCenter.e_EqpPosition pos) {
 		var lists = new List<string>();
-		foreach (var mess in Enum.GetValues(typeof(LegendWarProConfigCenter.e_EqpPosition))) {
-			if (pos.HasFlag((LegendWarProConfigCenter.e_EqpPosition)mess)) {
-				lists.Add(LegendWarProConfigCenter.c_Language._(mess.ToString()));
+		foreach (var position in Enum.GetValues(typeof(LegendWarProConfigCenter.e_EqpPosition))) {
+			if (pos.HasFlag((LegendWarProConfigCenter.e_EqpPosition)position)) {
+				lists.Add(LegendWarProConfigCenter.c_Language._(position.ToString()));
 			}
 		}
 		return LegendWarProConfigCenter.c_Language._("text_eqp_limit").Replace("%content%", string.Join(", ", lists.ToArray()));

@@ -62,15 +62,15 @@ public class HallCard : MonoBehaviour
     /// </summary>
     void Update()
     {
-        long next = 0;
+        long current = 0;
         foreach (var item in StoreManager.Instance.storeGame.notRecruitedKey)
         {
-            next += item.GetHashCode();
+            current += item.GetHashCode();
         }
 
-        if (next != last)
+        if (current != last)
         {
-            last = next;
+            last = current;
             FreshIcon();
         }
     }

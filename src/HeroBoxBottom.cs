@@ -99,22 +99,22 @@ public class HeroBoxBottom : MonoBehaviour, ISupperLayoutComparer
             }
         } 
         int[] remainSkillPoints = new int[] { totalSpirit - costSpirit, totalVigor - costVigor, totalSoul - costSoul };
-        bool i_ = false;
+        bool canLearn = false;
         for (int i = 0; i < st.skills.Count; i++)
         {
             // A talent already learned is no longer to be learned.
             if (h.activeTalent[i])
                 continue;
-            List<int> value = st.cost[i];
-            if (remainSkillPoints[0] >= value[0] &&
-                        remainSkillPoints[1] >= value[1] &&
-                            remainSkillPoints[2] >= value[2])
+            List<int> cost = st.cost[i];
+            if (remainSkillPoints[0] >= cost[0] &&
+                        remainSkillPoints[1] >= cost[1] &&
+                            remainSkillPoints[2] >= cost[2])
             {
-                i_ = true;
+                canLearn = true;
                 break;
             }
         }
-        skillMark.SetActive(i_);
+        skillMark.SetActive(canLearn);
     }
 
     /// <summary>
@@ -158,9 +158,9 @@ public class HeroBoxBottom : MonoBehaviour, ISupperLayoutComparer
                     stateIndicatorText.text =  c_Language._("text_治疗中");
                     break;
                 case HeroState.OnExplore:
-                    int total = cha.storeHero.exploreBackPassDate - (Daily.Instance.Today - cha.storeHero.exploreDay);
+                    int daysLeft = cha.storeHero.exploreBackPassDate - (Daily.Instance.Today - cha.storeHero.exploreDay);
                     stateIndicator.SetActive(true);
-                    stateIndicatorText.text =  c_Language._("text_出征未回归").Replace("%n%", total.ToString());
+                    stateIndicatorText.text =  c_Language._("text_出征未回归").Replace("%n%", daysLeft.ToString());
                     break;
                 default:
                     break;

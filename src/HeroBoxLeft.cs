@@ -31,11 +31,11 @@ public class HeroBoxLeft : MonoBehaviour, ISupperLayoutComparer
     {
         this.cha = cha;
         storeHero = cha.storeHero;
-        var h = LegendWarProConfigCenter.c_PlayerUnit.Get(storeHero.configKey);
+        var player = LegendWarProConfigCenter.c_PlayerUnit.Get(storeHero.configKey);
 
-        headIcon.sprite = SuperResource.GetObject<GameObject>(h.face).GetComponent<SpriteRenderer>().sprite;
+        headIcon.sprite = SuperResource.GetObject<GameObject>(player.face).GetComponent<SpriteRenderer>().sprite;
 
-        heroClass.text = h.class_name.ToString();
+        heroClass.text = player.class_name.ToString();
         heroName.text = storeHero.heroName;
         heroLv.text = LegendWarProConfigCenter.c_Language._("text_hero_lv").Replace("%n%", cha.Level.ToString());
 

@@ -102,14 +102,14 @@ public class HpDisplayWithSpriteRenderer : MonoBehaviour
     public void Expected(float percnet)
     {
         // Current fraction of the full width; a request within 0.001 of it is ignored.
-        float anchorOffset = hpBar.size.x / maxLen;
-        if (System.Math.Abs(percnet - anchorOffset) < 0.001)
+        float curPercent = hpBar.size.x / maxLen;
+        if (System.Math.Abs(percnet - curPercent) < 0.001)
             return;
         // The last preview and its blink end before this one starts.
         Stop();
         // A drop sizes the reduce bar to the new fraction and blinks the current bar; a rise sizes
         // the plus bar to the new fraction, capped at 1, and blinks the plus bar.
-        if (anchorOffset > percnet)
+        if (curPercent > percnet)
         {
             float x = maxLen * percnet;
             if (x < 0)

@@ -82,10 +82,10 @@ public class Item : MonoBehaviour  {
     {
         yield return SuperTimer.WaitUntil((d) =>
         {
-            var t_box = GetComponentInParent<BagGird>();
-            if (t_box != null)
+            var grid = GetComponentInParent<BagGird>();
+            if (grid != null)
             {
-                this.blowGird = t_box;
+                this.blowGird = grid;
                 return true;
             }
             return false;
@@ -95,29 +95,29 @@ public class Item : MonoBehaviour  {
     /// 拖拽过程中调用
     /// </summary>
     /// <param name="e"></param>
-    /// <param name="l"></param>
-    public void OnDrag(PointerEventData e, List<SuperDragReceiver> l)
+    /// <param name="receivers"></param>
+    public void OnDrag(PointerEventData e, List<SuperDragReceiver> receivers)
     {
         if (locked)
         {
             return;
         }
-        Vector2 t_v = Camera.main.ScreenToWorldPoint(e.position);
-        transform.position = t_v;
+        Vector2 worldPos = Camera.main.ScreenToWorldPoint(e.position);
+        transform.position = worldPos;
     }
     /// <summary>
     /// 拖拽结束时调用
     /// </summary>
-    /// <param name="t"></param>
-    public void OnDropTo(List<SuperDragReceiver> t)
+    /// <param name="receivers"></param>
+    public void OnDropTo(List<SuperDragReceiver> receivers)
     {
         if (locked)
         {
             return;
         }
-        if (t.Count > 0)
+        if (receivers.Count > 0)
         {
-            BagGird bagCell = t[0].GetComponent<BagGird>();
+            BagGird bagCell = receivers[0].GetComponent<BagGird>();
             if (bagCell == null)
             {
                 //鬼知道我拖了个啥玩意到这里来
@@ -169,13 +169,13 @@ public class ItemData
         Init(config, lv);
     }
     private ItemData() { }
-    public static ItemData CreateTempData(LegendWarProConfigCenter.c_Item config,int lv,int qua = 0)
+    public static ItemData CreateTempData(LegendWarProConfigCenter.c_Item config,int lv,int quality = 0)
     {
         return new ItemData()
         {
             config = config,
             lv = lv,
-            Quality = qua
+            Quality = quality
         };
     }
     private void Init(LegendWarProConfigCenter.c_Item config, int lv)

@@ -70,23 +70,23 @@ public class ItemUser:MonoBehaviour
         face.color = cha.IsDead ? Color.black : Color.white;
     }
 
-    public void OnDrag(SuperDrag darg)
+    public void OnDrag(SuperDrag drag)
     {
-        Item item=darg.GetComponent<Item>();
+        Item item=drag.GetComponent<Item>();
         if(item!=null&&!item.locked)
         {
             container.localScale=new Vector3(1.2f,1.2f,1);
         }
     }
 
-    public void OnExit(SuperDrag darg)
+    public void OnExit(SuperDrag drag)
     {
         container.localScale=Vector3.one;
     }
 
-    public void OnDrop(SuperDrag darg)
+    public void OnDrop(SuperDrag drag)
     {
-        Item item = darg.GetComponent<Item>();
+        Item item = drag.GetComponent<Item>();
         if (item != null && !item.locked)
         {
             if (OnUse(item))

@@ -395,12 +395,12 @@ public class MineManager
             StoreUnitMine.mineReserves[mine.ToString()] = 0;
         }
 
-        var temp = StoreUnitMine.mineCurrent[mine.ToString()];
+        var previous = StoreUnitMine.mineCurrent[mine.ToString()];
         StoreUnitMine.mineCurrent[mine.ToString()] += result;
         int limit = GetMaxLimit(mine);
         if (StoreUnitMine.mineCurrent[mine.ToString()] > limit)
         {
-            result = limit - temp;
+            result = limit - previous;
             StoreUnitMine.mineCurrent[mine.ToString()] = limit;
         }
         StoreUnitMine.Change = true;
@@ -446,13 +446,13 @@ public class MineManager
     /// <param name="num"></param>
     public int AddCurrentMine(LegendWarProConfigCenter.e_Mine mine, int num)
     {
-        var temp = StoreUnitMine.mineCurrent[mine.ToString()];
+        var previous = StoreUnitMine.mineCurrent[mine.ToString()];
         StoreUnitMine.mineCurrent[mine.ToString()] += num;
         int limit = GetMaxLimit(mine);
         int real = num;
         if (StoreUnitMine.mineCurrent[mine.ToString()] > limit)
         {
-            real = (int)(limit - temp);
+            real = (int)(limit - previous);
             StoreUnitMine.mineCurrent[mine.ToString()] = limit;
         }
         StoreUnitMine.Change = true;
@@ -491,7 +491,7 @@ public class MineManager
     /// <returns>实际改变数</returns>
     public int ChangeWorkers(int num)
     {
-        int temp = StoreUnitMine.currentWorker;
+        int previous = StoreUnitMine.currentWorker;
         StoreUnitMine.currentWorker += num;
         if (StoreUnitMine.currentWorker > MaxWorker)
         {
@@ -502,7 +502,7 @@ public class MineManager
             StoreUnitMine.currentWorker = 0;
         }
         StoreUnitMine.Change = true;
-        return temp - StoreUnitMine.currentWorker;
+        return previous - StoreUnitMine.currentWorker;
     }
     public bool AddWorkers(LegendWarProConfigCenter.e_Mine mine, int num)
     {

@@ -102,13 +102,13 @@ public class PlotMgr : MonoBehaviour
         Restores();
         canClick = false;
         frame = 0;
-        float d = 0;
+        float alpha = 0;
         // The alpha rises at 3 per second from 0, so a ceiling of 0.6 takes about 0.2 s; the last
         // step can overshoot the ceiling slightly.
         while (black.color.a < blackAlphaCeiling)
         {
-            d += BlackAlphaDeltaSpeed * SuperTimer.DeltaTime;
-            black.color = black.color.SetAlpha(d);
+            alpha += BlackAlphaDeltaSpeed * SuperTimer.DeltaTime;
+            black.color = black.color.SetAlpha(alpha);
             yield return SuperTimer.WaitFrame(1);
         }
 
@@ -198,11 +198,11 @@ public class PlotMgr : MonoBehaviour
         if (txt == null)
         {
             // The overlay fades from the ceiling to 0, then the container hides and playBack runs.
-            float d = blackAlphaCeiling;
-            while (d > 0)
+            float alpha = blackAlphaCeiling;
+            while (alpha > 0)
             {
-                d -= BlackAlphaDeltaSpeed * SuperTimer.DeltaTime;
-                black.color = black.color.SetAlpha(d);
+                alpha -= BlackAlphaDeltaSpeed * SuperTimer.DeltaTime;
+                black.color = black.color.SetAlpha(alpha);
                 yield return SuperTimer.WaitFrame(1);
             }
             container.SetActive(false);

@@ -14,15 +14,15 @@ public class ProductionInf : MonoBehaviour
 	public IEnumerator Init(e_Mine m)
 	{
 		text.text = c_Language._("text_生产信息").Replace("%mine%", c_Language._(m.ToString()));
-		var pro = ConfigDataBase<c_Mine>.Find(p => {
+		var mineConfig = ConfigDataBase<c_Mine>.Find(p => {
 			return p.mine == m;
 		});
 
 		StringBuilder sb = new StringBuilder();
-		if (pro.need_mines != null) {
-			for (int i = 0; i < pro.need_mines.Count; i++) {
-				sb.Append(c_Language.Get(pro.need_mines[i].ToString()) + " × " + pro.need_num[i]);
-				if (i < pro.need_mines.Count - 1) {
+		if (mineConfig.need_mines != null) {
+			for (int i = 0; i < mineConfig.need_mines.Count; i++) {
+				sb.Append(c_Language.Get(mineConfig.need_mines[i].ToString()) + " × " + mineConfig.need_num[i]);
+				if (i < mineConfig.need_mines.Count - 1) {
 					sb.Append("\r\n");
 				}
 			}

@@ -56,14 +56,14 @@ public class ResourceItem : MonoBehaviour
         mineName.text = LegendWarProConfigCenter.c_Language._(mine.ToString());
         current.text = MineManager.Instance.GetCurrentMine(mine).ToString();
         float inc, dec;
-        float num = MineManager.Instance.GetProduction(mine, out inc, out dec);
-        if (System.Math.Abs(num - inc) < 0.001f)
+        float net = MineManager.Instance.GetProduction(mine, out inc, out dec);
+        if (System.Math.Abs(net - inc) < 0.001f)
         {
-            production.text = num.ToString();
+            production.text = net.ToString();
         }
         else
         {
-            production.text = num < 0 ? string.Format("<color=red>{0}</color> ({1})", num, inc) : string.Format("{0} ({1})", num, inc);
+            production.text = net < 0 ? string.Format("<color=red>{0}</color> ({1})", net, inc) : string.Format("{0} ({1})", net, inc);
         }
         reserves.text = MineManager.Instance.GetReservesMine(mine).ToString();
         increase.text = MineManager.Instance.GetIncrease(mine).ToString();

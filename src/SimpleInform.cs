@@ -95,12 +95,12 @@ public class SimpleInform : MonoBehaviour
     public void ForceClose()
     {
         this.baffle.SetActive(false);
-        foreach (GameObject i in this.objects)
+        foreach (GameObject panel in this.objects)
         {
             // The panel is moved to y 10000 as well as deactivated, so it also sits off screen
             // until the next Align places it.
-            i.transform.position = i.transform.position.SetY(10000);
-            i.SetActive(false);
+            panel.transform.position = panel.transform.position.SetY(10000);
+            panel.SetActive(false);
         }
         this.mouseOver=false;
         this.longPress=false;
@@ -133,10 +133,10 @@ public class SimpleInform : MonoBehaviour
             return;
         }
         this.baffle.SetActive(false);
-        foreach (GameObject i in this.objects)
+        foreach (GameObject panel in this.objects)
         {
-            i.transform.position = i.transform.position.SetY(10000);
-            i.SetActive(false);
+            panel.transform.position = panel.transform.position.SetY(10000);
+            panel.SetActive(false);
         }
         if (mouseExit)
         {
@@ -249,13 +249,13 @@ public class SimpleInform : MonoBehaviour
         mouseOver = true;
     }
 
-    IEnumerator ShowModule(SoulModuleObject mGo)
+    IEnumerator ShowModule(SoulModuleObject moduleObject)
     {  
         this.moduleInf.gameObject.SetActive(true);
         RectTransform rt = this.moduleInf.transform as RectTransform;
-        Transform align = mGo.transform as RectTransform;
+        Transform align = moduleObject.transform as RectTransform;
         yield return SuperTimer.WaitFrame(1);
-        yield return this.moduleInf.Init(mGo.module);
+        yield return this.moduleInf.Init(moduleObject.module);
         SuperTool.Align(rt, align);
     }
     

@@ -22,12 +22,12 @@ public class SizeChange : MonoBehaviour
 
     void Update()
     {
-        float f = (this.content.transform as RectTransform).sizeDelta.y;
-        if (f != this.lastSize)
+        float height = (this.content.transform as RectTransform).sizeDelta.y;
+        if (height != this.lastSize)
         {
-            this.lastSize = f;
+            this.lastSize = height;
             RectTransform rt = this.transform as RectTransform;
-            rt.sizeDelta = rt.sizeDelta.SetY(f + this.addSize);
+            rt.sizeDelta = rt.sizeDelta.SetY(height + this.addSize);
         }
     }
 }

@@ -31,8 +31,8 @@ public class SoulBlocker : MonoBehaviour, IModulReceiver
                 go.transform.SetParentLocal(transform);
                 SoulModuleObject moduleObj = go.GetComponent<SoulModuleObject>();
                 GridInfrom g = girds.Find(t => t.pos.x == p.Value.x && t.pos.y == p.Value.y);
-                SoulModule moduleM = new SoulModule(StoreManager.Instance.Get<StoreItem>(p.Key));
-                SuperTimer.CoroutineStart(InitModule(moduleObj, moduleM, g));
+                SoulModule module = new SoulModule(StoreManager.Instance.Get<StoreItem>(p.Key));
+                SuperTimer.CoroutineStart(InitModule(moduleObj, module, g));
             }
         }
     }
@@ -71,22 +71,22 @@ public class SoulBlocker : MonoBehaviour, IModulReceiver
         {
             canvas = GetComponentInParent<Canvas>();
         }
-        List<List<int>> lll = config.datas;
+        List<List<int>> rows = config.datas;
         RectTransform t_rectTrans = GetComponent<RectTransform>();
-        t_rectTrans.sizeDelta = new Vector2(basicSize.x * lll[0].Count, basicSize.y * lll.Count);
+        t_rectTrans.sizeDelta = new Vector2(basicSize.x * rows[0].Count, basicSize.y * rows.Count);
         Vector2 offset = (t_rectTrans.sizeDelta - basicSize) / 2;
-        for (int i = 0; i < lll.Count; i++)
+        for (int i = 0; i < rows.Count; i++)
         {
-            for (int j = 0; j < lll[i].Count; j++)
+            for (int j = 0; j < rows[i].Count; j++)
             {
                 GridInfrom inf = new GridInfrom()
                 {
                     grid = Instantiate(basicGrid),
                     pos = new Vector2(j, i),
-                    initEmpty = lll[i][j] <= 0
+                    initEmpty = rows[i][j] <= 0
                 };
                 girds.Add(inf);
-                inf.grid.GetComponent<Image>().color = (lll[i][j] > 0) ? blockColor : emptyColor;
+                inf.grid.GetComponent<Image>().color = (rows[i][j] > 0) ? blockColor : emptyColor;
                 inf.grid.transform.SetParentReset(transform);
                 inf.grid.transform.localPosition = new Vector2(j * basicSize.x, i * basicSize.y) - offset;
             }
@@ -171,7 +171,7 @@ public class SoulBlocker : MonoBehaviour, IModulReceiver
     /// <returns></returns>
     public bool DropDown(SoulModuleObject sm)
     {
-        bool reslut = false;
+        bool result = false;
         GridInfrom nearestInf;
         if (Inside(sm, out nearestInf))
         {
@@ -185,12 +185,12 @@ public class SoulBlocker : MonoBehaviour, IModulReceiver
                 {
                     BindModule(sm, nearestInf);
                     MessengerBulider.Post("MSG_ModuleBind", sm, (IModulReceiver)this);
-                    reslut = true;
+                    result = true;
                 }
             }
         }
         girds.ForEach(f => f.grid.GetComponent<Image>().color = f.Empty ? emptyColor : blockColor);
-        return reslut;
+        return result;
     }
 
     /// <summary>
@@ -282,27 +282,27 @@ public class SoulBlocker : MonoBehaviour, IModulReceiver
     /// <summary>
     /// 使用规定的区域是否含该点，自身的Pivot和自身的坐标确定控制区域
     /// </summary>
-    /// <param name="r1">限制的规定区域RectTrans</param>
-    /// <param name="r2">触发碰撞的坐标</param>
+    /// <param name="area">限制的规定区域RectTrans</param>
+    /// <param name="worldPos">触发碰撞的坐标</param>
     /// <returns>是则返回是，不是则返回否</returns>
-    private bool GridCollider(RectTransform r1, Vector2 r2)
+    private bool GridCollider(RectTransform area, Vector2 worldPos)
     {
-        Vector2 center = SuperTool.ToCanvasPostion(canvas, r1.transform.position);//中心点位置
-        Vector2 point = SuperTool.ToCanvasPostion(canvas, r2); //检测的点
+        Vector2 center = SuperTool.ToCanvasPostion(canvas, area.transform.position);//中心点位置
+        Vector2 point = SuperTool.ToCanvasPostion(canvas, worldPos); //检测的点
 
-        var left = center.x - r1.sizeDelta.x * r1.pivot.x * r1.transform.parent.localScale.x; //计算最左边的X 
+        var left = center.x - area.sizeDelta.x * area.pivot.x * area.transform.parent.localScale.x; //计算最左边的X 
         if (point.x < left) //如果小于最左边
             return false;
 
-        var right = left + r1.sizeDelta.x * r1.transform.parent.localScale.x; //计算右边的X
+        var right = left + area.sizeDelta.x * area.transform.parent.localScale.x; //计算右边的X
         if (point.x > right) //如果大于右边的X 
             return false;
 
-        var down = center.y - r1.sizeDelta.y * r1.pivot.y * r1.transform.parent.localScale.y;//最下面的Y
+        var down = center.y - area.sizeDelta.y * area.pivot.y * area.transform.parent.localScale.y;//最下面的Y
         if (point.y < down) //如果小于最下面的 Y 
             return false;
 
-        var up = down + r1.sizeDelta.y * r1.transform.parent.localScale.y; //最上边的Y
+        var up = down + area.sizeDelta.y * area.transform.parent.localScale.y; //最上边的Y
         if (point.y > up) //如果大于最上边
             return false;
         return true;

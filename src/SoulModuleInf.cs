@@ -89,14 +89,14 @@ public class SoulModuleInf : MonoBehaviour
             if (basePro.Contains(p) && Mathf.Abs(module.baseProperty[p]) > 0.001f)
             {
                 proCount++;
-                GameObject p1 = SuperResource.GetInstance("额外属性");
-                ExtraPro t = p1.GetComponent<ExtraPro>();
-                t.SetColor(0);
+                GameObject rowObj = SuperResource.GetInstance("额外属性");
+                ExtraPro row = rowObj.GetComponent<ExtraPro>();
+                row.SetColor(0);
                 // Base rows use colour 0 and always format as percentages, extra rows use colour 1
                 // and also force percent, and inherent rows use colour 2 and go through
                 // c_Parameters.IsPercent.
-                t.proText.text = SuperConfig.ConfigDataBase<c_Language>.Get(p.ToString()) + "   " + this.ProTrans(p,module.baseProperty[p],true);
-                p1.transform.SetParentReset(extraPro);
+                row.proText.text = SuperConfig.ConfigDataBase<c_Language>.Get(p.ToString()) + "   " + this.ProTrans(p,module.baseProperty[p],true);
+                rowObj.transform.SetParentReset(extraPro);
             }
         }
         foreach (e_GameProperty p in basePro)
@@ -104,11 +104,11 @@ public class SoulModuleInf : MonoBehaviour
             if (basePro.Contains(p) && Mathf.Abs(module.extraProperty[p]) > 0.001f)
             {
                 proCount++;
-                GameObject p1 = SuperResource.GetInstance("额外属性");
-                ExtraPro t = p1.GetComponent<ExtraPro>();
-                t.SetColor(1);
-                t.proText.text = SuperConfig.ConfigDataBase<c_Language>.Get(p.ToString()) + "   " + this.ProTrans(p,module.extraProperty[p],true);
-                p1.transform.SetParentReset(extraPro);
+                GameObject rowObj = SuperResource.GetInstance("额外属性");
+                ExtraPro row = rowObj.GetComponent<ExtraPro>();
+                row.SetColor(1);
+                row.proText.text = SuperConfig.ConfigDataBase<c_Language>.Get(p.ToString()) + "   " + this.ProTrans(p,module.extraProperty[p],true);
+                rowObj.transform.SetParentReset(extraPro);
             }
         }
         foreach (e_GameProperty p in basePro)
@@ -116,32 +116,32 @@ public class SoulModuleInf : MonoBehaviour
             if (basePro.Contains(p) && Mathf.Abs(module.inherentProperty[p]) > 0.001f)
             {
                 proCount++;
-                GameObject p1 = SuperResource.GetInstance("额外属性");
-                ExtraPro t = p1.GetComponent<ExtraPro>();
-                t.SetColor(2);
-                t.proText.text = SuperConfig.ConfigDataBase<c_Language>.Get(p.ToString()) + "   " + this.ProTrans(p,module.inherentProperty[p],false);
-                p1.transform.SetParentReset(extraPro);
+                GameObject rowObj = SuperResource.GetInstance("额外属性");
+                ExtraPro row = rowObj.GetComponent<ExtraPro>();
+                row.SetColor(2);
+                row.proText.text = SuperConfig.ConfigDataBase<c_Language>.Get(p.ToString()) + "   " + this.ProTrans(p,module.inherentProperty[p],false);
+                rowObj.transform.SetParentReset(extraPro);
             }
         }
         // One row per lvDic entry, filled with the key's name and the value rounded to a whole
         // number.
-        foreach (var t in module.lvDic)
+        foreach (var kv in module.lvDic)
         {
             proCount++;
-            GameObject ot = SuperResource.GetInstance("传奇词缀");
-            ExtraPro a = ot.GetComponent<ExtraPro>();
-            a.SetColor(2);
-            a.proText.text = LegendWarProConfigCenter.c_Language._("text_skill_lv_affixs").Replace("<talent_name>",t.Key.name.ToString()).Replace("<num>",t.Value.ToString("F0"));
-            ot.transform.SetParentReset(extraPro);
+            GameObject rowObj = SuperResource.GetInstance("传奇词缀");
+            ExtraPro row = rowObj.GetComponent<ExtraPro>();
+            row.SetColor(2);
+            row.proText.text = LegendWarProConfigCenter.c_Language._("text_skill_lv_affixs").Replace("<talent_name>",kv.Key.name.ToString()).Replace("<num>",kv.Value.ToString("F0"));
+            rowObj.transform.SetParentReset(extraPro);
         }
-        foreach (var t in module.passiveAffixs)
+        foreach (var affix in module.passiveAffixs)
         {
             proCount++;
-            GameObject ot = SuperResource.GetInstance("传奇词缀");
-            ExtraPro a = ot.GetComponent<ExtraPro>();
-            a.SetColor(2);
-            a.proText.text = $"{t.desc}";
-            ot.transform.SetParentReset(extraPro);
+            GameObject rowObj = SuperResource.GetInstance("传奇词缀");
+            ExtraPro row = rowObj.GetComponent<ExtraPro>();
+            row.SetColor(2);
+            row.proText.text = $"{affix.desc}";
+            rowObj.transform.SetParentReset(extraPro);
         }
 
         // Three frames pass before extraPro's sizeDelta is read, so it reflects the rows just

@@ -228,7 +228,7 @@ public class SoulModuleObject : MonoBehaviour
 
     public void OnClick()
     {
-        modules.ForEach(module => { if (module.Active) module.Active = false; });
+        modules.ForEach(m => { if (m.Active) m.Active = false; });
         Active = true;
     }
 

@@ -45,9 +45,9 @@ public class Talent : MonoBehaviour
                     }
                 });
             }
-            foreach (Image a in this.images)
+            foreach (Image image in this.images)
             {
-                a.color = value ? Color.white : Color.gray;
+                image.color = value ? Color.white : Color.gray;
             }
             this.select = value;
         }

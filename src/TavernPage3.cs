@@ -236,10 +236,10 @@ public class TavernPage3 : MonoBehaviour
         {
             if (!string.IsNullOrEmpty(HeroBoxInHall.Selected.storeHero.eqp[i]))
             {
-                StoreItem data = StoreManager.Instance.Get<StoreItem>(HeroBoxInHall.Selected.storeHero.eqp[i]);
-                ItemData dt = new ItemData(data);
+                StoreItem storeItem = StoreManager.Instance.Get<StoreItem>(HeroBoxInHall.Selected.storeHero.eqp[i]);
+                ItemData itemData = new ItemData(storeItem);
                 Item item = SuperResource.GetInstance("bag_item").GetComponent<Item>();
-                item.Init(dt);
+                item.Init(itemData);
 
                 eqps[i].Item = item;
                 eqps[i].Item.locked = true;
@@ -256,16 +256,16 @@ public class TavernPage3 : MonoBehaviour
             upgradeButton.ButtonState = SupperButtonState.Failure;
             return;
         }
-        bool b = false;
+        bool hasEmptySlot = false;
         foreach (var key in HeroBoxInHall.Selected.storeHero.eqp)
         {
             if (string.IsNullOrEmpty(key))
             {
-                b = true;
+                hasEmptySlot = true;
                 break;
             }
         }
-        upgradeButton.ButtonState = b ? SupperButtonState.Failure : SupperButtonState.Normal;
+        upgradeButton.ButtonState = hasEmptySlot ? SupperButtonState.Failure : SupperButtonState.Normal;
     }
 
     public void OnHeroUpgrade()

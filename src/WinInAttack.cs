@@ -9,21 +9,21 @@ public class WinInAttack : MonoBehaviour
 
     public void Init(c_DaliyBattle config)
     {
-        ConfigExtend.Drop(config.drop, out Dictionary<c_Item, int> d1, out Dictionary<c_HabitWithLevel, int> d2, 0);
+        ConfigExtend.Drop(config.drop, out Dictionary<c_Item, int> droppedItems, out Dictionary<c_HabitWithLevel, int> droppedHabits, 0);
         BagData battle = BagManager.Instance.GetBag("battle");
-        foreach (var item in d1)
+        foreach (var item in droppedItems)
         {
             for (int i = 0; i < item.Value; i++)
             {
                 var data = new ItemData(item.Key, config.level);
                 data.InitStore();
                 battle.AddItem(data);
-                var t = SuperResource.GetInstance("bag_item").GetComponent<Item>();
-                t.Init(data);
+                var itemView = SuperResource.GetInstance("bag_item").GetComponent<Item>();
+                itemView.Init(data);
                 var obj = SuperResource.GetInstance("bag_grid");
-                var b = obj.GetComponent<BagGird>();
-                b.Item = t;
-                b.Locked = true;
+                var grid = obj.GetComponent<BagGird>();
+                grid.Item = itemView;
+                grid.Locked = true;
                 SuperTool.SetParentReset(obj.transform, grids, 0, true);
             }
         }

@@ -22,22 +22,22 @@ namespace LegendWarProConfigCenter
         /// <returns></returns>
         public static List<float> GetValue(int lv, List<e_GameProperty> pros)
         {
-            c_ModulePropertyTemplate tmp = Find(p => p.lv == lv);
-            if (tmp == null)
+            c_ModulePropertyTemplate template = Find(p => p.lv == lv);
+            if (template == null)
             {
-                tmp = Last;
+                template = Last;
             }
             List<float> rst = new List<float>();
             for (int i = 0; i < pros.Count; i++)
             {
-                int index = tmp.property.FindIndex(f => f == pros[i]);
+                int index = template.property.FindIndex(f => f == pros[i]);
                 if (index < 0)
                 {
                     rst.Add(0);
                 }
                 else
                 {
-                    rst.Add(tmp.value[index]);
+                    rst.Add(template.value[index]);
                 }
             }
             return rst;
@@ -50,17 +50,17 @@ namespace LegendWarProConfigCenter
         /// <returns></returns>
         public static float GetValue(int lv, e_GameProperty pro)
         {
-            c_ModulePropertyTemplate tmp = Find(p => p.lv == lv);
-            if (tmp == null)
+            c_ModulePropertyTemplate template = Find(p => p.lv == lv);
+            if (template == null)
             {
-                tmp = Last;
+                template = Last;
             }
-            var index = tmp.property.FindIndex(f => f == pro);
+            var index = template.property.FindIndex(f => f == pro);
             if (index < 0)
             {
                 throw new System.NullReferenceException();
             }
-            return tmp.value[index];
+            return template.value[index];
         }
 
         [SuperConfig.Assignment]
