@@ -50,12 +50,12 @@ public class ExploreCharacerManager : MonoBehaviour
             if (i >= 4) break;
             Character character = tripCharacter[i];
             GameObject go = SuperResource.GetInstance("英雄框(底)");
-            HeroBoxBottom heroBox = go.GetComponent<HeroBoxBottom>();
-            heroBox.Init(character, group);
-            SuperTool.SetParentReset(heroBox.transform, pos[i]);
+            HeroBoxBottom box = go.GetComponent<HeroBoxBottom>();
+            box.Init(character, group);
+            SuperTool.SetParentReset(box.transform, pos[i]);
             group.AddTrigger(go.GetComponent<SuperTrigger>());
             chars.Add(character);
-            this.heroBox.Add(heroBox);
+            this.heroBox.Add(box);
         }
     }
 

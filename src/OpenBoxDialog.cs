@@ -18,7 +18,7 @@ public class OpenBoxDialog : MonoBehaviour
     {
         gameObject.SetActive(true);
         isOpen = true;
-        bag.closeJoint = new Action(Close);
+        bag.closeJoint = Close;
         bag.Show();
 
         this.select = select;

@@ -16,11 +16,11 @@ public class OpenLockerDialog : MonoBehaviour
     {
         gameObject.SetActive(true);
         isOpen = true;
-        bag.closeJoint = new Action(Close);
+        bag.closeJoint = Close;
         bag.Show();
-        bagGird.legFunc = (It, g) =>
+        bagGird.legFunc = (item, g) =>
         {
-            bool legal = It.data.config == config.arg_item;
+            bool legal = item.data.config == config.arg_item;
             if (!legal)
                 Tip.Instance.Tips("tip_物品不适用");
             return legal;

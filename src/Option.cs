@@ -106,9 +106,9 @@ public class Option : AnimaUi
             title2.text = config.title.ToString();
             for (var i = 0; i < config.passing_order.Count; i++)
             {
-                var e = SuperResource.GetInstance("dir_icon");
-                e.GetComponent<DirIcon>().Init(config.passing_order[i]);
-                SuperTool.SetParentReset(e.transform, dirIcons);
+                var icon = SuperResource.GetInstance("dir_icon");
+                icon.GetComponent<DirIcon>().Init(config.passing_order[i]);
+                SuperTool.SetParentReset(icon.transform, dirIcons);
             }
 
             SuperTimer.SetFramer(() => { dirIcons.anchoredPosition = dirIcons.anchoredPosition.SetX(-dirIcons.sizeDelta.x / 2 * dirIcons.localScale.x); }, 1);
@@ -188,13 +188,13 @@ public class Option : AnimaUi
 
     public void PlayEffect()
     {
-        var eee = SuperResource.GetInstance("探索项附着状态");
-        SuperTool.SetParentLocal(eee.transform, effectPos);
+        var effect = SuperResource.GetInstance("探索项附着状态");
+        SuperTool.SetParentLocal(effect.transform, effectPos);
 
         SuperTimer.SetTimer(() =>
             {
-                if (eee != null)
-                    Destroy(eee);
+                if (effect != null)
+                    Destroy(effect);
             }
             , 2);
     }
@@ -328,8 +328,7 @@ public class Option : AnimaUi
                 var rpnList = new List<RPN>();
                 foreach (var item in config.arg_rpn)
                 {
-                    RPN rPN = new RPN(item.ToArray());
-                    rpnList.Add(rPN);
+                    rpnList.Add(new RPN(item.ToArray()));
                 }
 
                 var characters = new List<Character>();
@@ -349,9 +348,9 @@ public class Option : AnimaUi
 
                 foreach (Character character in characters)
                 {
-                    foreach (var rPN in rpnList)
+                    foreach (var rpn in rpnList)
                     {
-                        rPN.Execute(character, null);
+                        rpn.Execute(character, null);
                     }
                 }
 

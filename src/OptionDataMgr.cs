@@ -62,8 +62,7 @@ public class OptionDataMgr
                 }
                 else
                 {
-                    var option = SuperConfig.ConfigDataBase<c_ExploreOption>.Get(s);
-                    result.Add(option);
+                    result.Add(SuperConfig.ConfigDataBase<c_ExploreOption>.Get(s));
                 }
             }
         }

@@ -29,16 +29,16 @@ public class OptionManager : MonoBehaviour
     private IEnumerator Start()
     {
         yield return new WaitUntil(() => { return GameDispatcher.Instance.Current.Name.Equals("Explore"); });
-        var options_go = OptionDataMgr.Instance.GetOptions(pos.Count);
+        var optionConfigs = OptionDataMgr.Instance.GetOptions(pos.Count);
         for (var i = 0; i < pos.Count; i++)
         {
             SuperTool.Clear(pos[i]);
-            if (i < options_go.Count && options_go[i] != null)
+            if (i < optionConfigs.Count && optionConfigs[i] != null)
             {
-                var e = SuperResource.GetInstance("Option");
-                SuperTool.SetParentReset(e.transform, pos[i]);
-                var optionMain = e.GetComponent<Option>();
-                optionMain.SetConfig(options_go[i], i);
+                var go = SuperResource.GetInstance("Option");
+                SuperTool.SetParentReset(go.transform, pos[i]);
+                var optionMain = go.GetComponent<Option>();
+                optionMain.SetConfig(optionConfigs[i], i);
                 optionMain.FadeIn();
             }
         }
@@ -57,9 +57,9 @@ public class OptionManager : MonoBehaviour
         if (!string.IsNullOrEmpty(store.exploreOptions[index]))
         {
             var option = SuperConfig.ConfigDataBase<c_ExploreOption>.Get(store.exploreOptions[index]);
-            var e = SuperResource.GetInstance("Option");
-            SuperTool.SetParentReset(e.transform, pos[index]);
-            var optionMain = e.GetComponent<Option>();
+            var go = SuperResource.GetInstance("Option");
+            SuperTool.SetParentReset(go.transform, pos[index]);
+            var optionMain = go.GetComponent<Option>();
             foreach (var exploreOption in options)
             {
                 if (exploreOption == null) continue;
@@ -68,8 +68,7 @@ public class OptionManager : MonoBehaviour
                 var rpnList = new List<RPN>();
                 foreach (var item in exploreOption.config.arg_rpn2)
                 {
-                    var rPN = new RPN(item.ToArray());
-                    rpnList.Add(rPN);
+                    rpnList.Add(new RPN(item.ToArray()));
                 }
 
                 foreach (var character in StoreManager.Instance.GetTripHero())
@@ -151,9 +150,9 @@ public class OptionManager : MonoBehaviour
         if (noOptions)
         {
             var option = SuperConfig.ConfigDataBase<c_ExploreOption>.Get("option_离开");
-            var e = SuperResource.GetInstance("Option");
-            SuperTool.SetParentReset(e.transform, pos[1]);
-            var optionMain = e.GetComponent<Option>();
+            var go = SuperResource.GetInstance("Option");
+            SuperTool.SetParentReset(go.transform, pos[1]);
+            var optionMain = go.GetComponent<Option>();
             optionMain.SetConfig(option, 1);
             optionMain.FadeIn();
             SuperTimer.SetFramer(CheckLocker);

@@ -117,8 +117,7 @@ public class TripDiscoverRewardsMgr
         {
             for (int i = 0; i < gridToMaxIndex - gridStartIndex + 1; i++)
             {
-                int cur = gridStartIndex + i;
-                SendItem(mission, cur);
+                SendItem(mission, gridStartIndex + i);
                 explore.missionRewardsGet[mission.key]++;
             }
             explore.Change = true;

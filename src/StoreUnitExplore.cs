@@ -70,7 +70,7 @@ public class StoreUnitExplore : StoreUnit<StoreUnitExplore>
         dialogText = null;
         //打包袋物品进行处理
         BagData bag = BagManager.Instance.GetBag("battle");
-        List<StoreItem> SE = new List<StoreItem>();
+        List<StoreItem> torches = new List<StoreItem>();
         foreach (StoreItem item in bag.GetAllItem())
         {
             c_Item itemConfig = item.GetConfig();
@@ -82,11 +82,11 @@ public class StoreUnitExplore : StoreUnit<StoreUnitExplore>
                         StoreManager.Instance.storeExplore.AddStateToCharacter(c, itemConfig.arg_state,
                             itemConfig.arg_num[0]);
                     });
-                SE.Add(item);
+                torches.Add(item);
             }
         }
 
-        SE.ForEach(
+        torches.ForEach(
             (r) => { bag.RemoveItem(r); }
         );
         Change = true;

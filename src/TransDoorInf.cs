@@ -9,11 +9,11 @@ public class TransDoorInf : MonoBehaviour
 
     public void Init(string key)
     {
-        var map = StoreManager.Instance.storeExplore;
-        var miss = LegendWarProConfigCenter.c_Mission.Get(key);
-        icon.sprite = SuperResource.GetObject<GameObject>(miss.icon).GetComponent<Image>().sprite;
-        day.text = LegendWarProConfigCenter.c_Language._("text_reset_day").Replace("%m%", map.discoveryReset[key].ToString());
+        var storeExplore = StoreManager.Instance.storeExplore;
+        var mission = LegendWarProConfigCenter.c_Mission.Get(key);
+        icon.sprite = SuperResource.GetObject<GameObject>(mission.icon).GetComponent<Image>().sprite;
+        day.text = LegendWarProConfigCenter.c_Language._("text_reset_day").Replace("%m%", storeExplore.discoveryReset[key].ToString());
 
-        rewards.Init(miss);
+        rewards.Init(mission);
     }
 }

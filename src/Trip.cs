@@ -86,21 +86,21 @@ public class TripData
         }
     }
 
-    public void ExploreDataInit(LegendWarProConfigCenter.c_Mission miss = null)
+    public void ExploreDataInit(LegendWarProConfigCenter.c_Mission mission = null)
     {
         var stoMgr = StoreManager.Instance;
-        if (miss != null)
+        if (mission != null)
         {
-            stoMgr.storeExplore.NewMission(miss);
-            OptionDataMgr.Instance.Init(miss);
-            BGMMgr.Instance.Play(miss.bgm);
+            stoMgr.storeExplore.NewMission(mission);
+            OptionDataMgr.Instance.Init(mission);
+            BGMMgr.Instance.Play(mission.bgm);
         }
         else
         {
-            var setting = LegendWarProConfigCenter.c_Mission.Get(stoMgr.storeExplore.missionKey);
+            var savedMission = LegendWarProConfigCenter.c_Mission.Get(stoMgr.storeExplore.missionKey);
 
-            OptionDataMgr.Instance.Init(setting);
-            BGMMgr.Instance.Play(setting.bgm);
+            OptionDataMgr.Instance.Init(savedMission);
+            BGMMgr.Instance.Play(savedMission.bgm);
         }
         ExploreCharacerManager.Instance.Show();
     }

@@ -65,10 +65,10 @@ public class TripPage1 : MonoBehaviour
         {
             for (int i = 0; i < heroPos.childCount; i++)
             {
-                HeroBoxLeft l = heroPos.GetChild(i).GetComponent<HeroBoxLeft>();
-                if (l.cha == icon.Character)
+                HeroBoxLeft box = heroPos.GetChild(i).GetComponent<HeroBoxLeft>();
+                if (box.cha == icon.Character)
                 {
-                    l.IsOn = false;
+                    box.IsOn = false;
                     return;
                 }
             }
@@ -81,11 +81,11 @@ public class TripPage1 : MonoBehaviour
         }
         foreach (string key in storeExplore.unlockMission)
         {
-            c_Mission c = SuperConfig.ConfigDataBase<c_Mission>.Get(key);
+            c_Mission mission = SuperConfig.ConfigDataBase<c_Mission>.Get(key);
             GameObject go = SuperResource.GetInstance("MissionIcon");
             SuperTool.SetParentReset(go.transform, missionIconPos);
             MissionIcon icon = go.GetComponent<MissionIcon>();
-            icon.Init(c);
+            icon.Init(mission);
         }
         SuperTimer.CoroutineStart(Wait());
     }

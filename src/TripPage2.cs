@@ -36,21 +36,21 @@ public class TripPage2 : MonoBehaviour
     private void Init()
     {
         battleBag.Show();
-        Trip data = Trip.Instance;
-        c_Mission s = data.selectMission;
+        Trip trip = Trip.Instance;
+        c_Mission s = trip.selectMission;
         SuperTool.Clear(goodsPos);
         goods.Clear();
-        foreach (Character character in data.selectHero)
+        foreach (Character character in trip.selectHero)
         {
-            c_ItemSale t = character.config.GetPlayer().item_sale;
-            for (int i = 0; i < t.item.Count; i++)
+            c_ItemSale itemSale = character.config.GetPlayer().item_sale;
+            for (int i = 0; i < itemSale.item.Count; i++)
             {
                 GameObject go = SuperResource.GetInstance("贩卖物品");
                 SuperTool.SetParentReset(go.transform, goodsPos);
-                Goods a = go.GetComponent<Goods>();
-                a.InitItem(t.item[i], t.num[i]);
-                a.battleBag = battleBag;
-                goods.Add(a);
+                Goods newGoods = go.GetComponent<Goods>();
+                newGoods.InitItem(itemSale.item[i], itemSale.num[i]);
+                newGoods.battleBag = battleBag;
+                goods.Add(newGoods);
             }
         }
         seller.onSell = (item) =>

@@ -15,18 +15,18 @@ public class WinInExplore : MonoBehaviour
 
     public void Init()
     {
-        int pumber = StoreManager.Instance.storeBattle.killMonster.Count;
-        notice.text = SuperConfig.ConfigDataBase<c_Language>.Get("text_杀敌数量").ToString().Replace("%n%", pumber.ToString());
-        slavery.text = SuperConfig.ConfigDataBase<c_Language>.Get("text_奴役数量").ToString().Replace("%n%", pumber.ToString());
+        int killCount = StoreManager.Instance.storeBattle.killMonster.Count;
+        notice.text = SuperConfig.ConfigDataBase<c_Language>.Get("text_杀敌数量").ToString().Replace("%n%", killCount.ToString());
+        slavery.text = SuperConfig.ConfigDataBase<c_Language>.Get("text_奴役数量").ToString().Replace("%n%", killCount.ToString());
         SuperTool.Clear(heroPos);
         chaFrame.Clear();
-        foreach (var item in StoreManager.Instance.GetTripHero())
+        foreach (var hero in StoreManager.Instance.GetTripHero())
         {
             var obj = SuperResource.GetInstance("角色物品使用框");
-            var fram = obj.GetComponent<ItemUser>();
-            fram.init(item);
+            var frame = obj.GetComponent<ItemUser>();
+            frame.init(hero);
             SuperTool.SetParentReset(obj.transform, heroPos);
-            this.chaFrame.Add(fram);
+            this.chaFrame.Add(frame);
         }
     }
 
@@ -43,13 +43,13 @@ public class WinInExplore : MonoBehaviour
         {
             case 0:
                 CalculationRecovery(out int hp, out int mp);
-                foreach (var item in StoreManager.Instance.GetTripHero())
+                foreach (var hero in StoreManager.Instance.GetTripHero())
                 {
-                    if (item.IsDead){
+                    if (hero.IsDead){
                         continue;
                     }
-                    item.SetProperty(e_GameProperty.CurrentHp, hp);
-                    item.SetProperty(e_GameProperty.CurrentMp, mp);
+                    hero.SetProperty(e_GameProperty.CurrentHp, hp);
+                    hero.SetProperty(e_GameProperty.CurrentMp, mp);
                 }
                 break;
             case 1:
@@ -71,17 +71,17 @@ public class WinInExplore : MonoBehaviour
         mp = 0;
         float hpSum = 0;
         float mpSum = 0;
-        var kms = StoreManager.Instance.storeBattle.killMonster;
-        foreach (var item in kms)
+        var kills = StoreManager.Instance.storeBattle.killMonster;
+        foreach (var kill in kills)
         {
-            var cha = SuperConfig.ConfigDataBase<c_EnemyUnit>.Get(item.x);
+            var enemy = SuperConfig.ConfigDataBase<c_EnemyUnit>.Get(kill.x);
             Dictionary<e_GameProperty, float> init = new Dictionary<e_GameProperty, float>();
-            var tem = SuperConfig.ConfigDataBase<c_EnemyPropertyTemplate>.Get(item.y);
+            var template = SuperConfig.ConfigDataBase<c_EnemyPropertyTemplate>.Get(kill.y);
             Dictionary<e_GameProperty, float> mult = new Dictionary<e_GameProperty, float>();
-            for (int i = 0; i < cha.init_property.Count; i++)
+            for (int i = 0; i < enemy.init_property.Count; i++)
             {
-                init.Add(cha.init_property[i], cha.init_value[i]);
-                mult.Add(cha.init_property[i], tem.value[i]);
+                init.Add(enemy.init_property[i], enemy.init_value[i]);
+                mult.Add(enemy.init_property[i], template.value[i]);
             }
             Property p1 = new Property { DicFloat = init };
             Property p2 = new Property { DicFloat = mult };
@@ -89,9 +89,9 @@ public class WinInExplore : MonoBehaviour
             hpSum += p3[e_GameProperty.MaxHp];
             mpSum += p3[e_GameProperty.MaxMp];
         }
-        if (kms.Count > 0){
-            hp = (int)(hpSum / kms.Count * SuperConfig.ConfigDataBase<c_Parameters>.First.distribution[0]);
-            mp = (int)(mpSum / kms.Count * SuperConfig.ConfigDataBase<c_Parameters>.First.distribution[1]);
+        if (kills.Count > 0){
+            hp = (int)(hpSum / kills.Count * SuperConfig.ConfigDataBase<c_Parameters>.First.distribution[0]);
+            mp = (int)(mpSum / kills.Count * SuperConfig.ConfigDataBase<c_Parameters>.First.distribution[1]);
         }
     }
 

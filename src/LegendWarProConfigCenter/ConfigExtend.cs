@@ -101,21 +101,21 @@ namespace LegendWarProConfigCenter
                 c_ExploreOption rtnOption;
                 if (itemWeights.Exists(w => w >= 1000f)) //权重更大情况
                 {
-                    int max = 0;
+                    int maxIndex = 0;
                     float maxValue = 0;
                     for (int i = 0; i < itemWeights.Count; i++)
                     {
                         if (itemWeights[i] > maxValue)
                         {
-                            max = i;
+                            maxIndex = i;
                             maxValue = itemWeights[i];
                         }
                     }
-                    rtnOption = contents[max];
+                    rtnOption = contents[maxIndex];
                     //递延处理
                     for (int i = 0; i < itemWeights.Count; i++)
                     {
-                        if (i != max && itemWeights[i] >= 1000f)
+                        if (i != maxIndex && itemWeights[i] >= 1000f)
                         {
                             c_ExploreOption tmpOption = contents[i];
                             if (!store.delayed.ContainsKey(tmpOption.key))
