@@ -27,14 +27,14 @@ public static class MessengerCenter
     }
 
     // 移除监听
-    public static void RemoveListener(object smgType, Action handler)
+    public static void RemoveListener(object msgType, Action handler)
     {
-        MessengerInternal.RemoveListener(smgType,handler);
+        MessengerInternal.RemoveListener(msgType,handler);
     }
     // 移除带返回值监听
-    public static void RemoveListener<TReturn>(object smgType, Func<TReturn> handler)
+    public static void RemoveListener<TReturn>(object msgType, Func<TReturn> handler)
     {
-        MessengerInternal.RemoveListener(smgType,handler);
+        MessengerInternal.RemoveListener(msgType,handler);
     }
 
     //无参数消息传递

@@ -69,35 +69,34 @@ internal static class MessengerInternal
                 MsgTable.Add(msgType, new List<MessengerBody>());
             }
 
-            var msgTable = MsgTable[msgType];
-            if (msgTable.Count <= 0)
+            var bodies = MsgTable[msgType];
+            if (bodies.Count <= 0)
             {
-                MessengerBody messengerBody = new MessengerBody(callback, order);
-                msgTable.Add(messengerBody);
+                bodies.Add(new MessengerBody(callback, order));
             }
             else
             {
                 // Bodies are unique per order, so an existing body with this order absorbs the
                 // handler instead of getting a sibling.
-                var body = msgTable.Find(body1 => body1.order == order);
+                var body = bodies.Find(body1 => body1.order == order);
                 if (body == null)
                 {
                     var newBody = new MessengerBody(callback, order);
                     // Find returned null, so order differs from every entry and <= here means
                     // strictly smaller than the first. Example: with orders [0,5], adding 3 passes
                     // neither end test, FindIndex returns 1, and the list becomes [0,3,5].
-                    if (order <= msgTable[0].order)
+                    if (order <= bodies[0].order)
                     {
-                        msgTable.Insert(0, newBody);
+                        bodies.Insert(0, newBody);
                     }
-                    else if (order > msgTable[msgTable.Count - 1].order)
+                    else if (order > bodies[bodies.Count - 1].order)
                     {
-                        msgTable.Add(newBody);
+                        bodies.Add(newBody);
                     }
                     else
                     {
-                        var index = msgTable.FindIndex(body1 => body1.order >= order);
-                        msgTable.Insert(index, newBody);
+                        var index = bodies.FindIndex(body1 => body1.order >= order);
+                        bodies.Insert(index, newBody);
                     }
                 }
                 else

@@ -211,7 +211,7 @@ public static class SuperTimer
     }
 
     /// <summary>
-    /// Sets the target frame rate; the frame-rate display (showFps, fontSize) has no stand-in.
+    /// Sets the target frame rate; the frame-rate display (showFps, fontSize) is not drawn.
     /// </summary>
     public static void SetFps(int targetFrame, bool showFps, int fontSize)
     {

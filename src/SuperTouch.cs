@@ -245,22 +245,20 @@ public static class SuperTouch
     {
         // A zero direction makes RaycastAll a point query that returns every 2D collider under the
         // cursor, in hit order.
-        var results = Physics2D.RaycastAll(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero).Select(hit =>
+        return Physics2D.RaycastAll(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero).Select(hit =>
        {
            return hit.collider.gameObject;
        }).ToList();
-        return results;
     }
 
     static List<ISuperTouchRecever> GetRecver()
     {
-        var results = Physics2D.RaycastAll(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero).Select(hit =>
+        return Physics2D.RaycastAll(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero).Select(hit =>
        {
            // Looks only on the hit object itself, not its parents, and drops objects without a
            // receiver.
            return hit.collider.gameObject.GetComponent<ISuperTouchRecever>();
        }).Where(r => r != null).ToList();
-        return results;
     }
 
     static void OnMouseDown()

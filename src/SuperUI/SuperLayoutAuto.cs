@@ -118,25 +118,25 @@ namespace SuperUI
                 // A destroyed child compares equal to null and is removed in place; i-- keeps the
                 // next child from being skipped.
                 if (rects[i] == null) { rects.RemoveAt(i--); continue; }
-                float multipy = 0;
+                float step = 0;
                 if (expansionMode == ExpansionMode.Down)
                 {
                     // The step between pivots is the previous child's part below its pivot, plus
                     // this child's part above its pivot, plus interval. Example with two 40-high
                     // children, pivot 0.5 and interval 10: they sit at y = -20 and y = -70, each
                     // shifted down by PaddingTop.
-                    if (i > 0) multipy = rects[i - 1].sizeDelta.y * rects[i - 1].pivot.y * rects[i - 1].transform.localScale.y+rects[i].sizeDelta.y * (1 - rects[i].pivot.y) * rects[i].transform.localScale.y + interval;
-                    else multipy = rects[i].sizeDelta.y * (1 - rects[i].pivot.y) * rects[i].transform.localScale.y;
-                    position -= multipy;
+                    if (i > 0) step = rects[i - 1].sizeDelta.y * rects[i - 1].pivot.y * rects[i - 1].transform.localScale.y+rects[i].sizeDelta.y * (1 - rects[i].pivot.y) * rects[i].transform.localScale.y + interval;
+                    else step = rects[i].sizeDelta.y * (1 - rects[i].pivot.y) * rects[i].transform.localScale.y;
+                    position -= step;
                     rects[i].localPosition = rects[i].localPosition.SetY(position - PaddingTop);
                 }
                 else if (expansionMode == ExpansionMode.Up)
                 {
                     // Mirrors Down, using the parts above the previous pivot and below this pivot
                     // and growing upward.
-                    if (i > 0) multipy = rects[i - 1].sizeDelta.y * (1 - rects[i - 1].pivot.y) * rects[i - 1].transform.localScale.y+rects[i].sizeDelta.y * rects[i].pivot.y * rects[i].transform.localScale.y + interval;
-                    else multipy = rects[i].sizeDelta.y * rects[i].pivot.y * rects[i].transform.localScale.y;
-                    position += multipy;
+                    if (i > 0) step = rects[i - 1].sizeDelta.y * (1 - rects[i - 1].pivot.y) * rects[i - 1].transform.localScale.y+rects[i].sizeDelta.y * rects[i].pivot.y * rects[i].transform.localScale.y + interval;
+                    else step = rects[i].sizeDelta.y * rects[i].pivot.y * rects[i].transform.localScale.y;
+                    position += step;
                     rects[i].localPosition = rects[i].localPosition.SetY(position + PaddingTop);
                 }
                 else if (expansionMode == ExpansionMode.Left)
@@ -144,18 +144,18 @@ namespace SuperUI
 
                     // Same scheme on x with the position decreasing, so each child is placed to
                     // the left of the one before.
-                    if (i > 0) multipy = rects[i - 1].sizeDelta.x * rects[i - 1].pivot.x * rects[i - 1].transform.localScale.x+rects[i].sizeDelta.x * (1 - rects[i].pivot.x) * rects[i].transform.localScale.x + interval;
-                    else multipy = rects[i].sizeDelta.x * (1 - rects[i].pivot.x) * rects[i].transform.localScale.x;
-                    position -= multipy;
+                    if (i > 0) step = rects[i - 1].sizeDelta.x * rects[i - 1].pivot.x * rects[i - 1].transform.localScale.x+rects[i].sizeDelta.x * (1 - rects[i].pivot.x) * rects[i].transform.localScale.x + interval;
+                    else step = rects[i].sizeDelta.x * (1 - rects[i].pivot.x) * rects[i].transform.localScale.x;
+                    position -= step;
                     rects[i].localPosition = rects[i].localPosition.SetX(position - PaddingTop);
                 }
                 else if (expansionMode == ExpansionMode.Right)
                 {
                     // Same scheme on x with the position increasing, so each child is placed to
                     // the right of the one before.
-                    if (i > 0) multipy = rects[i - 1].sizeDelta.x * (1 - rects[i - 1].pivot.x) * rects[i - 1].transform.localScale.x+rects[i].sizeDelta.x * rects[i].pivot.x * rects[i].transform.localScale.x + interval;
-                    else multipy = rects[i].sizeDelta.x * rects[i].pivot.x * rects[i].transform.localScale.x;
-                    position += multipy;
+                    if (i > 0) step = rects[i - 1].sizeDelta.x * (1 - rects[i - 1].pivot.x) * rects[i - 1].transform.localScale.x+rects[i].sizeDelta.x * rects[i].pivot.x * rects[i].transform.localScale.x + interval;
+                    else step = rects[i].sizeDelta.x * rects[i].pivot.x * rects[i].transform.localScale.x;
+                    position += step;
                     rects[i].localPosition = rects[i].localPosition.SetX(position + PaddingTop);
                 }
             }
