@@ -408,9 +408,9 @@ public class ActiveSkill{
         if(!beatBack){
             ClickLimit.UnLock(this, true);
         }
-        // The turn order refreshes first, and sw then tells the user's states that a skill was
+        // The turn order refreshes first, and OnUseSkill then tells the user's states that a skill was
         // used.
-        SuperTimer.CoroutineStart(OrderManager.Instance.Refresh(), this, sw);
+        SuperTimer.CoroutineStart(OrderManager.Instance.Refresh(), this, OnUseSkill);
     }
 
     /// <summary>
@@ -535,7 +535,7 @@ public class ActiveSkill{
         }
     }
 
-    void sw(){
+    void OnUseSkill(){
         user.stateContainer.OnUseSkill(true);
     }
 

@@ -36,7 +36,7 @@ public class DataStatistics
     public const string TableName = "UserData";//表名 控制台 创建表
 
     private const string AppKey = "YOUR_BMOB_APP_KEY"; //在控制台获取的应用秘钥
-    private const string ResetKey = "YOUR_BMOB_REST_KEY";   // 在控制台获取的应用秘钥
+    private const string RestKey = "YOUR_BMOB_REST_KEY";   // 在控制台获取的应用秘钥
 
     private GameDataContainer dataContainer;
     private StoreCore storeCore;
@@ -79,7 +79,7 @@ public class DataStatistics
         GameObject go = new GameObject("DataStatisticsHelper");
         UnityEngine.Object.DontDestroyOnLoad(go);
         bmobUnity = go.AddComponent<BmobUnity>();
-        bmobUnity.initialize(AppKey, ResetKey);
+        bmobUnity.initialize(AppKey, RestKey);
         // 获取当前用户的id的数据
         SuperTimer.CoroutineStart(GetTableData(OnGetDone));
 

@@ -135,7 +135,7 @@ public class DialogOption : MonoBehaviour
                     //第一关通关解锁调查
                     if (store2.unlockMission.Contains(ConfigDataBase<c_Mission>.First.key))
                     {
-                        Locker.Instance.Action1();
+                        Locker.Instance.UnlockAfterFirstMission();
                     }
                     //记录解锁记录
                     DataStatistics.Instance.recorder.missions.Clear();

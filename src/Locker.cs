@@ -54,7 +54,7 @@ public class Locker
         return dic[bd];
     }
 
-    public void Action1()
+    public void UnlockAfterFirstMission()
     {
         // Removes the first mission's key from the explore unlock list before the features are
         // unlocked.
@@ -69,6 +69,6 @@ public class Locker
         Set("dailyButton", false);
         StoreManager.Instance.storeGame.Change = true;
 
-        Debug.Log("<color=yellow>Action1</color>");
+        Debug.Log("<color=yellow>UnlockAfterFirstMission</color>");
     }
 }

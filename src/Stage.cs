@@ -150,7 +150,7 @@ public class Stage : MonoBehaviour
         SuperTool.Clear(gridPos);
         // The two values are the horizontal and vertical step between neighbouring grids.
         var gridSize = SuperConfig.ConfigDataBase<c_Parameters>.First.map_grid_size;
-        float gridSemiW = gridSize[0], gridSemiH = gridSize[1];
+        float gridW = gridSize[0], gridH = gridSize[1];
         // Rows come from config.grids and columns from its first row, so every row must be as long
         // as the first; an empty grid list throws here.
         grids = new StageGrid[config.grids.Count, config.grids[0].Count];
@@ -165,7 +165,7 @@ public class Stage : MonoBehaviour
                 // row 9 gets 1.
                 stageGrid.Init(config.grids[i][j], config.blocks[i][j], config.grids.Count - i, new XY<int, int>(i, j));
                 SuperTool.SetParentReset(grid.transform, gridPos);
-                grid.transform.localPosition = new Vector3(j * gridSemiW, i * gridSemiH);
+                grid.transform.localPosition = new Vector3(j * gridW, i * gridH);
                 grids[i, j] = stageGrid;
                 AStarNode gridStarNode = grid.GetComponent<AStarNode>();
                 // Each grid links both ways to its left and lower neighbours, so every adjacent
@@ -184,11 +184,11 @@ public class Stage : MonoBehaviour
                 }
             }
         }
-        size.x = config.grids[0].Count * gridSemiW;
-        size.y = config.grids.Count * gridSemiH;
+        size.x = config.grids[0].Count * gridW;
+        size.y = config.grids.Count * gridH;
         // Centres the map on the parent: 10 columns of width 1 give size.x 10 and an offset of
         // -4.5, so column centres run from -4.5 to 4.5.
-        gridPos.localPosition = new Vector3(-size.x / 2 + 0.5f * gridSemiW, -size.y / 2 + 0.5f * gridSemiH);
+        gridPos.localPosition = new Vector3(-size.x / 2 + 0.5f * gridW, -size.y / 2 + 0.5f * gridH);
         CamPositionFix();
         var gameEvent = new List<c_Event>();
         if (config.events != null)

@@ -18,15 +18,15 @@ public class StateContainer : IEnumerable<State>, IDisposable
     /// Configs that AddState refuses outright; null means nothing is refused.
     /// </summary>
     private List<LegendWarProConfigCenter.c_State> immune;
-    public Property IncProperty { get { return p; } }
+    public Property IncProperty { get { return incProperty; } }
     /// <summary>
     /// Grid the owner was last seen on, so OnMove fires only when the owner actually changes cells.
     /// </summary>
     private StageGrid last;
 
     /// <summary>
-    /// Rebuilds p from scratch each time it is polled, so a removed state stops counting at the
-    /// next poll; returns true without touching p when the owner is missing or dead.
+    /// Rebuilds incProperty from scratch each time it is polled, so a removed state stops counting
+    /// at the next poll; returns true without touching incProperty when the owner is missing or dead.
     /// </summary>
     private bool Update()
 
@@ -36,11 +36,11 @@ public class StateContainer : IEnumerable<State>, IDisposable
             return true;
         }
 
-        p.Clear();
+        incProperty.Clear();
 
         foreach (var state in StateList)
         {
-            p += state.PropertyInc();
+            incProperty += state.PropertyInc();
         }
         return false;
     }
@@ -134,7 +134,7 @@ public class StateContainer : IEnumerable<State>, IDisposable
     /// <summary>
     /// Summed property bonus of all visible states, exposed as IncProperty and rebuilt by Update.
     /// </summary>
-    private Property p = new Property();
+    private Property incProperty = new Property();
 
     protected virtual void Dispose(bool disposing)
     {

@@ -30,9 +30,9 @@ public class WorksTests
             BagManager.Instance.GetBag(bag).AddItem(new ItemData(ConfigDataBase<c_Item>.Get(item)));
     }
 
-    // The first mission's dialog unlocks the buildings (Locker.Action1, which needs the mission
-    // rows of the trip's area); mine and alchemy nothing unlocks yet. Their flags are cleared here
-    // as Locker does.
+    // The first mission's dialog unlocks the buildings (Locker.UnlockAfterFirstMission, which
+    // needs the mission rows of the trip's area); mine and alchemy nothing unlocks yet. Their flags
+    // are cleared here as Locker does.
     static void ToUnlockedCity(string building)
     {
         Play.NewPlayer();
